@@ -1,0 +1,106 @@
+using System;
+using System.Diagnostics;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Threading;
+using KTMidas;
+
+namespace PelneVio {
+    /// <summary>
+    /// Protocol layer that adds multi-master events and an online state on top of the shared
+    /// protocol base. Both events and their raise methods lock this instance.
+    /// </summary>
+    public class CKT_MultiMasterProtocol : CPelneVio
+    {
+        // ==============================================================
+
+        #region Delegates
+
+        // define the delegate
+        public delegate void ReceivedDelegate ( short UnitAddress, short FunctionCode, byte[] Data );
+
+        // define the event
+        [method: MethodImpl(MethodImplOptions.Synchronized)]
+        public event ReceivedDelegate OnMultiMasterMsgReceived;
+
+        // invoke the event
+        [MethodImpl(MethodImplOptions.Synchronized)]
+        protected void raise_OnMultiMasterMsgReceived ( short i1, short i2, byte [] i3 ) {
+            // The null check skips raising when no handler is attached. The lock keeps a
+            // concurrent unsubscribe from changing the delegate between the check and the call.
+            if ( OnMultiMasterMsgReceived != null )
+                OnMultiMasterMsgReceived ( i1, i2, i3 );
+        }
+
+        // ==============================================================
+
+        // define the delegate
+        public delegate void MessageErrorDelegate ( short UnitAddress, short FunctionCode );
+
+        // define the event
+        [method: MethodImpl(MethodImplOptions.Synchronized)]
+        public event MessageErrorDelegate OnMultiMasterMsgError;
+
+        // invoke the event
+        [MethodImpl(MethodImplOptions.Synchronized)]
+        protected void raise_OnMultiMasterMsgError ( short i1, short i2 ) {
+            if ( OnMultiMasterMsgError != null )
+                OnMultiMasterMsgError ( i1, i2 );
+        }
+
+        #endregion
+
+        #region Constructor / Destructor
+
+        // ======================================================================
+
+        // CMultiMasterProtocol :-
+
+        public CKT_MultiMasterProtocol () {
+            OnMultiMasterMsgReceived = null;
+            OnMultiMasterMsgError    = null;
+            // Starts not signalled, so the unit counts as offline until Online(true) is called.
+            OnlineEvent              = new ManualResetEvent ( false );
+            }
+
+        /// <summary>
+        /// Signals the online event first, so any thread waiting on it is let go before the base
+        /// object is torn down.
+        /// </summary>
+        public override void Dispose () {
+            try {
+                if ( OnlineEvent != null )
+                    OnlineEvent.Set ();
+                base.Dispose ();
+                }
+            catch ( Exception e ) {
+                // Errors during teardown are only logged, so Dispose never throws to the caller.
+                Debug.WriteLine ( e.Message );
+                }
+            GC.SuppressFinalize ( this );
+            }
+
+        #endregion
+
+        #region Public member functions
+
+        // ======================================================================
+
+        // Online :-
+        public void Online ( [MarshalAs ( UnmanagedType.U1 )] bool OnlineState ) {
+            // A manual-reset event stays signalled until it is reset. Every waiter proceeds while
+            // online, not just one.
+            if ( OnlineState )
+                OnlineEvent.Set ();
+            else
+                OnlineEvent.Reset ();
+            }
+
+        // ==============================================================
+        #endregion
+
+        #region Member variables
+        private ManualResetEvent OnlineEvent;
+        #endregion
+        }
+    }

@@ -1,0 +1,29 @@
+using System.Windows.Forms;
+using System.Drawing;
+
+namespace DN9340_UI
+{
+	/// <summary>
+	/// Summary description for CKT_CP_DestDatagridBool.
+	/// </summary>
+	public class CKT_CP_DestDatagridBool : DataGridBoolColumn
+	{
+		/// <summary>
+		/// Edit is overridden empty, so cells of this column never enter edit mode and ignore typed
+		/// characters.
+		/// </summary>
+		public CKT_CP_DestDatagridBool()
+		{
+		}
+	
+
+		// overrides the base so it does not accept the character input for editing.
+		protected override void Edit(System.Windows.Forms.CurrencyManager source,
+			int rowNum, Rectangle bounds, bool readOnly, 
+			string instantText, bool cellIsVisible)
+		{
+			// do nothing, but leave this method here so people won't bother trying.
+			// overridden the edit call so the default call cannot be called.
+		}
+	}
+}
