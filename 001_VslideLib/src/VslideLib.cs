@@ -20,6 +20,62 @@ namespace VslideLib
         /// </summary>
         [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall), DispId(-552)]
         public virtual extern void AboutBox();
+        [DispId(1)]
+        public virtual extern BevelConstants BevelInner { get; set; }
+        [DispId(2)]
+        public virtual extern BevelConstants BevelOuter { get; set; }
+        [DispId(3)]
+        public virtual extern short BevelWidth { get; set; }
+        [DispId(4)]
+        public virtual extern short BorderWidth { get; set; }
+        [DispId(5)]
+        public virtual extern short Gap { get; set; }
+        [DispId(6)]
+        public virtual extern short LargeChange { get; set; }
+        [DispId(7)]
+        public virtual extern int ThumbHeight { get; set; }
+        [DispId(8)]
+        public virtual extern ThumbStyleConstants ThumbStyle { get; set; }
+        [DispId(9)]
+        public virtual extern int ThumbWidth { get; set; }
+        [DispId(10)]
+        public virtual extern uint TickColor { get; set; }
+        [DispId(11)]
+        public virtual extern short TickCount { get; set; }
+        [DispId(12)]
+        public virtual extern short TickLength { get; set; }
+        [DispId(13)]
+        public virtual extern TickMarkConstants TickMarks { get; set; }
+        [DispId(14)]
+        public virtual extern short TickWidth { get; set; }
+        [DispId(15)]
+        public virtual extern BevelConstants TrackBevel { get; set; }
+        [DispId(16)]
+        public virtual extern short TrackWidth { get; set; }
+        [DispId(17)]
+        public virtual extern short Value { get; set; }
+        [DispId(18)]
+        public virtual extern short Max { get; set; }
+        [DispId(19)]
+        public virtual extern short Min { get; set; }
+        [DispId(-501)]
+        public virtual extern uint BackColor { get; set; }
+        [DispId(-513)]
+        public virtual extern uint ForeColor { get; set; }
+        [DispId(-514)]
+        public virtual extern bool Enabled { get; set; }
+        [DispId(-515)]
+        public virtual extern short hWnd { get; set; }
+        [DispId(20)]
+        public virtual extern string Version { get; set; }
+        public virtual extern event _DVslideEvents_ChangeEventHandler Change;
+        public virtual extern event _DVslideEvents_ScrollEventHandler Scroll;
+        public virtual extern event _DVslideEvents_MouseDownEventHandler MouseDown;
+        public virtual extern event _DVslideEvents_MouseMoveEventHandler MouseMove;
+        public virtual extern event _DVslideEvents_MouseUpEventHandler MouseUp;
+        public virtual extern event _DVslideEvents_KeyDownEventHandler KeyDown;
+        public virtual extern event _DVslideEvents_KeyPressEventHandler KeyPress;
+        public virtual extern event _DVslideEvents_KeyUpEventHandler KeyUp;
     }
 
     /// <summary>
@@ -31,6 +87,59 @@ namespace VslideLib
     {
         [DispId(-552), MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
         void AboutBox();
+        [DispId(1)]
+        BevelConstants BevelInner { get; set; }
+        [DispId(2)]
+        BevelConstants BevelOuter { get; set; }
+        [DispId(3)]
+        short BevelWidth { get; set; }
+        [DispId(4)]
+        short BorderWidth { get; set; }
+        [DispId(5)]
+        short Gap { get; set; }
+        [DispId(6)]
+        short LargeChange { get; set; }
+        [DispId(7)]
+        int ThumbHeight { get; set; }
+        [DispId(8)]
+        ThumbStyleConstants ThumbStyle { get; set; }
+        [DispId(9)]
+        int ThumbWidth { get; set; }
+        [DispId(10)]
+        uint TickColor { get; set; }
+        [DispId(11)]
+        short TickCount { get; set; }
+        [DispId(12)]
+        short TickLength { get; set; }
+        [DispId(13)]
+        TickMarkConstants TickMarks { get; set; }
+        [DispId(14)]
+        short TickWidth { get; set; }
+        [DispId(15)]
+        BevelConstants TrackBevel { get; set; }
+        [DispId(16)]
+        short TrackWidth { get; set; }
+        [DispId(17)]
+        short Value { get; set; }
+        [DispId(18)]
+        short Max { get; set; }
+        [DispId(19)]
+        short Min { get; set; }
+        [DispId(-501)]
+        uint BackColor { get; set; }
+        [DispId(-513)]
+        uint ForeColor { get; set; }
+        [DispId(-514)]
+        bool Enabled { get; set; }
+        [DispId(-515)]
+        short hWnd { get; set; }
+        [DispId(20)]
+        string Version { get; set; }
+    }
+
+    [ComImport, Guid("AFE33BE6-6DFC-101D-85F5-6EBA1EE93AF4"), CoClass(typeof(VSliderClass))]
+    public interface VSlider : _DVslide, _DVslideEvents_Event
+    {
     }
 
     [ComImport, Guid("AFE33BE7-6DFC-101D-85F5-6EBA1EE93AF4"), InterfaceType((short) 2)]
@@ -56,6 +165,19 @@ namespace VslideLib
         void KeyPress(ref short KeyAscii);
         [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall), DispId(-604)]
         void KeyUp(ref short KeyCode, short Shift);
+    }
+
+    [ComVisible(false), ComEventInterface(typeof(_DVslideEvents), typeof(_DVslideEvents_EventProvider))]
+    public interface _DVslideEvents_Event
+    {
+        event _DVslideEvents_ChangeEventHandler Change;
+        event _DVslideEvents_ScrollEventHandler Scroll;
+        event _DVslideEvents_MouseDownEventHandler MouseDown;
+        event _DVslideEvents_MouseMoveEventHandler MouseMove;
+        event _DVslideEvents_MouseUpEventHandler MouseUp;
+        event _DVslideEvents_KeyDownEventHandler KeyDown;
+        event _DVslideEvents_KeyPressEventHandler KeyPress;
+        event _DVslideEvents_KeyUpEventHandler KeyUp;
     }
 
     [ClassInterface(ClassInterfaceType.None)]

@@ -319,6 +319,30 @@ namespace SolmeTo {
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
         public virtual extern void InitialiseImages(
                     [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] string pstrDirectory);
+        
+        public virtual extern event _IOBRINO_GraphObjectEvents_FilterGainChangedEventHandler FilterGainChanged;
+        public virtual extern event _IOBRINO_GraphObjectEvents_FilterFrequencyChangedEventHandler FilterFrequencyChanged;
+        public virtual extern event _IOBRINO_GraphObjectEvents_FilterQChangedEventHandler FilterQChanged;
+        public virtual extern event _IOBRINO_GraphObjectEvents_DynamicsBandGainChangedEventHandler DynamicsBandGainChanged;
+        public virtual extern event _IOBRINO_GraphObjectEvents_MultiBandGraphicEQChangeEventHandler MultiBandGraphicEQChange;
+        public virtual extern event _IOBRINO_GraphObjectEvents_MouseUpEventHandler MouseUp;
+    }
+    
+    [System.Runtime.InteropServices.ComImportAttribute()]
+    [System.Runtime.InteropServices.GuidAttribute("F909EEDC-CC1C-4C57-8E5A-FE1BC8256F1F")]
+    [System.Runtime.InteropServices.CoClassAttribute(typeof(OBRINO_GraphObjectClass))]
+    public interface OBRINO_GraphObject : IOBRINO_GraphObject, _IOBRINO_GraphObjectEvents_Event {
+    }
+    
+    [System.Runtime.InteropServices.ComVisibleAttribute(false)]
+    [System.Runtime.InteropServices.ComEventInterfaceAttribute(typeof(_IOBRINO_GraphObjectEvents), typeof(_IOBRINO_GraphObjectEvents_EventProvider))]
+    public interface _IOBRINO_GraphObjectEvents_Event {
+        event _IOBRINO_GraphObjectEvents_FilterGainChangedEventHandler FilterGainChanged;
+        event _IOBRINO_GraphObjectEvents_FilterFrequencyChangedEventHandler FilterFrequencyChanged;
+        event _IOBRINO_GraphObjectEvents_FilterQChangedEventHandler FilterQChanged;
+        event _IOBRINO_GraphObjectEvents_DynamicsBandGainChangedEventHandler DynamicsBandGainChanged;
+        event _IOBRINO_GraphObjectEvents_MultiBandGraphicEQChangeEventHandler MultiBandGraphicEQChange;
+        event _IOBRINO_GraphObjectEvents_MouseUpEventHandler MouseUp;
     }
     
     /// <summary>
@@ -397,27 +421,21 @@ namespace SolmeTo {
     /// of anything exported to COM. Their signatures must stay identical to the matching interface
     /// methods.
     /// </summary>
-    [System.Runtime.InteropServices.TypeLibTypeAttribute((short)16)]
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
     public delegate void _IOBRINO_GraphObjectEvents_FilterGainChangedEventHandler([System.Runtime.InteropServices.InAttribute()] short sChannel, [System.Runtime.InteropServices.InAttribute()] int lType, [System.Runtime.InteropServices.InAttribute()] short snDx, [System.Runtime.InteropServices.InAttribute()] float fGain);
     
-    [System.Runtime.InteropServices.TypeLibTypeAttribute((short)16)]
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
     public delegate void _IOBRINO_GraphObjectEvents_FilterFrequencyChangedEventHandler([System.Runtime.InteropServices.InAttribute()] short sChannel, [System.Runtime.InteropServices.InAttribute()] int lType, [System.Runtime.InteropServices.InAttribute()] short snDx, [System.Runtime.InteropServices.InAttribute()] float fFrequency);
     
-    [System.Runtime.InteropServices.TypeLibTypeAttribute((short)16)]
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
     public delegate void _IOBRINO_GraphObjectEvents_FilterQChangedEventHandler([System.Runtime.InteropServices.InAttribute()] short sChannel, [System.Runtime.InteropServices.InAttribute()] int lType, [System.Runtime.InteropServices.InAttribute()] short snDx, [System.Runtime.InteropServices.InAttribute()] float fQ);
     
-    [System.Runtime.InteropServices.TypeLibTypeAttribute((short)16)]
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
     public delegate void _IOBRINO_GraphObjectEvents_DynamicsBandGainChangedEventHandler([System.Runtime.InteropServices.InAttribute()] short cChannel, [System.Runtime.InteropServices.InAttribute()] short snDx, [System.Runtime.InteropServices.InAttribute()] float fGain, [System.Runtime.InteropServices.InAttribute()] bool bHighBand);
     
-    [System.Runtime.InteropServices.TypeLibTypeAttribute((short)16)]
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
     public delegate void _IOBRINO_GraphObjectEvents_MultiBandGraphicEQChangeEventHandler([System.Runtime.InteropServices.InAttribute()] short sChannel, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct)] object avnBands, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct)] object avfGains);
     
-    [System.Runtime.InteropServices.TypeLibTypeAttribute((short)16)]
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
     public delegate void _IOBRINO_GraphObjectEvents_MouseUpEventHandler();
     

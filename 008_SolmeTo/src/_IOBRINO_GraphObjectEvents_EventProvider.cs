@@ -319,7 +319,7 @@ namespace SolmeTo
         /// </summary>
         public void Dispose()
         {
-            Finalize();
+            Teardown();
             System.GC.SuppressFinalize(this);
         }
     }
