@@ -158,25 +158,25 @@ namespace DN9340_UI
 									// check for controller
 									switch (m_RespondingUnitDeviceID)
 									{
-										case (byte)DN9340Managed.eDeviceType.DN9340:
+										case (byte)DN9340Managed.eDeviceType.DEVICE_DN9340:
 											deviceType = "DN9340";
 											break;
-										case (byte) DN9340Managed.eDeviceType.DN9340E:
+										case (byte) DN9340Managed.eDeviceType.DEVICE_DN9340_PLUS:
 											deviceType = "DN9340 E";
 											break;
-										case (byte) DN9340Managed.eDeviceType.DN9344:
+										case (byte) DN9340Managed.eDeviceType.DEVICE_DN9344:
 											deviceType = "DN9344";
 											break;
-										case (byte) DN9340Managed.eDeviceType.DN9344E:
+										case (byte) DN9340Managed.eDeviceType.DEVICE_DN9344_PLUS:
 											deviceType = "DN9344 E";
 											break;
-										case (byte) DN9340Managed.eDeviceType.DN9848:
+										case (byte) DN9340Managed.eDeviceType.DEVICE_DN9848:
 											deviceType = "DN9848";
 											break;
-										case (byte) DN9340Managed.eDeviceType.DN9848E:
+										case (byte) DN9340Managed.eDeviceType.DEVICE_DN9848_PLUS:
 											deviceType = "DN9848 E";
 											break;
-										case (byte) DN9340Managed.eDeviceType.K1000:
+										case (byte) DN9340Managed.eDeviceType.DEVICE_H1000:
 											deviceType = "H1000";
 											break;
 										default :

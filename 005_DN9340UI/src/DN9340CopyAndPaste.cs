@@ -987,7 +987,7 @@ namespace DN9340_UI
 							// make sure we aren't clobbering this in the process
 							if(SelectedSource != iLoop)
 							{
-								if (DN9340Managed.eDeviceStatus.ESUnavailable == ((COBRINOMonoChannel)m_arrMonoNavBarsDestination[iLoop]).NavBar.TargetUnit.Online)
+								if (DN9340Managed.eDeviceStatus.Unavailable == ((COBRINOMonoChannel)m_arrMonoNavBarsDestination[iLoop]).NavBar.TargetUnit.Online)
 								{
 									// When both channels of the unit are ticked, report the unit only once.
 									if ("A" == ((COBRINOMonoChannel)m_arrMonoNavBarsDestination[iLoop]).Channel && ((COBRINOMonoChannel)m_arrMonoNavBarsDestination[iLoop+1]).Ticked)
@@ -1009,7 +1009,7 @@ namespace DN9340_UI
 
 									((COBRINOMonoChannel)m_arrMonoNavBarsDestination[iLoop]).NavBar.UpdateParentForm(sMode);
 							
-									if(((COBRINOMonoChannel)m_arrMonoNavBarsDestination[iLoop]).NavBar.TargetUnit.Online != DN9340Managed.eDeviceStatus.ESNotConnected)
+									if(((COBRINOMonoChannel)m_arrMonoNavBarsDestination[iLoop]).NavBar.TargetUnit.Online != DN9340Managed.eDeviceStatus.Offline)
 									{
 										// When the "B" channel of the same unit is also ticked, it sends the unit memory.
 										bool bSendValues = true;
@@ -1065,7 +1065,7 @@ namespace DN9340_UI
 									// row may be overwritten by the copy.
 									if (iSourceSelectedItem+1 != iLoop)
 									{
-										if(DN9340Managed.eDeviceStatus.ESUnavailable == ((COBRINOMonoChannel)m_arrStereoNavBarsDestination[iLoop]).NavBar.TargetUnit.Online)
+										if(DN9340Managed.eDeviceStatus.Unavailable == ((COBRINOMonoChannel)m_arrStereoNavBarsDestination[iLoop]).NavBar.TargetUnit.Online)
 										{
 											// tell user !
 											MessageBox.Show("Unable to copy data to Unavailable Unit on address " + ((COBRINOMonoChannel)m_arrStereoNavBarsDestination[iLoop]).NavBar.UnitAddress + ".\nPlease check the connections between the unit and PC.", "Unit Unavailable");
@@ -1078,7 +1078,7 @@ namespace DN9340_UI
 											((COBRINOMonoChannel)m_arrStereoNavBarsSource[iSourceSelectedItem]).NavBar.TargetChannel.Clone(((COBRINOMonoChannel)m_arrStereoNavBarsDestination[iLoop++]).NavBar.TargetChannel);
 											((COBRINOMonoChannel)m_arrStereoNavBarsDestination[iLoop]).NavBar.UpdateParentForm(sMode);
 							
-											if(((COBRINOMonoChannel)m_arrStereoNavBarsDestination[iLoop]).NavBar.TargetUnit.Online != DN9340Managed.eDeviceStatus.ESUnknown)
+											if(((COBRINOMonoChannel)m_arrStereoNavBarsDestination[iLoop]).NavBar.TargetUnit.Online != DN9340Managed.eDeviceStatus.Offline)
 											{
 												((COBRINOMonoChannel)m_arrStereoNavBarsDestination[iLoop]).NavBar.TargetUnit.Memory.SetAllValues();
 												((COBRINOMonoChannel)m_arrStereoNavBarsDestination[iLoop]).NavBar.TargetForm.m_DelegateDeactivateMeLights();

@@ -545,12 +545,18 @@ namespace DN9340_UI
         /// </summary>
         private void Unit_AutoSoloReceived(short ChannelID, DN9340Managed.KT_STSModeOption Option)
         {
+            // Raised on the unit's comms thread: handled on the window's own thread.
+            if(InvokeRequired)
+            {
+                BeginInvoke(new AutoSoloReceived(Unit_AutoSoloReceived), new object[] { ChannelID, Option });
+                return;
+            }
             //Determine if the received autosolo is the STS.
             bool OK = true;
             if(m_HelixSTS != null)
             {
                 if( (Option != this.m_AutoSoloPage.STSMode) &&
-                    (Option == DN9340Managed.KT_STSModeOption.enConsoleDirect) )
+                    (Option == DN9340Managed.KT_STSModeOption.ID_CONSOLE_DIRECT) )
                 {
                     // The advisory is shown only once. m_btAutoSolo_Click clears the flag again
                     // when the user switches into this mode.
@@ -566,7 +572,7 @@ namespace DN9340_UI
             if(OK && (m_Rapide != null))
             {
                 if( (Option != this.m_AutoSoloPage.STSMode) &&
-                    (Option == DN9340Managed.KT_STSModeOption.enRapide) )
+                    (Option == DN9340Managed.KT_STSModeOption.ID_RAPIDE) )
                 {
                     if(!m_bFirstTimeRapideReceived)
                     {
@@ -580,7 +586,7 @@ namespace DN9340_UI
             if(OK)
             {
                 if( (Option != this.m_AutoSoloPage.STSMode) &&
-                    (Option == DN9340Managed.KT_STSModeOption.enHelixEQ) )
+                    (Option == DN9340Managed.KT_STSModeOption.ID_HELIX_EQ) )
                 {
                     if(!m_bFirstTimeHelixReceived)
                     {
@@ -595,7 +601,7 @@ namespace DN9340_UI
             {
                 // In Helix mode, a repeat of the same channel ID is ignored so the same tab is not
                 // re-activated over and over.
-                if((DN9340Managed.KT_STSModeOption.enHelixEQ == m_AutoSoloPage.STSMode) &&
+                if((DN9340Managed.KT_STSModeOption.ID_HELIX_EQ == m_AutoSoloPage.STSMode) &&
                     g_LastAutoSolMsg == ChannelID)
                 {
                     OK = false;
@@ -643,7 +649,7 @@ namespace DN9340_UI
                                     // When the message came from the Rapide, its own active
                                     // channel is not set back, so the change is not sent back to
                                     // where it came from.
-                                    if(Option == DN9340Managed.KT_STSModeOption.enRapide)
+                                    if(Option == DN9340Managed.KT_STSModeOption.ID_RAPIDE)
 						            {
 						                break;
 						            }
@@ -659,7 +665,7 @@ namespace DN9340_UI
 		                            nav.TargetForm.ActivateTab(nav.ChannelNumber, currentTab);	
                                     CKT_StaticFunctions.DoOutstandingEvents();
 
-                                    if(Option == DN9340Managed.KT_STSModeOption.enRapide)
+                                    if(Option == DN9340Managed.KT_STSModeOption.ID_RAPIDE)
 						            {
 						                break;
 						            }
@@ -980,13 +986,13 @@ namespace DN9340_UI
                     {
                         // The Rapide and STS devices are set online before any unit, as the
                         // existing comments require.
-                        m_Rapide.Online = eDeviceStatus.enOnline;
+                        m_Rapide.Online = eDeviceStatus.Online;
                     }
                     ///If the console direct device is running, then it needs to be set to online to allow helix device to come
                     ///online
                     if(m_HelixSTS != null)
                     {
-                        m_HelixSTS.Online = eDeviceStatus.enOnline;
+                        m_HelixSTS.Online = eDeviceStatus.Online;
                     }
                     ///Go through each navigation bar (this only has units in it that are set to enNotRunning!)
                     foreach(object navbar in m_NavBarList)
@@ -1005,7 +1011,7 @@ namespace DN9340_UI
                                 if(((DN9340NavBar)navbar).OnlineHost)
                                 {
                                     ((DN9340NavBar)navbar).SetParentOnline(synchroniseDialog.SychroniseOption);
-                                    if(eDeviceStatus.enOnline != ((DN9340NavBar)navbar).TargetUnit.Online)
+                                    if(eDeviceStatus.Online != ((DN9340NavBar)navbar).TargetUnit.Online)
                                     {
                                         allGoOnline = false;
                                     }
@@ -1016,9 +1022,10 @@ namespace DN9340_UI
                             {
                                 m_ProgressBar.IncrementProgressDelegate.BeginInvoke(null, null);
                                 localBool = false;
+                                object[] continueArgs = new Object[] { localBool };
                                 //Must be done via Invoke because we wish the ShowDialog result to be returned to us.
-                                this.Invoke(m_ProgressBar.ContinueWithProcessingDelegate, new Object[] { localBool });
-                                continueWithProcessing = (bool)(localBool);
+                                this.Invoke(m_ProgressBar.ContinueWithProcessingDelegate, continueArgs);
+                                continueWithProcessing = (bool)(continueArgs[0]);
                                 if(!continueWithProcessing)
                                 {
                                     userCancelledOperation = true;
@@ -1202,7 +1209,7 @@ namespace DN9340_UI
             {
                 // The Rapide is stopped first. The short sleep gives it time before the units go
                 // offline.
-                m_Rapide.Online = eDeviceStatus.enNotRunning;
+                m_Rapide.Online = eDeviceStatus.Offline;
                 Thread.Sleep(50);
             }
 
@@ -1369,17 +1376,17 @@ namespace DN9340_UI
             /// receive flag for the previous mode. The second mode will be cleared when message received for this mode
             if(currentSTSMode != this.m_AutoSoloPage.STSMode)
             {
-                if((currentSTSMode != DN9340Managed.KT_STSModeOption.enConsoleDirect) && (m_AutoSoloPage.STSMode == DN9340Managed.KT_STSModeOption.enConsoleDirect))
+                if((currentSTSMode != DN9340Managed.KT_STSModeOption.ID_CONSOLE_DIRECT) && (m_AutoSoloPage.STSMode == DN9340Managed.KT_STSModeOption.ID_CONSOLE_DIRECT))
                 {
                     m_bFirstTimeConsoleDirectReceived = false;
                 }
 
-                if((currentSTSMode != DN9340Managed.KT_STSModeOption.enRapide) && (m_AutoSoloPage.STSMode == DN9340Managed.KT_STSModeOption.enRapide))
+                if((currentSTSMode != DN9340Managed.KT_STSModeOption.ID_RAPIDE) && (m_AutoSoloPage.STSMode == DN9340Managed.KT_STSModeOption.ID_RAPIDE))
                 {
                     m_bFirstTimeRapideReceived = false;
                 }
 
-                if((currentSTSMode != DN9340Managed.KT_STSModeOption.enHelixEQ) && (m_AutoSoloPage.STSMode == DN9340Managed.KT_STSModeOption.enHelixEQ))
+                if((currentSTSMode != DN9340Managed.KT_STSModeOption.ID_HELIX_EQ) && (m_AutoSoloPage.STSMode == DN9340Managed.KT_STSModeOption.ID_HELIX_EQ))
                 {
                     m_bFirstTimeHelixReceived = false;
                 }
@@ -1464,7 +1471,7 @@ namespace DN9340_UI
                 short channel = m_AutoSoloPage.FindSTSChannel(ReceivedData);
                 if(channel != -1)
                 {
-                    Unit_AutoSoloReceived(channel, DN9340Managed.KT_STSModeOption.enConsoleDirect);
+                    Unit_AutoSoloReceived(channel, DN9340Managed.KT_STSModeOption.ID_CONSOLE_DIRECT);
                 }
                 CKT_StaticFunctions.DoOutstandingEvents();
             }
@@ -1499,6 +1506,11 @@ namespace DN9340_UI
         /// </summary>
         private void m_Rapide_OnActivateTab(short Address, short Channel)
         {
+            if(InvokeRequired)
+            {
+                BeginInvoke(new CKT_Rapide.ActivateTabDelegate(m_Rapide_OnActivateTab), new object[] { Address, Channel });
+                return;
+            }
             tagTabName currentTab = tagTabName.enLevelDelay;
             try
             {

@@ -259,6 +259,11 @@ namespace DN9340_UI
         /// </summary>
         private void NamesChanged(short Address, short Index, string ShortName, string LongName)
         {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new CDN9340Channel.NamesChanged(NamesChanged), new object[] { Address, Index, ShortName, LongName });
+                return;
+            }
             txtChanName.Text = LongName;
             // The tooltip is rebuilt from the channel's own ShortName rather than the event
             // argument; the Address argument is passed as 0 and not read.
@@ -564,6 +569,11 @@ namespace DN9340_UI
 
         private void m_Unit_UnitAddressChanged(short Add)
         {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new CDN9340.UnitAddressChanged(m_Unit_UnitAddressChanged), new object[] { Add });
+                return;
+            }
             // Channel number 1 shows as "A" and every other number as "B"; e.g. address 12 on
             // channel 1 gives "12A".
             string channel = "B";
@@ -579,13 +589,19 @@ namespace DN9340_UI
 
         private void m_Unit_OnlineChanged(eDeviceStatus State)
         {
+            // Raised on the unit's comms thread: the LED and button change on the bar's thread.
+            if (InvokeRequired)
+            {
+                BeginInvoke(new CDN9340.OnlineChanged(m_Unit_OnlineChanged), new object[] { State });
+                return;
+            }
             // Mute can be toggled online and offline but not while the unit status is Unknown.
-            if (eDeviceStatus.OnLine == State)
+            if (eDeviceStatus.Online == State)
             {
                 Status.BackgroundImage = m_OnlineImage;
                 btnMute.Enabled = true;
             }
-            else if (eDeviceStatus.Unknown == State)
+            else if (eDeviceStatus.Unavailable == State)
             {
                 Status.BackgroundImage = m_UnavailableImage;
                 btnMute.Enabled = false;

@@ -157,7 +157,6 @@ namespace DN9340Managed
                 m_UnitNumberGenerator.ReturnUnitNumber=m_Data.m_Address;
                 m_UnitNumberGenerator=null;
             }
-            Monitor.Exit(m_UnitName);
         }
 
         #region set/get address
@@ -176,12 +175,12 @@ namespace DN9340Managed
                 // OnUnitAddressChanged, but the dirty flag is set either way.
                 if(value!=m_Data.m_Address)
                 {
-                    Monitor.Enter(m_Data.m_Address);
+                    Monitor.Enter(m_DataLock);
                     m_Data.m_Address=value;
                     // change port config address
                     this.m_PortConfig.UnitAddress=m_Data.m_Address;
                     this.m_MsgObj.Address=m_Data.m_Address;
-                    Monitor.Exit(m_Data.m_Address);
+                    Monitor.Exit(m_DataLock);
                     if (null != OnUnitAddressChanged)
                         OnUnitAddressChanged(m_Data.m_Address);
                 }
@@ -268,7 +267,7 @@ namespace DN9340Managed
                 if( value !=m_UnitName )
                 {
                     // Copy to class variable
-                    Monitor.Enter(m_UnitName);
+                    Monitor.Enter(m_UnitNameLock);
                     m_UnitName=value;
                     myStringLength=m_UnitName.Length;
                     // Copy to data to be sent to DN9340
@@ -293,7 +292,7 @@ namespace DN9340Managed
                     }
                     // Set the device properties, no changing unit name from blue book
                     m_PortConfig.UnitName=m_UnitName;
-                    Monitor.Exit(m_UnitName);
+                    Monitor.Exit(m_UnitNameLock);
                 }
                 DirtyFlag.g_bIsDirty = true;
             }
@@ -426,21 +425,21 @@ namespace DN9340Managed
         {
             get
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 short Result=m_Data.nActiveMemoryNumber;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 return Result;
             }
             set
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 // Values outside 1 to 64, and values equal to the current number, are ignored
                 // without any error.
                 if(value!=m_Data.nActiveMemoryNumber && value >=1 && value <=64)
                 {
                     m_Data.nActiveMemoryNumber=value;
                 }
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
             }
         }
         #endregion
@@ -601,7 +600,7 @@ namespace DN9340Managed
             }
             set
             {
-                Monitor.Enter(m_PassWord);
+                Monitor.Enter(m_PassWordLock);
                 if(value!=m_PassWord)
                 {
                     m_PassWord=value;
@@ -610,7 +609,7 @@ namespace DN9340Managed
                     this.SetLocks();
                 }
                 DirtyFlag.g_bIsDirty = true;
-                Monitor.Exit(m_PassWord);
+                Monitor.Exit(m_PassWordLock);
             }
         }
         #endregion
@@ -625,14 +624,14 @@ namespace DN9340Managed
         {
             get
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 byte Result=m_Data.m_LockFlags;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 return Result;
             }
             set
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 if(value!=m_Data.m_LockFlags)
                 {
                     m_Data.m_LockFlags=value;
@@ -640,7 +639,7 @@ namespace DN9340Managed
                     this.SetLocks();
                     DirtyFlag.g_bIsDirty = true;
                 }
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
             }
         }
         #endregion
@@ -654,19 +653,19 @@ namespace DN9340Managed
         {
             get
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 bool Result=m_Data.m_MasterUnit;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 return Result;
             }
             set
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 // Don't need to validate flag
                 // boolean value
                 m_Data.m_MasterUnit=value;
                 DirtyFlag.g_bIsDirty = true;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
             }
         }
         #endregion
@@ -713,7 +712,7 @@ namespace DN9340Managed
                         }
                     }
                 }
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 myLockBuffer[9]=m_Data.m_LockFlags;
                 // Any lock bit that is set also locks the panel buttons, using the value 3. Panel
                 // buttons are unlocked only when all the flags are zero.
@@ -736,7 +735,7 @@ namespace DN9340Managed
             finally
             {
                 DirtyFlag.g_bIsDirty = true;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
             }
         }
 
@@ -994,7 +993,7 @@ namespace DN9340Managed
                     int myPosition=0;
                     byte[] myData = new byte[21];
                     pstm.Read( myData, myData.Length, myIntPtr);
-                    Monitor.Enter(m_UnitName);
+                    Monitor.Enter(m_UnitNameLock);
                     m_UnitName="";
                     StringBuilder myStringBuilder = new StringBuilder();
                     byte tempByte;
@@ -1008,7 +1007,7 @@ namespace DN9340Managed
                     }
                     String myString = myStringBuilder.ToString();
                     m_UnitName = myString.TrimEnd(' ');
-                    Monitor.Exit(m_UnitName);
+                    Monitor.Exit(m_UnitNameLock);
                     // overwrite unit name in variouse places
                     this.m_PortConfig.UnitName=myStringBuilder.ToString().TrimEnd(' ');
 
@@ -1016,9 +1015,9 @@ namespace DN9340Managed
                     myPosition=0;
                     myData = new byte[9];
                     pstm.Read( myData, myData.Length, myIntPtr);
-                    Monitor.Enter(m_PassWord);
+                    Monitor.Enter(m_PassWordLock);
                     m_PassWord="";
-                    Monitor.Exit(m_PassWord);
+                    Monitor.Exit(m_PassWordLock);
                     myStringBuilder = new StringBuilder();
                     for(int i=0;i<8;i++)
                     {
@@ -1029,10 +1028,10 @@ namespace DN9340Managed
                         }
                     }
 
-                    Monitor.Enter(m_PassWord);
+                    Monitor.Enter(m_PassWordLock);
                     String testString = myStringBuilder.ToString();
                     m_PassWord = testString.TrimEnd(' ');
-                    Monitor.Exit(m_PassWord);
+                    Monitor.Exit(m_PassWordLock);
                     int myIndex=0;
                     byte[] myPasswordData;
                     if(1==myVersion[0])
@@ -1043,15 +1042,15 @@ namespace DN9340Managed
                     }
                     else
                     {
-                        Monitor.Enter(m_Data);
+                        Monitor.Enter(m_DataLock);
                         // The size of this block is taken from the marshalled size of m_Data,
                         // which matches what Save writes for the same build.
                         myPasswordData = new byte[System.Runtime.InteropServices.Marshal.SizeOf(m_Data)];
-                        Monitor.Exit(m_Data);
+                        Monitor.Exit(m_DataLock);
                         pstm.Read( myPasswordData, myPasswordData.Length, myIntPtr);
                     }
 
-                    Monitor.Enter(m_Data);
+                    Monitor.Enter(m_DataLock);
                     short OldAddress=m_Data.m_Address;
                     m_Data.Load(ref myIndex,myPasswordData);
                     if(null!=m_UnitNumberGenerator)
@@ -1063,7 +1062,7 @@ namespace DN9340Managed
                     m_Data.m_Address=m_Data.m_Address;
                     m_MsgObj.Address=m_Data.m_Address;
                     m_PortConfig.UnitAddress=m_Data.m_Address;
-                    Monitor.Exit(m_Data);
+                    Monitor.Exit(m_DataLock);
 
 
                     IPersistStream myMemory = (IPersistStream)m_ActiveMemory;
@@ -1082,12 +1081,12 @@ namespace DN9340Managed
                             myMemory.Save((UCOMIStream)m_UnitMemories[i],0);
                         }
                     }
-                    Monitor.Enter(m_Data);
+                    Monitor.Enter(m_DataLock);
                     // Recalls the memory whose number was read from the file, so the active memory
                     // matches nActiveMemoryNumber.
                     m_UnitMemories[m_Data.nActiveMemoryNumber-1].MS_Seek(0,System.IO.SeekOrigin.Begin);
                     myMemory.Load((UCOMIStream)m_UnitMemories[m_Data.nActiveMemoryNumber-1]);
-                    Monitor.Exit(m_Data);
+                    Monitor.Exit(m_DataLock);
 
                     #region load assigned port
                     myData=null;
@@ -1212,9 +1211,9 @@ namespace DN9340Managed
 
                         } while(2!= myDeviceNullCounter);
                     }
-                    Monitor.Enter(m_Data);
+                    Monitor.Enter(m_DataLock);
                     short OldAddress=m_Data.m_Address;
-                    Monitor.Exit(m_Data);
+                    Monitor.Exit(m_DataLock);
                     int Index=0;
                     byte[] MyBuffer=null;
                     // Version 1 stores 8 bytes of unit data with no lock or master information.
@@ -1235,7 +1234,7 @@ namespace DN9340Managed
                         pstm.Read( MyBuffer, MyBuffer.Length, myIntPtr);
                         m_Data.LoadVersion2(ref Index,MyBuffer);
                     }
-                    Monitor.Enter(m_Data);
+                    Monitor.Enter(m_DataLock);
                     if(null!=m_UnitNumberGenerator)
                     {
                         m_UnitNumberGenerator.SwapUnitNumber(OldAddress,m_Data.m_Address);
@@ -1243,7 +1242,7 @@ namespace DN9340Managed
                     m_Data.m_Address=m_Data.m_Address;
                     m_MsgObj.Address=m_Data.m_Address;
                     m_PortConfig.UnitAddress=m_Data.m_Address;
-                    Monitor.Exit(m_Data);
+                    Monitor.Exit(m_DataLock);
 
                     IPersistStream myMemory = (IPersistStream)m_ActiveMemory;
                     for(int i=0;i<64;i++)
@@ -1260,10 +1259,10 @@ namespace DN9340Managed
                             myMemory.Save((UCOMIStream)m_UnitMemories[i],0);
                         }
                     }
-                    Monitor.Enter(m_Data);
+                    Monitor.Enter(m_DataLock);
                     m_UnitMemories[m_Data.nActiveMemoryNumber-1].MS_Seek(0,System.IO.SeekOrigin.Begin);
                     myMemory.Load((UCOMIStream)m_UnitMemories[m_Data.nActiveMemoryNumber-1]);
-                    Monitor.Exit(m_Data);
+                    Monitor.Exit(m_DataLock);
                 }
             }
             catch(Exception ex)
@@ -1364,23 +1363,23 @@ namespace DN9340Managed
                 // Write 
                 pstm.Write( myPassword, myPassword.Length, myIntPtr);
                 // Save local password and locking data
-                Monitor.Enter(this.m_Data);
+                Monitor.Enter(m_DataLock);
                 byte[] MyBuffer = new byte[System.Runtime.InteropServices.Marshal.SizeOf(this.m_Data)];
-                Monitor.Exit(this.m_Data);
+                Monitor.Exit(m_DataLock);
                 int MyIndex=0;
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 m_Data.Save(ref MyIndex,MyBuffer);
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 pstm.Write( MyBuffer, MyBuffer.Length, myIntPtr);
 
 
                 IPersistStream myMemory = (IPersistStream)m_ActiveMemory;
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 // The active memory is saved back to its own slot first, so that unsaved edits to
                 // it are included in the file.
                 m_UnitMemories[m_Data.nActiveMemoryNumber-1].MS_Seek(0,System.IO.SeekOrigin.Begin);
                 myMemory.Save((UCOMIStream)m_UnitMemories[m_Data.nActiveMemoryNumber-1],0);
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
 
                 // Each stored slot is loaded into the active memory and then written to the file,
                 // so the file holds all 64 memories in slot order. A null slot writes the active
@@ -1398,12 +1397,12 @@ namespace DN9340Managed
                 }
                 // Reloads the active slot so the active memory shows the recalled memory again
                 // after the save loop has loaded every slot into it.
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 ((CDN9340Memory)myMemory).SavingToFile=true;
                 m_UnitMemories[m_Data.nActiveMemoryNumber-1].MS_Seek(0,System.IO.SeekOrigin.Begin);
                 myMemory.Load((UCOMIStream)m_UnitMemories[m_Data.nActiveMemoryNumber-1]);
                 ((CDN9340Memory)myMemory).SavingToFile=false;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 m_ActiveMemory=(CDN9340Memory)myMemory;
                 myMemory=null;
 
@@ -1482,6 +1481,9 @@ namespace DN9340Managed
         private string m_UnitName;
         private bool m_Metering;
         private UnitData m_Data;
+        private readonly object m_DataLock=new object();
+        private readonly object m_UnitNameLock=new object();
+        private readonly object m_PassWordLock=new object();
         private COBRINOMessagingObject m_MsgObj;
         private string m_PassWord;
         private CDN9340Memory m_ActiveMemory;

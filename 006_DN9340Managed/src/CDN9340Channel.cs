@@ -32,6 +32,7 @@ namespace DN9340Managed
         private string m_LongName;
         private string m_ShortName;
         private ChannelData m_Data;
+        private readonly object m_DataLock = new object();
         private CDN9340 m_pUnit;
         private Object m_ChannelUpdateObj = new Object();
         private bool m_SavingToFile;
@@ -39,6 +40,47 @@ namespace DN9340Managed
 
         private bool m_LongNameInit = false;
         private bool m_ShortNameInit = false;
+
+        /// <summary>
+        /// Creates the channel's EQ sections on the unit's messaging object: 4 filters, 12
+        /// parametrics, 2 dynamics and the graphic, numbered from 1, and the reply events.
+        /// </summary>
+        public CDN9340Channel(COBRINOMessagingObject MsgObj)
+        {
+            m_MsgObj = MsgObj;
+            m_hWaitReplyEventGetChanTxt = new AutoResetEvent(false);
+            m_hWaitReplyEventSetChanTxt = new AutoResetEvent(false);
+            m_hWaitReplyEventRemovePara = new AutoResetEvent(false);
+            m_Data = new ChannelData(8);
+
+            m_pFilterEQ = new CDN9340FilterEQ[4];
+            for (short Index = 0; Index < 4; Index++)
+            {
+                m_pFilterEQ[Index] = new CDN9340FilterEQ();
+                m_pFilterEQ[Index].Number = (short)(Index + 1);
+            }
+            m_pParametricEQ = new CDN9340ParametricEQ[12];
+            for (short Index = 0; Index < 12; Index++)
+            {
+                m_pParametricEQ[Index] = new CDN9340ParametricEQ(m_MsgObj);
+                m_pParametricEQ[Index].Number = (short)(Index + 1);
+            }
+            m_pDynamicEQ = new CDN9340DynamicEQ[2];
+            for (short Index = 0; Index < 2; Index++)
+            {
+                m_pDynamicEQ[Index] = new CDN9340DynamicEQ(m_MsgObj);
+                m_pDynamicEQ[Index].Number = (short)(Index + 1);
+            }
+            m_pGraphicEQ = new CDN9340GraphicEQ(m_MsgObj);
+            m_pGraphicEQ.Channel = this;
+
+            Init();
+            if (m_MsgObj != null)
+            {
+                this.m_MsgObj.OnSetChannelTextAck += new COBRINOMessagingObject.MessagAcknowledgedDelegate(m_MsgObj_OnSetChannelTextAck);
+                this.m_MsgObj.OnRemoveParametricAck += new COBRINOMessagingObject.MessagAcknowledgedDelegate(m_MsgObj_OnRemoveParametricAck);
+            }
+        }
 
 
 
@@ -79,9 +121,7 @@ namespace DN9340Managed
         /// </summary>
         public void Initialise(ChannelData RHS)
         {
-            // m_Data is used as the lock object here, so this relies on ChannelData being a
-            // reference type.
-            Monitor.Enter(m_Data);
+            Monitor.Enter(m_DataLock);
             m_Data.m_Gain = RHS.m_Gain;
             m_Data.m_Delay = RHS.m_Delay;
 
@@ -108,7 +148,7 @@ namespace DN9340Managed
             {
                 m_Data.m_MarkerFrequency[Index] = RHS.m_MarkerFrequency[Index];
             }
-            Monitor.Exit(m_Data);
+            Monitor.Exit(m_DataLock);
             DirtyFlag.g_bIsDirty = true;
         }
         /// <summary>
@@ -215,46 +255,46 @@ namespace DN9340Managed
             pTarget.ActiveParametricNumber = m_ActiveParametricNumber;
             pTarget.ActiveFilterNumber = m_ActiveFilterNumber;
             pTarget.ActiveGraphicNumber = m_ActiveGraphicNumber;
-            Monitor.Enter(m_Data);
+            Monitor.Enter(m_DataLock);
             // Initialise takes pTarget's own m_Data lock, and also raises its mute event, while
             // this lock is held.
             pTarget.Initialise(m_Data);
-            Monitor.Exit(m_Data);
+            Monitor.Exit(m_DataLock);
             for (Index = 1; Index <= 8; Index++)
             {
                 byte Val;
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 Val = m_Data.m_MarkerFrequency[Index - 1];
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 pTarget.put_MarkerFrequency(Index, Val);
             }
 
-            Monitor.Enter(m_Data);
+            Monitor.Enter(m_DataLock);
             DN9340_FilterDisplay val = m_Data.m_FilterDisplay;
-            Monitor.Exit(m_Data);
+            Monitor.Exit(m_DataLock);
             // Setters only send when the value differs, and Initialise has already copied these
             // values. So these assignments send nothing except for ByPassChannel, which always
             // sends.
             pTarget.FilterDisplay = val;
 
-            Monitor.Enter(m_Data);
+            Monitor.Enter(m_DataLock);
             bool bVal = m_Data.m_ByPassParametric;
-            Monitor.Exit(m_Data);
+            Monitor.Exit(m_DataLock);
             pTarget.ByPassParametric = bVal;
 
-            Monitor.Enter(m_Data);
+            Monitor.Enter(m_DataLock);
             bVal = m_Data.m_ByPassDynamic;
-            Monitor.Exit(m_Data);
+            Monitor.Exit(m_DataLock);
             pTarget.ByPassDynamic = bVal;
 
-            Monitor.Enter(m_Data);
+            Monitor.Enter(m_DataLock);
             bVal = m_Data.m_ByPassFilter;
-            Monitor.Exit(m_Data);
+            Monitor.Exit(m_DataLock);
             pTarget.ByPassFilter = bVal;
 
-            Monitor.Enter(m_Data);
+            Monitor.Enter(m_DataLock);
             bVal = m_Data.m_ByPassChannel;
-            Monitor.Exit(m_Data);
+            Monitor.Exit(m_DataLock);
             pTarget.ByPassChannel = bVal;
             if (m_MsgObj != null)
             {
@@ -409,7 +449,7 @@ namespace DN9340Managed
 
                 if (nLongLen < 20)
                 {
-                    for (i = nLongLen + 12; i < 23; i++)
+                    for (i = nLongLen + 10; i < 23; i++)
                         aDummyLongName[i] = 32;
                 }
 
@@ -421,7 +461,7 @@ namespace DN9340Managed
                 Buffer.BlockCopy(b2, 0, aDummyLongName, 22, nShortLen);
                 if (nShortLen < 3)
                 {
-                    for (i = 24 + nShortLen; i < 25; i++)
+                    for (i = 22 + nShortLen; i < 25; i++)
                         aDummyLongName[i] = 32;
                 }
 
@@ -450,14 +490,14 @@ namespace DN9340Managed
         {
             get
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 float Val = m_Data.m_Gain;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 return Val;
             }
             set
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 if (value != m_Data.m_Gain)
                 {
                     // Values outside -40.1 to +12 are ignored, but the dirty flag is still set.
@@ -477,7 +517,7 @@ namespace DN9340Managed
                     }
                 }
                 DirtyFlag.g_bIsDirty = true;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
             }
         }
         /// <summary>
@@ -502,14 +542,14 @@ namespace DN9340Managed
         {
             get
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 float Val = m_Data.m_Delay;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 return Val;
             }
             set
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 if (value != m_Data.m_Delay)
                 {
                     // Values outside 0 to 1000 are ignored.
@@ -531,7 +571,7 @@ namespace DN9340Managed
                     }
                 }
                 DirtyFlag.g_bIsDirty = true;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
             }
         }
         public bool ByPassParametric
@@ -539,14 +579,14 @@ namespace DN9340Managed
             get
             {
                 bool Val = false;
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 Val = m_Data.m_ByPassParametric;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 return Val;
             }
             set
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 if (m_Data.m_ByPassParametric != value)
                 {
                     m_Data.m_ByPassParametric = value;
@@ -563,21 +603,21 @@ namespace DN9340Managed
                     }
                 }
                 DirtyFlag.g_bIsDirty = true;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
             }
         }
         public bool ByPassDynamic
         {
             get
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 bool Val = m_Data.m_ByPassDynamic;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 return Val;
             }
             set
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 if (value != m_Data.m_ByPassDynamic)
                 {
                     m_Data.m_ByPassDynamic = value;
@@ -594,21 +634,21 @@ namespace DN9340Managed
                     }
                 }
                 DirtyFlag.g_bIsDirty = true;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
             }
         }
         public bool ByPassFilter
         {
             get
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 bool Val = m_Data.m_ByPassFilter;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 return Val;
             }
             set
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 if (value != m_Data.m_ByPassFilter)
                 {
                     m_Data.m_ByPassFilter = value;
@@ -625,21 +665,21 @@ namespace DN9340Managed
                     }
                 }
                 DirtyFlag.g_bIsDirty = true;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
             }
         }
         public bool ByPassChannel
         {
             get
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 bool Val = m_Data.m_ByPassChannel;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 return Val;
             }
             set
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 // Unlike the other bypass setters, this one has no change check and always resends
                 // the bypass state.
                 m_Data.m_ByPassChannel = value;
@@ -654,7 +694,7 @@ namespace DN9340Managed
                 {
                     m_MsgObj.SendMessage(DN9340Message.SetChannelBypass, (short)(m_Number - 1), aDummyVerify, false, true);
                 }
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 DirtyFlag.g_bIsDirty = true;
             }
         }
@@ -662,14 +702,14 @@ namespace DN9340Managed
         {
             get
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 DN9340_FilterDisplay Val = m_Data.m_FilterDisplay;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 return Val;
             }
             set
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 if (value != m_Data.m_FilterDisplay)
                 {
                     m_Data.m_FilterDisplay = value;
@@ -682,7 +722,7 @@ namespace DN9340Managed
                         m_MsgObj.SendMessage(DN9340Message.SetFilterDisplay, (short)(m_Number - 1), aDummyVerify, false, true);
                     }
                 }
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 DirtyFlag.g_bIsDirty = true;
             }
         }
@@ -750,24 +790,24 @@ namespace DN9340Managed
         /// </summary>
         public void GetData(ref string pName, ref ChannelData pData)
         {
-            Monitor.Enter(m_Data);
+            Monitor.Enter(m_DataLock);
             pName = m_LongName;
             pData = m_Data;
             DirtyFlag.g_bIsDirty = true;
-            Monitor.Exit(m_Data);
+            Monitor.Exit(m_DataLock);
         }
         public DN9340_FilterDisplay ParametricDisplay
         {
             get
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 DN9340_FilterDisplay Val = m_Data.m_ParametricDisplay;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 return Val;
             }
             set
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 if (value != m_Data.m_ParametricDisplay)
                 {
                     m_Data.m_ParametricDisplay = value;
@@ -780,7 +820,7 @@ namespace DN9340Managed
                         m_MsgObj.SendMessage(DN9340Message.SetParametricDisplay, (short)(m_Number - 1), aDummyVerify, false, true);
                     }
                 }
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 DirtyFlag.g_bIsDirty = true;
             }
         }
@@ -789,14 +829,14 @@ namespace DN9340Managed
         {
             get
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 DN9340_FilterDisplay Val = m_Data.m_DynamicDisplay;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 return Val;
             }
             set
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 if (value != m_Data.m_DynamicDisplay)
                 {
                     m_Data.m_DynamicDisplay = value;
@@ -808,7 +848,7 @@ namespace DN9340Managed
                     {
                         m_MsgObj.SendMessage(DN9340Message.SetDynamicDisplay, (short)(m_Number - 1), aDummyVerify, false, true);
                     }
-                    Monitor.Exit(m_Data);
+                    Monitor.Exit(m_DataLock);
                     DirtyFlag.g_bIsDirty = true;
                 }
             }
@@ -818,17 +858,17 @@ namespace DN9340Managed
         {
             get
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 DN9340_ParametricType Val = m_Data.m_ParametricType;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 return Val;
             }
             // Every assignment sends SetParametricType, even if the value is unchanged.
             set
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 m_Data.m_ParametricType = value;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 byte[] aDummyVerify = new byte[2];
                 aDummyVerify[0] = (byte)(m_Number - 1);
                 aDummyVerify[1] = (byte)m_Data.m_ParametricType;
@@ -844,9 +884,9 @@ namespace DN9340Managed
         {
             get
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 short Val = m_Data.m_NumberParametricsUsed;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 return Val;
             }
             set
@@ -855,10 +895,10 @@ namespace DN9340Managed
                 // the way to reach zero.
                 if ((value > 0) && (value <= 12))
                 {
-                    Monitor.Enter(m_Data);
+                    Monitor.Enter(m_DataLock);
                     m_Data.m_NumberParametricsUsed = value;
                     DirtyFlag.g_bIsDirty = true;
-                    Monitor.Exit(m_Data);
+                    Monitor.Exit(m_DataLock);
                 }
             }
         }
@@ -869,7 +909,7 @@ namespace DN9340Managed
         public bool AddParametric()
         {
             bool retVal = true;
-            Monitor.Enter(m_Data);
+            Monitor.Enter(m_DataLock);
             if (m_Data.m_NumberParametricsUsed < 12)
             {
                 byte[] aData = new byte[2];
@@ -891,7 +931,7 @@ namespace DN9340Managed
             {
                 retVal = false;
             }
-            Monitor.Exit(m_Data);
+            Monitor.Exit(m_DataLock);
             return retVal;
         }
         /// <summary>
@@ -902,9 +942,9 @@ namespace DN9340Managed
         {
             // MaxParam is read before the lock is taken, so it reflects the count at entry.
             short MaxParam = (short)(m_Data.m_NumberParametricsUsed - 1);
-            Monitor.Enter(m_Data);
+            Monitor.Enter(m_DataLock);
             short noOfParametrics = m_Data.m_NumberParametricsUsed;
-            Monitor.Exit(m_Data);
+            Monitor.Exit(m_DataLock);
             if (noOfParametrics > 0)
             {
                 for (short j = (short)(Index - 1); j < MaxParam; j++)
@@ -927,9 +967,9 @@ namespace DN9340Managed
                 // for the acknowledgement. The local shift happens either way.
                 if (DeviceStatus != eDeviceStatus.Offline)
                 {
-                    Monitor.Enter(m_Data);
+                    Monitor.Enter(m_DataLock);
                     short ChannelNumber = m_Number;
-                    Monitor.Exit(m_Data);
+                    Monitor.Exit(m_DataLock);
                     byte[] aVerify = new byte[2];
                     aVerify[0] = (byte)(ChannelNumber - 1);
                     aVerify[1] = (byte)(Index - 1);
@@ -941,7 +981,7 @@ namespace DN9340Managed
                     WaitForAck(m_hWaitReplyEventRemovePara, 500);
                 }
             }
-            Monitor.Enter(m_Data);
+            Monitor.Enter(m_DataLock);
             // The count is decremented even when it was already zero.
             m_Data.m_NumberParametricsUsed--;
             // After removal the active slot stays on Index, or moves to the new last slot when
@@ -955,17 +995,17 @@ namespace DN9340Managed
                 m_ActiveParametricNumber = m_Data.m_NumberParametricsUsed;
             }
             DirtyFlag.g_bIsDirty = true;
-            Monitor.Exit(m_Data);
+            Monitor.Exit(m_DataLock);
         }
 
         private void UpdateNoOfParametricsUsed(byte[] pbtMessage)
         {
             if (pbtMessage != null)
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 m_Data.m_NumberParametricsUsed = pbtMessage[0];
                 DirtyFlag.g_bIsDirty = true;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
             }
         }
         public string ShortName
@@ -1013,14 +1053,14 @@ namespace DN9340Managed
             get
             {
                 short Val = 0;
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 Val = m_Data.m_NumberFiltersUsed;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 return Val;
             }
             set
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 if (value != m_Data.m_NumberFiltersUsed)
                 {
                     // Counts outside 0 to 4 are ignored, but the dirty flag is still set.
@@ -1031,7 +1071,7 @@ namespace DN9340Managed
                     }
                     DirtyFlag.g_bIsDirty = true;
                 }
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
             }
         }
         /// <summary>
@@ -1042,12 +1082,12 @@ namespace DN9340Managed
         public bool SetFilterMsg()
         {
             byte sBypass = 0;
-            Monitor.Enter(m_Data);
+            Monitor.Enter(m_DataLock);
             if (m_Data.m_ByPassFilter)
                 sBypass = 1;
             short ToSend = m_Number;
             short noOfFilters = m_Data.m_NumberFiltersUsed;
-            Monitor.Exit(m_Data);
+            Monitor.Exit(m_DataLock);
             byte[] aDummyVerify = new byte[27];
             aDummyVerify[0] = (byte)(ToSend - 1);
             aDummyVerify[1] = sBypass;
@@ -1061,7 +1101,7 @@ namespace DN9340Managed
                 {
                     m_pFilterEQ[i - 1].GetData(ref pData);
                 }
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 aDummyVerify[j++] = (byte)(pData.m_Type);
                 if (pData.m_Bypass)
                 {
@@ -1075,7 +1115,7 @@ namespace DN9340Managed
                 aDummyVerify[j++] = (byte)(pData.m_Filter2);
                 aDummyVerify[j++] = (byte)(pData.m_Filter3);
                 aDummyVerify[j++] = (byte)(pData.m_Filter4);
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
             }
             bool retVal = true;
             if (m_MsgObj != null)
@@ -1097,9 +1137,9 @@ namespace DN9340Managed
             bool retVal = false;
             if (m_Data.m_NumberFiltersUsed < 4)
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 m_Data.m_NumberFiltersUsed++;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 m_ActiveFilterNumber = m_Data.m_NumberFiltersUsed;
 
                 retVal = SetFilterMsg();
@@ -1115,7 +1155,7 @@ namespace DN9340Managed
         {
             bool retVal = true;
             short noOfFilters = (short)(m_Data.m_NumberFiltersUsed - 1);
-            Monitor.Enter(m_Data);
+            Monitor.Enter(m_DataLock);
             if (m_Data.m_NumberFiltersUsed > 0)
             {
                 if (m_Data.m_NumberFiltersUsed > 1)
@@ -1137,7 +1177,7 @@ namespace DN9340Managed
                     m_Data.m_NumberFiltersUsed--;
                 }
                 DirtyFlag.g_bIsDirty = true;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 // This reads the count after the lock has been released.
                 if (Index < m_Data.m_NumberFiltersUsed)
                 {
@@ -1151,7 +1191,7 @@ namespace DN9340Managed
             }
             else
             {
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
             }
             return retVal;
         }
@@ -1159,14 +1199,14 @@ namespace DN9340Managed
         {
             get
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 DN9340_GraphicEQ_Type Val = m_Data.m_DynamicType;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 return Val;
             }
             set
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 if (value != m_Data.m_DynamicType)
                 {
                     m_Data.m_DynamicType = value;
@@ -1180,7 +1220,7 @@ namespace DN9340Managed
                     }
                 }
                 DirtyFlag.g_bIsDirty = true;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
             }
         }
 
@@ -1191,10 +1231,10 @@ namespace DN9340Managed
 
         public void GetNamesText()
         {
-            Monitor.Enter(m_Data);
+            Monitor.Enter(m_DataLock);
             byte[] aDummyVerify = new byte[1];
             aDummyVerify[0] = (byte)(m_Number - 1);
-            Monitor.Exit(m_Data);
+            Monitor.Exit(m_DataLock);
 
             if (m_MsgObj != null)
             {
@@ -1385,9 +1425,9 @@ namespace DN9340Managed
         {
             get
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 bool Val = m_Data.m_Mute;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 return Val;
             }
             set
@@ -1396,9 +1436,9 @@ namespace DN9340Managed
                 // stored gain, so the gain value survives a mute.
                 if (value != m_Data.m_Mute)
                 {
-                    Monitor.Enter(m_Data);
+                    Monitor.Enter(m_DataLock);
                     m_Data.m_Mute = value;
-                    Monitor.Exit(m_Data);
+                    Monitor.Exit(m_DataLock);
                     short sVal = 0;
                     if (m_Data.m_Mute)
                     {
@@ -1444,15 +1484,13 @@ namespace DN9340Managed
                 }
                 return TempVal;
             }
-            // When a unit is already set, the lock is entered on the old object but exited on the
-            // new one.
             set
             {
                 if (m_pUnit != null)
                 {
-                    Monitor.Enter(m_pUnit);
+                    Monitor.Enter(m_DataLock);
                     m_pUnit = value;
-                    Monitor.Exit(m_pUnit);
+                    Monitor.Exit(m_DataLock);
                 }
                 else
                 {
@@ -1744,7 +1782,7 @@ namespace DN9340Managed
         /// </summary>
         void IPersistStream.Load(UCOMIStream pstm)
         {
-            Monitor.Enter(m_Data);
+            Monitor.Enter(m_DataLock);
             try
             {
                 IntPtr cbRead = new IntPtr(0);
@@ -1899,7 +1937,7 @@ namespace DN9340Managed
             }
             finally
             {
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
             }
         }
         public void FireNamesChanged()
@@ -1916,7 +1954,7 @@ namespace DN9340Managed
         /// </summary>
         public void LoadCOMData(UCOMIStream pstm)
         {
-            Monitor.Enter(m_Data);
+            Monitor.Enter(m_DataLock);
             try
             {
                 IntPtr cbRead = new IntPtr(0);
@@ -2049,7 +2087,7 @@ namespace DN9340Managed
             }
             finally
             {
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
             }
         }
         /// <summary>
@@ -2066,7 +2104,7 @@ namespace DN9340Managed
         /// </summary>
         void IPersistStream.Save(UCOMIStream pstm, int fClearDirty)
         {
-            Monitor.Enter(m_Data);
+            Monitor.Enter(m_DataLock);
             try
             {
                 IntPtr cbRead = new IntPtr(0);
@@ -2158,7 +2196,7 @@ namespace DN9340Managed
             }
             finally
             {
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
             }
         }
         #endregion

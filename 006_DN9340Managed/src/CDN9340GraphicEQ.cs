@@ -19,6 +19,7 @@ namespace DN9340Managed
         const int TouchTimeOut = 200;
 
         private GraphicData m_Data;
+        private readonly object m_DataLock = new object();
         private short m_Number;
         private bool m_GroupMode;
         private float m_fPrevGainOffset;
@@ -74,6 +75,21 @@ namespace DN9340Managed
         public event RapideChangedEvent OnRapideChange;
 
         #endregion
+
+        /// <summary>
+        /// Starts with 31 flat bands and follows the unit's address changes.
+        /// </summary>
+        public CDN9340GraphicEQ(COBRINOMessagingObject MsgObj)
+        {
+            m_MsgObj = MsgObj;
+            m_Data = new GraphicData(31);
+            m_LevelDiff = new float[31];
+            m_ResyncObj = new object();
+            if (m_MsgObj != null)
+                m_MsgObj.OnUnitAddressChanged +=
+                    new COBRINOMessagingObject.UnitAddressChanged(MsgObj_OnUnitAddressChanged);
+            Init();
+        }
 
         #region IDisposable Members
 
@@ -889,7 +905,7 @@ namespace DN9340Managed
         /// </summary>
         void IPersistStream.Load(System.Runtime.InteropServices.UCOMIStream pstm)
         {
-            lock (m_Data)
+            lock (m_DataLock)
             {
                 try
                 {
@@ -913,7 +929,7 @@ namespace DN9340Managed
 
         public void LoadCOMData(System.Runtime.InteropServices.UCOMIStream pstm)
         {
-            lock (m_Data)
+            lock (m_DataLock)
             {
                 try
                 {
@@ -944,7 +960,7 @@ namespace DN9340Managed
         void IPersistStream.Save(System.Runtime.InteropServices.UCOMIStream pstm, int fClearDirty)
         
         {
-            lock (m_Data)
+            lock (m_DataLock)
             {
                 try
                 {

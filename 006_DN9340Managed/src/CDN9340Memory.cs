@@ -64,6 +64,8 @@ namespace DN9340Managed
         /// The internal Data
         /// </summary>
         private MemoryData m_Data;
+        private readonly object m_DataLock = new object();
+        private readonly object m_PresetsLock = new object();
         
         /// <summary>
         /// Internal Messaging Object to handle communication with units
@@ -315,9 +317,9 @@ namespace DN9340Managed
                     this.WaitForAck(m_hWaitReplyEventNumPresets, 1000);
                 }
 
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_PresetsLock);
                 numPresets =  m_Data.m_sNumberOfPresets;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_PresetsLock);
 
                 return numPresets;
             }
@@ -331,11 +333,11 @@ namespace DN9340Managed
             {
                 // The count comes as two bytes, Message[0] high and Message[1] low.
                 Int16 numPresets = Message[1];
-                numPresets += (byte)(Message[0] << 8);
+                numPresets += (short)(Message[0] << 8);
 
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_PresetsLock);
                 m_Data.m_sNumberOfPresets = numPresets;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_PresetsLock);
 
                 DirtyFlag.g_bIsDirty = true;
             }
@@ -424,14 +426,14 @@ namespace DN9340Managed
             get
             {
                 Int16 activeChannel;
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 activeChannel = m_Data.m_ActiveChannelNumber;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 return activeChannel;
             }
             set
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 // While linked the active channel cannot be changed through this property and the
                 // value is ignored.
                 if (!m_Data.m_ChannelsLinked)
@@ -441,7 +443,7 @@ namespace DN9340Managed
                         SetActiveChannelNumber(value);
                     }
                 }
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
             }
         }
 
@@ -450,9 +452,9 @@ namespace DN9340Managed
             // Only channels 1 and 2 are accepted; the unit receives them as 0 and 1.
             if ((newVal >= 1) && (newVal <= 2))
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 m_Data.m_ActiveChannelNumber = newVal;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
 
                 //Make the change to the unit
                 byte[] b = new byte[1];
@@ -746,19 +748,19 @@ namespace DN9340Managed
             }
 
             //Reset the Active Channel
-            Monitor.Enter(m_Data);
+            Monitor.Enter(m_DataLock);
             // The active channel is reset to 1 even when an earlier step failed; it is only sent
             // to the unit if everything so far succeeded.
             m_Data.m_ActiveChannelNumber = 1;
-            Monitor.Exit(m_Data);
+            Monitor.Exit(m_DataLock);
 
             //----------------------------------------------------------
             //Set the active channel on the unit
             if (retVal)
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 m_Data.m_ActiveChannelNumber = 1;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
 
                 byte[] b = new byte[1];
                 b[0] = ((Byte)(m_Data.m_ActiveChannelNumber - 1));
@@ -1143,9 +1145,9 @@ namespace DN9340Managed
         {
             if ((Message != null) && (Message.Length > 0))
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 m_Data.m_ActiveChannelNumber = ((Int16)(Message[0] + 1));
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
 
                 //Post a message to say we have succesfully changed the active channel.
                 if (m_ActiveChannelChanged != null)
@@ -1166,13 +1168,13 @@ namespace DN9340Managed
         {
             if ((Message != null) && (Message.Length > 0))
             {
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 // Any nonzero byte means linked.
                 m_Data.m_ChannelsLinked = Convert.ToBoolean(Message[0]);
                 // The wait event is set while still holding m_Data, so the waiting request resumes
                 // only after the new link state is stored.
                 this.m_hWaitReplyEventGetChanLink.Set();
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
 
                 if (m_LinkStatusChanged != null)
                 {
@@ -1199,7 +1201,7 @@ namespace DN9340Managed
             bool retVal = true;
             String Text = "";
             ChannelData cdata = new ChannelData(8);
-            Monitor.Enter(m_Data);
+            Monitor.Enter(m_DataLock);
             // m_Data is always taken before m_pChannels, matching the order in the stream Load and
             // Save methods.
             Monitor.Enter(m_pChannels);
@@ -1708,7 +1710,7 @@ namespace DN9340Managed
                 m_pUnit.SetFunctionLocks();
             }
             Monitor.Exit((m_pChannels));
-            Monitor.Exit((m_Data));
+            Monitor.Exit(m_DataLock);
             return retVal;
         }
 
@@ -1719,9 +1721,9 @@ namespace DN9340Managed
             {
                 bool isLinked = false;
 
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
                 isLinked = m_Data.m_ChannelsLinked;
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
 
                 return isLinked;
             }
@@ -1735,7 +1737,7 @@ namespace DN9340Managed
 
 
                 //Stop a conflict between two link events.
-                Monitor.Enter(m_Data);
+                Monitor.Enter(m_DataLock);
 
                 //Stop metering
                 m_pUnit.Metering = false;
@@ -1830,7 +1832,7 @@ namespace DN9340Managed
 
                 m_pUnit.Metering = true;
 
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                                 
 
                 DirtyFlag.g_bIsDirty = true;
@@ -2004,7 +2006,7 @@ namespace DN9340Managed
 
         void IPersistStream.Load(UCOMIStream pstm)
         {
-            Monitor.Enter(m_Data);
+            Monitor.Enter(m_DataLock);
 
             try
             {
@@ -2105,7 +2107,7 @@ namespace DN9340Managed
             {
 
                 Monitor.Exit(m_pChannels);
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
                 
             }
 
@@ -2117,7 +2119,7 @@ namespace DN9340Managed
         /// <param name="pstm">The stream to load the data from.</param>
         public void LoadCOMVersion(UCOMIStream pstm)
         {
-            Monitor.Enter(m_Data);
+            Monitor.Enter(m_DataLock);
 
             try
             {
@@ -2212,7 +2214,7 @@ namespace DN9340Managed
             {
 
                 Monitor.Exit(m_pChannels);
-                Monitor.Exit(m_Data);
+                Monitor.Exit(m_DataLock);
 
             }
         }
@@ -2303,7 +2305,6 @@ namespace DN9340Managed
             finally
             {
                 Monitor.Exit(m_pChannels);
-                Monitor.Exit(m_Data);
             }
         }
 

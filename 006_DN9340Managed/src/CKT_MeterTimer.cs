@@ -63,7 +63,7 @@ namespace DN9340Managed
         /// </summary>
         public static CKT_MeterTimer GetInstance()
         {
-            if (m_Instance == null)
+            if (m_Instance == null || m_Instance.bExit)
             {
                 m_Instance = new CKT_MeterTimer();
             }
@@ -86,9 +86,10 @@ namespace DN9340Managed
                 if (ar != null)
                     ar();
             }
-            // Cleared only once the loop ends, so a GetInstance after that builds a fresh timer
-            // and thread.
-            m_Instance = null;
+            // A timer that is stopping is replaced by GetInstance, so only this timer's own
+            // instance is cleared.
+            if (m_Instance == this)
+                m_Instance = null;
  
         }
 

@@ -136,9 +136,9 @@ namespace DN9340Managed
 		    }
 		    set
 		    {
-			    System.Threading.Monitor.Enter(this.m_DeviceID);
+			    System.Threading.Monitor.Enter(m_StatusLock);
 			    this.m_DeviceID = value;
-			    System.Threading.Monitor.Exit(this.m_DeviceID);
+			    System.Threading.Monitor.Exit(m_StatusLock);
 		    }
 	    }
 
@@ -154,7 +154,7 @@ namespace DN9340Managed
 		    {
 			    try
 			    {
-				    System.Threading.Monitor.Enter(this.m_Status);
+				    System.Threading.Monitor.Enter(m_StatusLock);
                     if (value != m_Status && m_Protocol != null && m_Protocol.CommsDevice != null)
 				    {
 					    m_Status = value;
@@ -169,7 +169,7 @@ namespace DN9340Managed
 			    }
 			    finally
 			    {
-				    System.Threading.Monitor.Exit(this.m_Status);
+				    System.Threading.Monitor.Exit(m_StatusLock);
 			    }
 		    }
 	    }
@@ -179,9 +179,9 @@ namespace DN9340Managed
 		    get { return this.m_PortConfiguration; }
 		    set 
 		    {
-			    System.Threading.Monitor.Enter(this.m_PortConfiguration);
+			    System.Threading.Monitor.Enter(m_StatusLock);
 			    m_PortConfiguration = value;
-			    System.Threading.Monitor.Exit(this.m_PortConfiguration);
+			    System.Threading.Monitor.Exit(m_StatusLock);
 		    }
 	    }
 
@@ -201,8 +201,10 @@ namespace DN9340Managed
 				    // before it goes back Online.
 				    if (m_Status == eDeviceStatus.Unavailable)
 				    {
-					    System.Threading.Monitor.Enter(m_bSynchronised);
-					    if (false == m_bSynchronised && m_Memory != null)
+					    // A reply that comes in while another thread resynchronises goes straight on,
+					    // since the resync waits for it.
+					    bool bSyncLock = System.Threading.Monitor.TryEnter(m_SyncLock);
+					    if (bSyncLock && false == m_bSynchronised && m_Memory != null)
 					    {
 						    // Waits at most 2000 ms for the resync mutex, so two replies arriving
 						    // together cannot run two resyncs at once. If the wait times out, the
@@ -223,7 +225,8 @@ namespace DN9340Managed
 						    if (true == bGotSyncMutex)
 							    m_ResyncMutex.ReleaseMutex();
 					    }
-					    System.Threading.Monitor.Exit(m_bSynchronised);
+					    if (bSyncLock)
+						    System.Threading.Monitor.Exit(m_SyncLock);
 
 					    // The unit is marked Online whether or not the resync succeeded, and this
 					    // bypasses the Status setter and its comms-device check.
@@ -409,9 +412,9 @@ namespace DN9340Managed
 		    bool retVal = true;
 		    try
 		    {
-			    System.Threading.Monitor.Enter(this.m_Status);
+			    System.Threading.Monitor.Enter(m_StatusLock);
 			    eDeviceStatus deviceStatus = m_Status;
-			    System.Threading.Monitor.Exit(this.m_Status);
+			    System.Threading.Monitor.Exit(m_StatusLock);
 
 			    if (deviceStatus != eDeviceStatus.Offline && m_Protocol != null)
 			    {
@@ -429,10 +432,6 @@ namespace DN9340Managed
 		    catch (Exception e)
 		    {
 			    CKT_ErrorObject.AddError(KT_ErrorSeverity.KTWarning, e.Message, "Message Object Message Error");
-		    }
-		    finally 
-		    {
-			    System.Threading.Monitor.Exit(this.m_Status);
 		    }
 		    return retVal;
 	    }
@@ -458,10 +457,6 @@ namespace DN9340Managed
 		    catch (Exception e)
 		    {
 			    CKT_ErrorObject.AddError(KT_ErrorSeverity.KTWarning, e.Message, "Message Object Send Message");
-		    }
-		    finally 
-		    {
-			    System.Threading.Monitor.Exit(this.m_Status);
 		    }
 		    return retVal;
 	    }
@@ -548,6 +543,7 @@ namespace DN9340Managed
 		    case DN9340Message.MsgEraseFlash:
 		    case DN9340Message.MsgRecallMemoryName:
 		    case DN9340Message.MsgSetFunctionLocks:      
+		    case DN9340Message.GetRapideState:
 		    case DN9340Message.MsgInvalidMessage:	
 			    retVal = 12; 
 			    break;
@@ -759,6 +755,8 @@ namespace DN9340Managed
 	    protected eDeviceType m_DeviceID;
 	    protected eDeviceStatus m_Status;
 	    private bool m_bSynchronised = true;
+	    private readonly object m_StatusLock = new object();
+	    private readonly object m_SyncLock = new object();
 	    private CDN9340Memory m_Memory;
 	    private System.Threading.Mutex m_ResyncMutex;
     }

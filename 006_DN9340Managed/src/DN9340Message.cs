@@ -145,7 +145,26 @@ namespace DN9340Managed
         /// <summary>
         /// 255 is the highest code that fits in one byte.
         /// </summary>
-        MsgInvalidMessage = 255
+        MsgInvalidMessage = 255,
+        /// <summary>
+        /// The Rapide remote's names for the codes it shares with the units: each sends the same
+        /// payload as the unit message it stands for. The remote answers a GEQ request with the
+        /// channel's band data under the same code, so BandChange is GetGraphicChannel too.
+        /// </summary>
+        RapideGEQLevelChange = SetGraphicLevel,
+        RapideGEQSetAllFlat = SetAllGraphic,
+        RapideGEQQChange = SetGraphicTypeAndEQ,
+        RapideGEQAutoGainEnChange = SetAutoGainInOut,
+        RapideGEQGainHPChange = SetAutoGainLevel,
+        RapideGEQLongName = SetChannelText,
+        RapideGEQNameGet = GetChannelText,
+        RapideBypassChange = SetGraphicBypass,
+        RapideChannelSet = SetRapideActiveChannel,
+        RapideGEQRequest = GetGraphicChannel,
+        RapideGEQBandChange = GetGraphicChannel,
+        RapideGetUnitAddress = GetRapideState,
+        RapideChannelLink = SetChannelLink,
+        RapideGEQGlobalSet = SetGlobalMode
     }
 
     /// <summary>

@@ -8,6 +8,11 @@ namespace DN9340Managed
     public enum eDeviceStatus
     {
         Offline = 0,
+        /// <summary>
+        /// The Rapide's name for a link that is not online; zero like Offline, the status a
+        /// messaging object starts with.
+        /// </summary>
+        NotAvailable = 0,
         Online = 1,
         Unavailable = 2
     }

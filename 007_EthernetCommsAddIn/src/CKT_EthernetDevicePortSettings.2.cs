@@ -9,53 +9,10 @@ namespace EthernetCommsAddIn
 	/// <summary>
 	/// Port settings of an Ethernet comms device.
 	/// </summary>
-	public class CKT_EthernetDevicePortSettings : System.Windows.Forms.UserControl, IKT_EthernetPortConfiguration
+	public partial class CKT_EthernetDevicePortSettings
 	{
 		// E2107: 14Jan2010: Allow for Multi-Cultural operation (IP Port Numbers are invariant and always English) 
 		private System.Globalization.CultureInfo		m_InvariantCulture;			// E2107: 14Jan2010: Set to Invariant culture.
-
-		private			byte[]	m_btAddr		=	new byte[4];		// 4 Byte IP Address.
-		private			bool	m_bEcho_On	=	false;				// Default echo off.
-		private			Int64	m_i64_Port	=	0;					// 16 bit Port Number.
-
-		#region Properties
-		#region IKT_EthernetPortConfiguration
-		public byte[] Address
-		{
-			get	{
-					return	(byte[]) m_btAddr.Clone();
-				}
-
-			set	{
-					// The array is stored without a copy or a length check. Later formatting reads
-					// four bytes from it.
-					m_btAddr	=	(byte[]) value;
-				}
-		}
-
-		public	long	PortNumber
-		{
-			get	{
-					return	m_i64_Port;
-				}
-
-			set	{
-					m_i64_Port	=	value;
-				}
-		}
-
-		public	bool	Echo
-		{
-			get	{
-					return	m_bEcho_On;
-				}
-
-			set	{
-					m_bEcho_On	=	value;
-				}
-		}
-		#endregion
-		#endregion
 
 		#region IKT_ManagedPortConfiguration members
 
@@ -87,21 +44,19 @@ namespace EthernetCommsAddIn
 
 					// IP Address. 
 					Reader.MoveToNextAttribute();
-					// The byte count follows the system default code page used when the text is
-					// decoded. Writing and reading under different code pages can change the
-					// bytes.
-					m_btAddr	=	Encoding.Default.GetBytes( Reader.Value );
+					// Written as its dotted string, so it reads back the same under any code page.
+					m_Address	=	System.Net.IPAddress.Parse( Reader.Value ).GetAddressBytes();
 
 					// Port Number.
 
 					Reader.MoveToNextAttribute();
 					// E2107: 14Jan2010: Do number conversions using invariant English language English culture information.
-					m_i64_Port	=	long.Parse( Reader.Value, m_InvariantCulture ); 
+					m_PortNumber	=	long.Parse( Reader.Value, m_InvariantCulture ); 
 
 					// Echo Status.
 
 					Reader.MoveToNextAttribute();
-					m_bEcho_On	=	bool.Parse( Reader.Value );
+					m_EchoExpected	=	bool.Parse( Reader.Value );
 
 				}
 			}
@@ -138,18 +93,18 @@ namespace EthernetCommsAddIn
 					);
 
 				
-				// The IP Address components are packed into a byte array.
+				// The IP Address is written as its dotted string.
 				Writer.WriteAttributeString("Address", 
-					Encoding.Default.GetString( m_btAddr )	
+					Addr	
 					);
 
 				// The invariant culture keeps the number readable by long.Parse on machines with
 				// other regional settings.
 				Writer.WriteAttributeString("Port", 
-					m_i64_Port.ToString(m_InvariantCulture) );		
+					m_PortNumber.ToString(m_InvariantCulture) );		
 
 				Writer.WriteAttributeString("Echo", 
-					m_bEcho_On.ToString(m_InvariantCulture) ); 
+					m_EchoExpected.ToString(m_InvariantCulture) ); 
 
 				Writer.WriteEndElement();
 

@@ -5,7 +5,7 @@ namespace EthernetCommsAddIn
 	/// <summary>
 	/// Summary description for CKT_EthernetDevicePortSettings.
 	/// </summary>
-	public class CKT_EthernetDevicePortSettings : IKT_EthernetPortConfiguration
+	public partial class CKT_EthernetDevicePortSettings : IKT_EthernetPortConfiguration
 	{
 		public CKT_EthernetDevicePortSettings()
 		{

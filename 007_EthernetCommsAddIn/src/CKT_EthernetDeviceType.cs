@@ -587,7 +587,7 @@ namespace EthernetCommsAddIn
 						else	{
 							// IP Address. 
 							Reader.MoveToNextAttribute();
-							m_PortConfig.Address = UTF8Encoding.Default.GetBytes( Reader.Value );
+							m_PortConfig.Address = System.Net.IPAddress.Parse( Reader.Value ).GetAddressBytes();
 
 							// Port Number
 							Reader.MoveToNextAttribute();
@@ -632,8 +632,8 @@ namespace EthernetCommsAddIn
 
 				Writer.WriteAttributeString("Ver", m_ClassVersion.ToString());
 
-				// The IP Address components are packed into a byte array.
-				Writer.WriteAttributeString("Address", Encoding.Default.GetString( m_PortConfig.Address ) );	
+				// The IP Address is written as its dotted string.
+				Writer.WriteAttributeString("Address", m_PortConfig.Addr );	
 				
 				Writer.WriteAttributeString("Port", m_PortConfig.PortNumber.ToString() );
 

@@ -651,6 +651,11 @@ namespace EthernetCommsAddIn
             }
             catch ( SocketException se )
             {
+                // A failed connect leaves its socket unusable, so Close gives the next Open a new one.
+                if ( ( ( CKT_StateObject )ar.AsyncState ).workSocket == m_Socket )
+                {
+                    Close();
+                }
                 SocketExceptionHandler( se );
             }
             catch ( Exception )
@@ -895,10 +900,11 @@ namespace EthernetCommsAddIn
 
         KTMidas.IKT_ManagedCommsDevice KTMidas.IKT_ManagedCommsDevice.Clone()
         {
-            // The clone starts unconnected, and its echo setting is not copied.
+            // The clone starts unconnected, with the same address, port and echo setting.
             CKT_Socket theClonedDevice = new CKT_Socket();
             theClonedDevice.m_Address = m_Address;
             theClonedDevice.m_PortNumber = m_PortNumber;
+            theClonedDevice.m_EchoExpected = m_EchoExpected;
 
             return ( theClonedDevice );
         }

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 
 using KTControls;
 using KTDialogs;
-using PelnevanInstrumentDescriptor;
 
 
 namespace KTControls
@@ -39,6 +38,7 @@ namespace KTControls
 			string str = qt.Text;
 			str	= str.ToUpper();
 			int indexK = str.IndexOf("K");
+			if (str == "K" || str == ".K" || str == ".") return; // 1 kHz, read by FrequencyBox_Leave
       
 			// "K" inside the text acts as the decimal point ("1K5" gives 1.5); a trailing "K"
 			// multiplies by 1000 ("2K" gives 2000).

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 
 using KTControls;
 using KTDialogs;
-using PelnevanInstrumentDescriptor;
 
 
 namespace KTControls
@@ -39,6 +38,7 @@ namespace KTControls
 			string str = qt.Text;
 			str	= str.ToUpper();
 			int indexK = str.IndexOf("K");
+			if (str == "K" || str == ".K" || str == ".") return; // 1 kHz, read by FrequencyBox_Leave
       
 			if(indexK >= 0)
 			{
@@ -46,6 +46,7 @@ namespace KTControls
 				{
 					str = str.Replace("K",".");            
 					fTemp = Convert.ToSingle(str,UK_Format);
+					fTemp *= 1000;
 				}
 				else
 				{

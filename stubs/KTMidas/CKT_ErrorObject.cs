@@ -17,9 +17,14 @@ namespace KTMidas
             Record(severity + ": " + message + " (" + where + ")");
         }
 
-        public static void AddError(uint code, ushort severity, string message, string where, string application)
+        public static void AddError(ulong code, ushort severity, string message, string where, string application)
         {
             Record(code + "/" + severity + ": " + message + " (" + where + ", " + application + ")");
+        }
+
+        public static void AddError(KT_ErrorSeverity severity, string message, string where, string source, string application)
+        {
+            Record(severity + ": " + message + " (" + where + ", " + source + ", " + application + ")");
         }
 
         static void Record(string text)

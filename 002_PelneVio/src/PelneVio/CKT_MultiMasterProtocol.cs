@@ -99,6 +99,42 @@ namespace PelneVio {
         // ==============================================================
         #endregion
 
+        #region Protocol overrides
+
+        // While offline the service thread waits here, and nothing is sent.
+        protected override bool WaitForLink ( int Slice ) {
+            return ( OnlineEvent != null ) && OnlineEvent.WaitOne ( Slice, false );
+            }
+
+        // Messages come from the other master on its own, so the link is read while idle.
+        protected override bool ListenWhenIdle {
+            get { return true; }
+            }
+
+        protected override void NotifySender ( StackHeaderBlock Header ) {
+            base.NotifySender ( Header );
+            raise_OnMultiMasterMsgReceived ( ( short )Header.wSourceAddress, ( short )Header.wFunctionCode, Header.pData );
+            }
+
+        protected override void NotifyReceiver ( StackHeaderBlock Header ) {
+            base.NotifyReceiver ( Header );
+            raise_OnMultiMasterMsgReceived ( ( short )Header.wDestAddress, ( short )Header.wFunctionCode, Header.pData );
+            }
+
+        // A message that answers no request is passed on like a reply.
+        protected override void AcknowledgeMessage () {
+            StackHeaderBlock Header = m_ReceivedHeader;
+            if ( Header != null )
+                raise_OnMultiMasterMsgReceived ( ( short )( ( 33 == Header.wSourceAddress ) ? Header.wDestAddress : Header.wSourceAddress ), ( short )Header.wFunctionCode, Header.pData );
+            }
+
+        protected override void NotifyError ( StackHeaderBlock Header ) {
+            base.NotifyError ( Header );
+            raise_OnMultiMasterMsgError ( ( short )Header.wDestAddress, ( short )Header.wFunctionCode );
+            }
+
+        #endregion
+
         #region Member variables
         private ManualResetEvent OnlineEvent;
         #endregion

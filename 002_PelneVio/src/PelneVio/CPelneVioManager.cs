@@ -12,6 +12,7 @@ namespace PelneVio {
 
         static CPelneVioManager ()
         {
+            m_InstanceSync = new System.Threading.Mutex ();
         }
 
         /// <summary>
@@ -25,6 +26,58 @@ namespace PelneVio {
         }
 
         #region Public Methods
+
+        /// <summary>
+        /// The one shared manager; each call counts as a user until Dispose.
+        /// </summary>
+        public static CPelneVioManager GetInstance ()
+        {
+            m_InstanceSync.WaitOne ();
+            if (null == m_Instance)
+            {
+                m_Instance = new CPelneVioManager ();
+            }
+            m_ReferenceCount++;
+            CPelneVioManager Instance = m_Instance;
+            m_InstanceSync.ReleaseMutex ();
+            return Instance;
+        }
+
+        /// <summary>
+        /// Gives the protocol object for this port and type, shared with earlier users of the
+        /// same port, or a new one. Each call counts as a user until UnRegister.
+        /// </summary>
+        public CPelneVio Register (enProtocolType Type, IKT_ManagedCommsDevice Port)
+        {
+            if (null == Port)
+            {
+                return null;
+            }
+            m_InstanceSync.WaitOne ();
+            try
+            {
+                for (int n = 0; n < m_ProtocolObjs.Count; n++)
+                {
+                    CPelneVio Proto = (CPelneVio)m_ProtocolObjs [n];
+                    if (Port == Proto.CommsDevice && Type == Proto.get_ProtocolType ())
+                    {
+                        Proto.AddRef ();
+                        return Proto;
+                    }
+                }
+
+                CPelneVio NewProto = (enProtocolType.ptMMRapide == Type) ? new CKT_MultiMasterProtocol () : new CPelneVio ();
+                NewProto.put_ProtocolType (Type);
+                NewProto.CommsDevice = Port;
+                NewProto.AddRef ();
+                m_ProtocolObjs.Add (NewProto);
+                return NewProto;
+            }
+            finally
+            {
+                m_InstanceSync.ReleaseMutex ();
+            }
+        }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public bool UnRegister (IKT_ManagedCommsDevice Port)
@@ -73,6 +126,19 @@ namespace PelneVio {
 
         public void Dispose ()
         {
+            // Releases one user of the shared instance; the last one disposes what is still
+            // registered and lets the instance go.
+            m_InstanceSync.WaitOne ();
+            if (this == m_Instance && 0 == --m_ReferenceCount)
+            {
+                foreach (CPelneVio Proto in m_ProtocolObjs)
+                {
+                    Proto.Dispose ();
+                }
+                m_ProtocolObjs.Clear ();
+                m_Instance = null;
+            }
+            m_InstanceSync.ReleaseMutex ();
             GC.SuppressFinalize (this);
         }
 

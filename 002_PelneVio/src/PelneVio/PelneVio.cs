@@ -252,7 +252,8 @@ namespace PelneVio
 		}
 
 
-		public enPortStatus get_PortStatus()
+		public enPortStatus PortStatus
+		{ get
 		{
 			if(null != m_Port)
 			{
@@ -262,7 +263,7 @@ namespace PelneVio
 			{
 				return enPortStatus.PORT_CLOSED;
 			}
-		}
+		} }
 
 		[return: MarshalAs(UnmanagedType.I1)]
 		public bool Open()
@@ -341,10 +342,12 @@ namespace PelneVio
 			return bRet;
 		}
 
-		public void set_CommsDevice(IKT_ManagedCommsDevice pDevice)
+		public IKT_ManagedCommsDevice CommsDevice
+		{ set
 		{
+			IKT_ManagedCommsDevice pDevice = value;
 			// A socket device is cloned, so this protocol holds its own connection.
-			// get_CommsDevice still returns the object the caller passed in.
+			// The getter still returns the object the caller passed in.
 			if (pDevice is EthernetCommsAddIn.CKT_Socket)
 			{
 				m_Port = (IKT_ManagedCommsDevice)(pDevice.Clone());
@@ -357,10 +360,10 @@ namespace PelneVio
 			m_PortCache = pDevice;
 		}
 
-		public IKT_ManagedCommsDevice get_CommsDevice()
+		get
 		{
 			return m_PortCache;
-		}
+		} }
 
 		public void AddRef()
 		{
@@ -675,6 +678,7 @@ namespace PelneVio
 		private bool AddMessageToNotificationStack(StackHeaderBlock pHeaderBlock, [MarshalAs(UnmanagedType.I1)]  bool  bAckRequired, [MarshalAs(UnmanagedType.I1)]  bool  bRetryOnFail)
 		{
             bool ret = true;
+            bool bEntered = false;
             try
             { 
                 // A zero timeout only polls the exit event. Once shutdown has been signalled,
@@ -682,7 +686,7 @@ namespace PelneVio
                 bool bRet = m_hMsgThreadExitEvent.WaitOne(0,false);
                 if(false == bRet)
 			    {
-				    Monitor.Enter(m_MsgStack);
+				    Monitor.Enter(m_MsgStack, ref bEntered);
 				    KT_StackFrame pKT_StackFrame = new KT_StackFrame();
 				    bool bNewEntry = true;
 				    bool bMatch;
@@ -716,8 +720,8 @@ namespace PelneVio
             }
             finally
             {
-                // Exit runs even when the exit event was already set and Enter was never called.
-                Monitor.Exit(m_MsgStack);
+                if(bEntered)
+                    Monitor.Exit(m_MsgStack);
             }
             // Always true, so callers cannot tell whether the message was queued, replaced or
             // dropped.

@@ -623,6 +623,17 @@ namespace DN9340_UI.AutoSoloPage
 
                     m_byCurrentSoloSoure = (byte)((m_UnitCode & 0xFF00) >> 8);
                     m_byValue = (byte)(m_UnitCode & (0x00FF));
+
+                    // The console code is rebuilt from the restored source and value, as
+                    // UpdateSoloSource and UpdateValue build it. A source without a value uses
+                    // value index 0.
+                    try
+                    {
+                        CKT_AutoSolo_Common.GenerateSendArray((int)m_CurrentConsoleType, m_SoloSource, Math.Max(m_iValue, 0), ref m_ConsoleCode);
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
 
                 // Moves the reader past this element. This also happens when the version is

@@ -43,7 +43,7 @@ namespace DN9340_UI.AutoSoloPage
 
 		string m_Name="Helix STS Console";
 		IKT_DevicePortConfiguration2 m_PortConfig = new KTMidas.Comms.CKT_DevicePortConfiguration2();
-		KT_STSModeOption m_STSMode = KT_STSModeOption.e_STSRelative;
+		KT_STSModeOption m_STSMode = KT_STSModeOption.ID_CONSOLE_DIRECT;
 
 		ManualResetEvent m_EventStopThread = null;
         ManualResetEvent m_EventThreadStopped = null;
@@ -269,6 +269,21 @@ namespace DN9340_UI.AutoSoloPage
 		{
 			get{return (m_PortConfig.CommsDevice !=null);}
 		}
+		/// <summary>
+		/// Setting Online reconnects the listener to the assigned console, so a console that
+		/// dropped its connection is listened to again. Other values change nothing.
+		/// </summary>
+		public eDeviceStatus Online
+		{
+			set
+			{
+				if ((eDeviceStatus.Online == value) && (m_PortConfig.CommsDevice !=null) && (m_STSListener !=null))
+				{
+					CKT_Socket Socket = (CKT_Socket)m_PortConfig.CommsDevice;
+					m_STSListener.UpdateCommsSettings(Socket.Address, Socket.Port);
+				}
+			}
+		}
 		#endregion
 
 		#region IKT_XMLPersist Members
@@ -449,12 +464,16 @@ namespace DN9340_UI.AutoSoloPage
 											UpdateSTS(Parent, pBuff);
 											// After a first message, reads continue with a shorter
 											// 100 ms timeout until a read returns false. Each
-											// buffer is posted, and the length and checksum test
-											// on the UI side filters it.
+											// read gets its own buffer, as the post is handled
+											// later on the UI thread, and only a received buffer
+											// is posted; the length and checksum test on the UI
+											// side filters it.
 											while(bReceived)
 											{
+												pBuff = new Byte[3];
 												bReceived = m_InternalSocket.ReceiveMsg( ref pBuff, 100);
-												UpdateSTS(Parent, pBuff);
+												if (bReceived)
+													UpdateSTS(Parent, pBuff);
 												Thread.Sleep(100);
 											}
 										}
@@ -465,10 +484,10 @@ namespace DN9340_UI.AutoSoloPage
 									}
 									pBuff = null;
 								}
-								else
-								{
-									Thread.Sleep(5000);
-								}
+							}
+							else
+							{
+								Thread.Sleep(5000);
 							}
 						}
 						catch(Exception )

@@ -10,7 +10,7 @@ using DN9340Managed;
 
 namespace DN9340_UI.Rapide
 {
-	public class CKT_Rapide : UserControl, IKT_NO_UI
+	public class CKT_Rapide : UserControl, IKT_NO_UI, IKT_NonUserRemovableDevice, IDisposable, IKT_XMLPersist
 	{
 		/// <summary>
 		/// Unit addresses run 1..32, so the remote itself is addressed one past that range. The
@@ -65,7 +65,7 @@ namespace DN9340_UI.Rapide
 			
 			m_GraphicObjects = new CDN9340GraphicEQ[64];
 			
-			_rapidemsg = new CKT_RapideMessagingObject(eDeviceType.HIGHOCTAVE, RAPIDE_ADDRESS);
+			_rapidemsg = new CKT_RapideMessagingObject(eDeviceType.DEVICE_DN9340, RAPIDE_ADDRESS);
 			if(_rapidemsg != null)
 			{
 				_rapidemsg.OnRapideMessageReceived += new CKT_RapideMessagingObject.RapideMessageReceivedDelegate(_rapidemsg_OnRapideMessageReceived);
@@ -97,9 +97,9 @@ namespace DN9340_UI.Rapide
 
 				// The device is taken offline before the timers and messaging object are torn
 				// down.
-				if(_rapidemsg.Status != eDeviceStatus.UNAVAILIBLE)
+				if(_rapidemsg.Status != eDeviceStatus.NotAvailable)
 				{
-					this.Online = eDeviceStatus.UNAVAILIBLE;
+					this.Online = eDeviceStatus.NotAvailable;
 				}
 				if(m_ResetTimer != null)
 				{
@@ -115,7 +115,7 @@ namespace DN9340_UI.Rapide
 				}
 				if(_rapidemsg != null)
 				{
-					this.Online = eDeviceStatus.UNAVAILIBLE;
+					this.Online = eDeviceStatus.NotAvailable;
 					// A short pause follows the offline request before the handler is detached and
 					// the messaging object disposed.
 					System.Threading.Thread.Sleep(100);
@@ -211,7 +211,7 @@ namespace DN9340_UI.Rapide
 				}
 				else
 				{
-					if(_rapidemsg.Status == eDeviceStatus.UNAVAILIBLE)
+					if(_rapidemsg.Status == eDeviceStatus.NotAvailable)
 					{
 						_rapidemsg.CommsDevice = value.CommsDevice;
 					}
@@ -283,7 +283,7 @@ namespace DN9340_UI.Rapide
 		int _classver = 1;
 		IKT_DevicePortConfiguration2 _pc = new CKT_DevicePortConfiguration2();
 
-		private KT_STSModeOption _STSMode = KT_STSModeOption.Terminal;
+		private KT_STSModeOption _STSMode = KT_STSModeOption.ID_CONSOLE_DIRECT;
 
 		public KT_STSModeOption STSMode
 		{
@@ -533,7 +533,7 @@ public eDeviceStatus Online
 		}
 		else
 		{
-			return eDeviceStatus.UNAVAILIBLE;
+			return eDeviceStatus.NotAvailable;
 		}
 	}
 
@@ -547,11 +547,11 @@ public eDeviceStatus Online
 			{
 				if(this._pc.CommsDevice != null)
 				{
-					if(eDeviceStatus.AVAILIBLE == value)
+					if(eDeviceStatus.Online == value)
 					{
 						this._pc.UnitOffLine = false;
 					}
-					else if (eDeviceStatus.BUSY == value)
+					else if (eDeviceStatus.Unavailable == value)
 					{
 						this._pc.UnitOffLine = false;
 					}
@@ -562,7 +562,7 @@ public eDeviceStatus Online
 
 					// Only going online opens the link and pushes all EQ data. The other states
 					// just record the status.
-					if(eDeviceStatus.AVAILIBLE == value)		// Going online?
+					if(eDeviceStatus.Online == value)		// Going online?
 					{
 						// The messaging object is pointed at the current port before opening, in
 						// case the configuration changed while offline.
@@ -699,6 +699,13 @@ private bool m_bResyncing = false;
 
 private void _rapidemsg_OnRapideMessageReceived(short UnitAddress, short ChanIndex, short ItemIndex, DN9340Message FuncCode, byte[] Message)
 {
+	// Messages arrive on the comms thread; they are handled on the UI thread, as they update the
+	// unit pages.
+	if(this.InvokeRequired)
+	{
+		this.BeginInvoke(new CKT_RapideMessagingObject.RapideMessageReceivedDelegate(_rapidemsg_OnRapideMessageReceived), new object[] { UnitAddress, ChanIndex, ItemIndex, FuncCode, Message });
+		return;
+	}
 	bool retval = true;
 	Single ChangedVal = 0.0f;		// Some messages receieve something other than single byte values, so they
 	// will not update the status page.
@@ -866,7 +873,7 @@ private void m_ResetTimer_Elapsed()
 {
 
     CDN9340GraphicEQ graphic = null;
-    if ((this._rapidemsg != null) && (this._rapidemsg.Status != eDeviceStatus.UNAVAILIBLE))
+    if ((this._rapidemsg != null) && (this._rapidemsg.Status != eDeviceStatus.NotAvailable))
     {
         if (m_GraphicObjects != null)
         {
@@ -888,7 +895,7 @@ private void m_PollTimer_Elapsed()
 {
 	if(this._rapidemsg != null)
 	{
-		if(this._rapidemsg.Status != eDeviceStatus.UNAVAILIBLE)
+		if(this._rapidemsg.Status != eDeviceStatus.NotAvailable)
 		{
             this._rapidemsg.SendMessage(RAPIDE_ADDRESS, DN9340Message.RapideGetUnitAddress, 0, -1, false, false);
 		}
@@ -1005,7 +1012,13 @@ public void GetAllGraphic(Int16 Address, Int16 ChannelID)
 
 private void _rapidemsg_OnDeviceStatusChanged(eDeviceStatus State)
 {
-	if(eDeviceStatus.AVAILIBLE == State)
+	// A status raised on the comms thread is shown on the UI thread.
+	if(this.InvokeRequired)
+	{
+		this.BeginInvoke(new COBRINOMessagingObject.DeviceStatusDelegate(_rapidemsg_OnDeviceStatusChanged), new object[] { State });
+		return;
+	}
+	if(eDeviceStatus.Online == State)
 	{
 		this.btnOnline.BackColor = System.Drawing.Color.LimeGreen;
 		this._pc.UnitOffLine = false;
@@ -1016,15 +1029,15 @@ private void _rapidemsg_OnDeviceStatusChanged(eDeviceStatus State)
 			// While the flag is set, the UNAVAILIBLE status raised by the cycle does not turn the
 			// button red or mark the unit offline.
 			m_bResyncing = true;
-				this.Online = eDeviceStatus.UNAVAILIBLE;
+				this.Online = eDeviceStatus.NotAvailable;
 				System.Threading.Thread.Sleep(50);
 
-				this.Online = eDeviceStatus.AVAILIBLE;
+				this.Online = eDeviceStatus.Online;
 			m_bResyncing = false;
 		}
 		m_WasUnavailable = false;
 	}
-	else if(eDeviceStatus.BUSY == State)
+	else if(eDeviceStatus.Unavailable == State)
 	{
 		this.btnOnline.BackColor = System.Drawing.Color.Yellow;
 		this._pc.UnitOffLine = false;
@@ -1106,13 +1119,13 @@ private void btnOnline_Click(object sender, System.EventArgs e)
 	else
 	{
 
-		if(this._rapidemsg.Status == eDeviceStatus.UNAVAILIBLE)
+		if(this._rapidemsg.Status == eDeviceStatus.NotAvailable)
 		{
-			this.Online = eDeviceStatus.AVAILIBLE;
+			this.Online = eDeviceStatus.Online;
 		}
 		else
 		{
-			this.Online = eDeviceStatus.UNAVAILIBLE;
+			this.Online = eDeviceStatus.NotAvailable;
 		}
 	}
 }
@@ -1126,7 +1139,7 @@ private void btnOnline_Click(object sender, System.EventArgs e)
 	public void Resync()
 	{
 		Cursor.Current = Cursors.WaitCursor;
-		if(eDeviceStatus.AVAILIBLE == this.Online)
+		if(eDeviceStatus.Online == this.Online)
 		{
 			Int16 Unit = 0, Chan = 0;
 			if(m_GraphicObjects != null)
@@ -1159,8 +1172,8 @@ private void btnOnline_Click(object sender, System.EventArgs e)
 			this.GlobalMode = false;
 			if(this.OnActivateTab != null)
 			{
-				// Chan is already Number - 1, so this passes a further 1 lower.
-				this.OnActivateTab(Unit, (Int16)(Chan - 1));
+				// Chan is already Number - 1, the 0-based channel that the handler takes.
+				this.OnActivateTab(Unit, Chan);
 			}
 		}
 		Cursor.Current = Cursors.Default;

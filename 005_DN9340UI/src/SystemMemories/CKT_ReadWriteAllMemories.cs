@@ -96,7 +96,7 @@ namespace DN9340_UI.SystemMemories
                             frmParent.BeginInvoke(frmParent.m_DelegateRefreshRWForm);
 
                             // set the unit to ONLINE
-                            if(RalralixUnit.NavBar.TargetUnit.Online == eDeviceStatus.DS_OFFLINE)
+                            if(RalralixUnit.NavBar.TargetUnit.Online == eDeviceStatus.Offline)
                             {
                                 object[] Params = new object[1];
                                 Params[0] = "Setting " + RalralixUnit.NavBar.TargetUnit.UnitName + " Online";
@@ -112,11 +112,11 @@ namespace DN9340_UI.SystemMemories
                                 RalralixUnit.NavBar.TargetForm.EndInvoke(RalralixUnit.NavBar.TargetForm.BeginInvoke(SetUnitOnline, Params));
                                 // Going online can bring the unit's own form forward, so the
                                 // memories dialog is raised again.
-                                frmParent.BringToFront();
+                                frmParent.BeginInvoke(new MethodInvoker(frmParent.BringToFront));
                                 COBRINOStaticFunctions.CursorWaiting();
                             }
                             // if the Unit is still not Online, then Fail the write software memories message, otherwise write the read memories
-                            if(RalralixUnit.NavBar.TargetUnit.Online == eDeviceStatus.DS_OFFLINE)
+                            if(RalralixUnit.NavBar.TargetUnit.Online == eDeviceStatus.Offline)
                             {
                                 sReportMessage = "Failed to go Online";
                                 object[] Params = new object[1];
@@ -128,7 +128,7 @@ namespace DN9340_UI.SystemMemories
                                 resetprogressbar = frmParent.m_DelegateResetRWMemoryProgressbar;
                                 frmParent.BeginInvoke(resetprogressbar,Params);
                             }
-                            else if(eDeviceStatus.DS_UNAVAILABLE == RalralixUnit.NavBar.TargetUnit.Online)
+                            else if(eDeviceStatus.Unavailable == RalralixUnit.NavBar.TargetUnit.Online)
                             {
                                 sReportMessage = "Failed Unit Unavailable";
                                 Object[] Params = new object[1];
@@ -137,7 +137,7 @@ namespace DN9340_UI.SystemMemories
                                 resetprogressbar = frmParent.m_DelegateResetRWMemoryProgressbar;
                                 frmParent.BeginInvoke(resetprogressbar,Params);
                             }
-                            else if (eDeviceStatus.DS_ONLINE == RalralixUnit.NavBar.TargetUnit.Online)
+                            else if (eDeviceStatus.Online == RalralixUnit.NavBar.TargetUnit.Online)
                             {
                                 // This stays true only while every step succeeds. Each memory loop
                                 // stops at the first false.
@@ -194,7 +194,7 @@ namespace DN9340_UI.SystemMemories
                                         // the failure keeps its memory number.
                                         if(flag)
                                             // then write the memory to the unit
-                                            flag = RalralixUnit.NavBar.TargetUnit.Memory.WriteToMemory(DN9340_MemoryType.eDN9340_UserMemory,j);
+                                            flag = RalralixUnit.NavBar.TargetUnit.Memory.WriteToMemory(DN9340_MemoryType.User,j);
                                         // update the progress bar on the R/W all memories dialog
                                         frmParent.BeginInvoke(frmParent.m_DelegateUpdateRWMemoryProgress);
                                     }
@@ -258,7 +258,7 @@ namespace DN9340_UI.SystemMemories
                                             frmParent.BeginInvoke(updatestatusbar3,Params);
 
                                             if(flag)
-                                                flag = RalralixUnit.NavBar.TargetUnit.Memory.WriteToMemory(DN9340_MemoryType.eDN9340_PresetMemory,j);
+                                                flag = RalralixUnit.NavBar.TargetUnit.Memory.WriteToMemory(DN9340_MemoryType.Preset,j);
 
                                             frmParent.BeginInvoke(frmParent.m_DelegateUpdateRWMemoryProgress);
                                         }
@@ -267,7 +267,7 @@ namespace DN9340_UI.SystemMemories
                                     // transfer, whatever happened.
                                     RalralixUnit.NavBar.TargetUnit.LoadMemory((short)1);
                                     // update the Unit's A/B preset to the current preset, and then read that one into memory to keep a/b in sync
-                                    flag = RalralixUnit.NavBar.TargetUnit.Memory.ReadFromMemory( DN9340_MemoryType.eDN9340_UserMemory, 1);
+                                    flag &= RalralixUnit.NavBar.TargetUnit.Memory.ReadFromMemory( DN9340_MemoryType.User, 1);
 
                                     bSetChannelA = false;
                                     RalralixUnit.NavBar.TargetForm.BeginInvoke(RalralixUnit.NavBar.TargetForm.m_DelegateSetChannelA);
@@ -457,7 +457,7 @@ namespace DN9340_UI.SystemMemories
                                 frmParent.Invoke(frmParent.m_DelegateRefreshRWForm);
 
                                 // set the unit to ONLINE
-                                if(eDeviceStatus.DS_OFFLINE == RalralixUnit.NavBar.TargetUnit.Online)
+                                if(eDeviceStatus.Offline == RalralixUnit.NavBar.TargetUnit.Online)
                                 {
                                     object[] Params = new object[1];
                                     Params[0] = "Setting " + RalralixUnit.NavBar.TargetUnit.UnitName + " Online";
@@ -471,10 +471,10 @@ namespace DN9340_UI.SystemMemories
                                     // so the status check below sees the result.
                                     RalralixUnit.NavBar.TargetForm.EndInvoke(RalralixUnit.NavBar.TargetForm.BeginInvoke(SetUnitOnline,Params));
                                     
-                                    frmParent.BringToFront();
+                                    frmParent.BeginInvoke(new MethodInvoker(frmParent.BringToFront));
                                     COBRINOStaticFunctions.CursorWaiting();
                                 }
-                                if(eDeviceStatus.DS_OFFLINE == RalralixUnit.NavBar.TargetUnit.Online)
+                                if(eDeviceStatus.Offline == RalralixUnit.NavBar.TargetUnit.Online)
                                 {
                                     sReportMessage = "Failed to go Online";
                                     Object[] Params = new object[1];
@@ -483,7 +483,7 @@ namespace DN9340_UI.SystemMemories
                                     resetprogressbar = frmParent.m_DelegateResetRWMemoryProgressbar;
                                     frmParent.BeginInvoke(resetprogressbar,Params);
                                 }
-                                else if(eDeviceStatus.DS_UNAVAILABLE == RalralixUnit.NavBar.TargetUnit.Online)
+                                else if(eDeviceStatus.Unavailable == RalralixUnit.NavBar.TargetUnit.Online)
                                 {
                                     sReportMessage = "Failed Unit Unavailable";
                                     Object[] Params = new object[1];
@@ -492,7 +492,7 @@ namespace DN9340_UI.SystemMemories
                                     resetprogressbar = frmParent.m_DelegateResetRWMemoryProgressbar;
                                     frmParent.BeginInvoke(resetprogressbar,Params);
                                 }
-                                else if (eDeviceStatus.DS_ONLINE == RalralixUnit.NavBar.TargetUnit.Online)
+                                else if (eDeviceStatus.Online == RalralixUnit.NavBar.TargetUnit.Online)
                                 {
                                     bool flag = true;
 
@@ -574,12 +574,12 @@ namespace DN9340_UI.SystemMemories
                                                 flag = false;
                                             }
 
-                                            if(i<=32)
+                                            if(j<=32)
                                             {
                                                 try
                                                 {
                                                     // Read that memory from the Unit
-                                                    flag = RalralixUnit.NavBar.TargetUnit.Memory.ReadFromMemory(DN9340_MemoryType.eDN9340_UserMemory,j);
+                                                    flag = RalralixUnit.NavBar.TargetUnit.Memory.ReadFromMemory(DN9340_MemoryType.User,j);
                                                 }
                                                 catch(Exception e5)
                                                 {
@@ -636,7 +636,7 @@ namespace DN9340_UI.SystemMemories
                                             // Presets beyond 32 are loaded but not read, and flag
                                             // keeps its earlier value for them.
                                             if(j<=32)
-                                                flag = RalralixUnit.NavBar.TargetUnit.Memory.ReadFromMemory(DN9340_MemoryType.eDN9340_PresetMemory,j);
+                                                flag = RalralixUnit.NavBar.TargetUnit.Memory.ReadFromMemory(DN9340_MemoryType.Preset,j);
                                             // Do the same process as for software memories on the progress bar and the status bar
                                             Params = new object[1];
 
@@ -686,7 +686,7 @@ namespace DN9340_UI.SystemMemories
                                     if(flag)
                                     {
                                         RalralixUnit.NavBar.TargetUnit.LoadMemory((short)1);
-                                        flag = RalralixUnit.NavBar.TargetUnit.Memory.ReadFromMemory(DN9340_MemoryType.eDN9340_UserMemory,1);
+                                        flag = RalralixUnit.NavBar.TargetUnit.Memory.ReadFromMemory(DN9340_MemoryType.User,1);
                                         RalralixUnit.NavBar.TargetForm.BeginInvoke(RalralixUnit.NavBar.TargetForm.m_DelegateSetChannelA);
                                     }
 

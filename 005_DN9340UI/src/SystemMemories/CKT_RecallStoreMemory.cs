@@ -104,7 +104,7 @@ namespace DN9340_UI.SystemMemories
                             // result further down.
                             TheChannel.Comment = "Processing";
 
-                            if (TheChannel.NavBar.TargetUnit.Online == eDeviceStatus.OFFLINE)
+                            if (TheChannel.NavBar.TargetUnit.Online == eDeviceStatus.Offline)
                             {
                                 // Go Online
                                 frmParent.BeginInvoke(frmParent.m_DelegateUpdateStatusBar, new object[] { "Setting " + TheChannel.NavBar.TargetUnit.UnitName + " Online"});
@@ -114,20 +114,20 @@ namespace DN9340_UI.SystemMemories
                                 TheChannel.NavBar.TargetForm.EndInvoke(TheChannel.NavBar.TargetForm.BeginInvoke(TheChannel.NavBar.TargetForm.m_SetOnline, new object[] { SyncOption }));
 
                                 Cursor.Current = Cursors.WaitCursor;
-                                frmParent.BringToFront();
+                                frmParent.BeginInvoke(new MethodInvoker(frmParent.BringToFront));
                             }
 
                             // Online is read again after the attempt; a unit that is still offline
                             // is recorded as a failure and stays ticked for the next pass.
-                            if (TheChannel.NavBar.TargetUnit.Online == eDeviceStatus.OFFLINE)
+                            if (TheChannel.NavBar.TargetUnit.Online == eDeviceStatus.Offline)
                             {
                                 sComment = "Failed to go Online";
                             }
-                            else if (eDeviceStatus.STATUS_UNAVAILABLE == TheChannel.NavBar.TargetUnit.Online)
+                            else if (eDeviceStatus.Unavailable == TheChannel.NavBar.TargetUnit.Online)
                             {
                                 sComment = "Failed Unit Unavailable";
                             }
-                            else if (eDeviceStatus.ONLINE == TheChannel.NavBar.TargetUnit.Online)
+                            else if (eDeviceStatus.Online == TheChannel.NavBar.TargetUnit.Online)
                             {
                                 try
                                 {
@@ -140,7 +140,7 @@ namespace DN9340_UI.SystemMemories
                                         // Main memories 0-31 are sent to the unit as 1-32, so
                                         // index 0 recalls unit memory 1 and index 31 recalls unit
                                         // memory 32.
-                                        bResult = TheChannel.NavBar.TargetUnit.Memory.ReadFromMemory(DN9340_MemoryType.MEMORY_TYPE_MAIN, (short)(SelectedIndex + 1));
+                                        bResult = TheChannel.NavBar.TargetUnit.Memory.ReadFromMemory(DN9340_MemoryType.User, (short)(SelectedIndex + 1));
                                     }
                                     else if (TheChannel.NavBar.TargetUnit.Memory.NumberOfPresets >= (short)(SelectedIndex - 31))       // first Preset memory
                                     {
@@ -148,7 +148,7 @@ namespace DN9340_UI.SystemMemories
                                         frmParent.BeginInvoke(frmParent.m_DelegateUpdateStatusBar, new object[] { "Unit " + TheChannel.NavBar.TargetUnit.UnitName + " Recalling Preset Memory" });
                                         // Same offset as the range check above, so index 32 reads
                                         // preset 1.
-                                        bResult = TheChannel.NavBar.TargetUnit.Memory.ReadFromMemory(DN9340_MemoryType.MEMORY_TYPE_PRESET, (short)(SelectedIndex - 31));
+                                        bResult = TheChannel.NavBar.TargetUnit.Memory.ReadFromMemory(DN9340_MemoryType.Preset, (short)(SelectedIndex - 31));
                                     }
                                     else
                                     {
@@ -358,25 +358,25 @@ namespace DN9340_UI.SystemMemories
                         {
                             TheChannel.Comment = "Processing";
 
-                            if (TheChannel.NavBar.TargetUnit.Online == eDeviceStatus.OFFLINE)
+                            if (TheChannel.NavBar.TargetUnit.Online == eDeviceStatus.Offline)
                             {
                                 // Go Online
                                 frmParent.BeginInvoke(frmParent.m_DelegateUpdateStatusBar, new object[] { "Setting " + TheChannel.NavBar.TargetUnit.UnitName + " Online" });
                                 TheChannel.NavBar.TargetForm.EndInvoke(TheChannel.NavBar.TargetForm.BeginInvoke(TheChannel.NavBar.TargetForm.m_SetOnline, new object[] { SyncOption }));
 
                                 Cursor.Current = Cursors.WaitCursor;
-                                frmParent.BringToFront();
+                                frmParent.BeginInvoke(new MethodInvoker(frmParent.BringToFront));
                             }
 
-                            if (TheChannel.NavBar.TargetUnit.Online == eDeviceStatus.OFFLINE)
+                            if (TheChannel.NavBar.TargetUnit.Online == eDeviceStatus.Offline)
                             {
                                 sComment = "Failed to go Online";
                             }
-                            else if (eDeviceStatus.STATUS_UNAVAILABLE == TheChannel.NavBar.TargetUnit.Online)
+                            else if (eDeviceStatus.Unavailable == TheChannel.NavBar.TargetUnit.Online)
                             {
                                 sComment = "Failed Unit Unavailable";
                             }
-                            else if (eDeviceStatus.ONLINE == TheChannel.NavBar.TargetUnit.Online)
+                            else if (eDeviceStatus.Online == TheChannel.NavBar.TargetUnit.Online)
                             {
                                 try
                                 {
@@ -389,7 +389,7 @@ namespace DN9340_UI.SystemMemories
                                         // The same one-based numbering as the recall: index 0 is
                                         // stored to unit memory 1. Only main memories are stored,
                                         // never presets.
-                                        bResult = TheChannel.NavBar.TargetUnit.Memory.WriteToMemory(DN9340_MemoryType.MEMORY_TYPE_MAIN, (short)(SelectedIndex + 1));
+                                        bResult = TheChannel.NavBar.TargetUnit.Memory.WriteToMemory(DN9340_MemoryType.User, (short)(SelectedIndex + 1));
                                     }
                                     else
                                     {

@@ -420,8 +420,8 @@ namespace DN9340_UI.SystemMemories
 			this.m_ToolTips.SetToolTip(this.m_dgRW_UnitList, "Select Helix units to memory manage");
 			this.m_dgRW_UnitList.DoubleClick += new System.EventHandler(this.m_dgRW_UnitList_DoubleClick);
 			this.m_dgRW_UnitList.Click += new System.EventHandler(this.m_dgRW_UnitList_Click);
-			this.m_dgRW_UnitList.OnInterestingKeysPressed += new KTControls.CKT_DestinationDataGrid.InterestingKeysPressed(this.m_dgRW_UnitList_OnInterestingKeysPressed);
-			this.m_dgRW_UnitList.OnReverseTab += new KTControls.CKT_DestinationDataGrid.ReverseTab(this.m_dgRW_UnitList_OnReverseTab);
+			this.m_dgRW_UnitList.OnInterestingKeysPressed += new CKT_DestinationDataGrid.InterestingKeysPressed(this.m_dgRW_UnitList_OnInterestingKeysPressed);
+			this.m_dgRW_UnitList.OnReverseTab += new CKT_DestinationDataGrid.ReverseTab(this.m_dgRW_UnitList_OnReverseTab);
 			// 
 			// m_tabpageStoreRecallMemory
 			// 
@@ -622,8 +622,8 @@ namespace DN9340_UI.SystemMemories
 			this.m_ToolTips.SetToolTip(this.m_dgSR_UnitList, "Select Helix units to memory manage");
 			this.m_dgSR_UnitList.DoubleClick += new System.EventHandler(this.m_dgSR_UnitList_DoubleClick);
 			this.m_dgSR_UnitList.Click += new System.EventHandler(this.m_dgSR_UnitList_Click);
-			this.m_dgSR_UnitList.OnInterestingKeysPressed += new KTControls.CKT_DestinationDataGrid.InterestingKeysPressed(this.m_dgSR_UnitList_OnInterestingKeysPressed);
-			this.m_dgSR_UnitList.OnReverseTab += new KTControls.CKT_DestinationDataGrid.ReverseTab(this.m_dgSR_UnitList_OnReverseTab);
+			this.m_dgSR_UnitList.OnInterestingKeysPressed += new CKT_DestinationDataGrid.InterestingKeysPressed(this.m_dgSR_UnitList_OnInterestingKeysPressed);
+			this.m_dgSR_UnitList.OnReverseTab += new CKT_DestinationDataGrid.ReverseTab(this.m_dgSR_UnitList_OnReverseTab);
 			// 
 			// m_btExit
 			// 
