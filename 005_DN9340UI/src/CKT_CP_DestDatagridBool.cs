@@ -25,5 +25,11 @@ namespace DN9340_UI
 			// do nothing, but leave this method here so people won't bother trying.
 			// overridden the edit call so the default call cannot be called.
 		}
+
+		// nothing is edited, so there is nothing to commit (Mono's grid would write false into the row).
+		protected override bool Commit(System.Windows.Forms.CurrencyManager dataSource, int rowNum)
+		{
+			return true;
+		}
 	}
 }

@@ -12,6 +12,9 @@ namespace DN9340Managed
     public class CDN9340Channel : CKT_Frequency, IDN9340Channel, IDisposable, IPersistStream
     {
         private const byte FILE_VERSION = 2;
+        // The ChannelData block on disk: its marshalled size on the 32-bit platform that wrote the files,
+        // whatever Marshal.SizeOf gives here (its marker array is a pointer in the struct).
+        private const int CHANNEL_DATA_SIZE = 60;
         public delegate void NamesChanged(short Address, short ChanIndex, string ShortName, string LongName);
         public event NamesChanged OnNamesChanged;
         public delegate void MuteChanged(short ChanIndex, bool MuteState);
@@ -1793,7 +1796,7 @@ namespace DN9340Managed
                 if (Buffer[0] == FILE_VERSION)
                 {
                     int i = 0;
-                    byte[] aByte = new byte[System.Runtime.InteropServices.Marshal.SizeOf(m_Data)];
+                    byte[] aByte = new byte[CHANNEL_DATA_SIZE];
                     pstm.Read(aByte, aByte.Length, cbRead);
                     m_Data.Load(ref i, aByte);
                     if (OnMuteChanged != null)
@@ -1804,7 +1807,7 @@ namespace DN9340Managed
                 else if (Buffer[0] == 1)
                 {
                     int i = 0;
-                    byte[] aByte = new byte[System.Runtime.InteropServices.Marshal.SizeOf(m_Data)];
+                    byte[] aByte = new byte[CHANNEL_DATA_SIZE];
                     pstm.Read(aByte, aByte.Length, cbRead);
                     m_Data.Load(ref i, aByte);
                 }
@@ -2011,6 +2014,7 @@ namespace DN9340Managed
                         m_LongName = m_LongName + Convert.ToChar(aByte3[0]);
                         i2 = 0;
                     }
+                    aByte3[0] = 0; // the end of the stream reads as a zero
                     pstm.Read(aByte3, aByte3.Length, cbRead);
                 }
                 if (!m_SavingToFile)
@@ -2041,6 +2045,7 @@ namespace DN9340Managed
                         m_ShortName = m_ShortName + Convert.ToChar(aByte3[0]);
                         i2 = 0;
                     }
+                    aByte3[0] = 0; // the end of the stream reads as a zero
                     pstm.Read(aByte3, aByte3.Length, cbRead);
                 }
 
@@ -2114,7 +2119,7 @@ namespace DN9340Managed
                 int size = Marshal.SizeOf(FILE_VERSION);
                 pstm.Write(Buffer, size, cbRead);
 
-                byte[] aByte = new byte[System.Runtime.InteropServices.Marshal.SizeOf(m_Data)];
+                byte[] aByte = new byte[CHANNEL_DATA_SIZE];
                 int i = 0;
                 m_Data.Save(ref i, aByte);
                 pstm.Write(aByte, aByte.Length, cbRead);

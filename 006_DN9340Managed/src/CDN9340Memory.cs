@@ -2157,6 +2157,7 @@ namespace DN9340Managed
                             NullsFound = 0;
                         }
 
+                        name[0] = 0; // the end of the stream reads as a zero
                         pstm.Read(name, name.Length, m_BytesRead);
                     }
                     

@@ -652,8 +652,8 @@ namespace DN9340Managed
                             m_ProtocolMgr.UnRegister(m_Protocol.CommsDevice);
                         }
 
-                        // Assigning null only unregisters. m_Protocol keeps the old object, and
-                        // later sends still go through it.
+                        // Assigning null only unregisters and drops the protocol, so Dispose does
+                        // not release a shared protocol a second time.
                         if (value != null)
                         {
                             m_Protocol = m_ProtocolMgr.Register(protocl, value);
@@ -661,6 +661,8 @@ namespace DN9340Managed
                             if (status == enPortStatus.connected && m_Protocol.PortStatus != enPortStatus.connected)
                                 m_Protocol.Open();
                         }
+                        else
+                            m_Protocol = null;
                     }
                 }
                 catch (Exception e)

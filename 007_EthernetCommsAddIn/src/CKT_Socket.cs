@@ -492,6 +492,12 @@ namespace EthernetCommsAddIn
                 {
                     m_Socket.SetSocketOption( SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, Timeout );
                     ret = m_Socket.Receive( pBuffer, SocketFlags.None );
+                    // A timeout throws, so no bytes means the peer has closed the link. Mono then
+                    // still reports Connected, so the socket is closed here for SendMsg to reconnect.
+                    if ( ret == 0 )
+                    {
+                        Close();
+                    }
                 }
             }
             catch ( SocketException se )

@@ -106,19 +106,35 @@ namespace Host
             Target.GetType().GetProperty(Name).SetValue(Target, Value, null);
         }
 
-        IKT_ManagedCommsDevice m_UnitSocket;
+        // The units' sockets by port name.
+        readonly Hashtable m_UnitSockets = new Hashtable();
+
+        // The comms device of the port named PortName (an address) for Device: all units on one
+        // port share its socket, and so its protocol; the STS and the Rapide each get a socket of
+        // their own on the address (see AssignPorts). None for another name ("Not Assigned").
+        public IKT_ManagedCommsDevice PortDevice(string PortName, object Device)
+        {
+            IPAddress address;
+            if (PortName == null || !IPAddress.TryParse(PortName, out address)) return null;
+            if (Device is Form)
+            {
+                if (!m_UnitSockets.ContainsKey(PortName)) m_UnitSockets[PortName] = CreateSocket(PortName);
+                return (IKT_ManagedCommsDevice)m_UnitSockets[PortName];
+            }
+            CKT_Socket socket = (CKT_Socket)CreateSocket(PortName);
+            socket.Port += (Device is DN9340_UI.AutoSoloPage.CKT_HelixSTS) ? 1 : 2;
+            return socket;
+        }
 
         public Form OpenUnit(IKT_DeviceType Type, string Address)
         {
             Form window = (Form)Activator.CreateInstance(FindType(Type.ClassName));
             SetProperty(window, "theApplication", m_Host);
             SetProperty(window, "UnitNumberGenerator", m_Numbers);
-            // All units on one port share its socket, and so its protocol.
-            if (m_UnitSocket == null) m_UnitSocket = CreateSocket(Address);
             PropertyInfo config = window.GetType().GetProperty("DevicePortConfiguration");
             IKT_DevicePortConfiguration2 portConfig = (IKT_DevicePortConfiguration2)config.GetValue(window, null);
             portConfig.AssignedPort = Address;
-            portConfig.CommsDevice = m_UnitSocket;
+            portConfig.CommsDevice = PortDevice(Address, window);
             config.SetValue(window, portConfig, null);
             window.FormClosed += delegate { m_Windows.Remove(window); };
             m_Windows.Add(window);
@@ -127,9 +143,11 @@ namespace Host
             window.Show();
             // The host's online and offline commands for the unit.
             string unit = "Unit " + window.GetType().GetProperty("Address").GetValue(window, null);
-            m_Host.AddMenuItem("&Units", unit + " Online (Get All)", delegate { GoOnline(window, DN9340Managed.KT_SynchroniseOption.ID_GETALL); });
-            m_Host.AddMenuItem("&Units", unit + " Online (Set All)", delegate { GoOnline(window, DN9340Managed.KT_SynchroniseOption.ID_SETALL); });
-            m_Host.AddMenuItem("&Units", unit + " Offline", delegate { window.GetType().GetMethod("GoOffline").Invoke(window, new object[] { null }); });
+            ToolStripMenuItem[] items = {
+                m_Host.AddMenuItem("&Units", unit + " Online (Get All)", delegate { GoOnline(window, DN9340Managed.KT_SynchroniseOption.ID_GETALL); }),
+                m_Host.AddMenuItem("&Units", unit + " Online (Set All)", delegate { GoOnline(window, DN9340Managed.KT_SynchroniseOption.ID_SETALL); }),
+                m_Host.AddMenuItem("&Units", unit + " Offline", delegate { window.GetType().GetMethod("GoOffline").Invoke(window, new object[] { null }); }) };
+            window.FormClosed += delegate { foreach (ToolStripMenuItem item in items) item.Owner.Items.Remove(item); };
             return window;
         }
 
@@ -147,12 +165,17 @@ namespace Host
             {
                 IKT_NO_UI noUi = device as IKT_NO_UI;
                 if (noUi == null) continue;
-                IKT_DevicePortConfiguration2 portConfig = noUi.DevicePortConfiguration;
-                portConfig.AssignedPort = Address;
-                portConfig.CommsDevice = CreateSocket(Address);
-                ((CKT_Socket)portConfig.CommsDevice).Port += (device is DN9340_UI.AutoSoloPage.CKT_HelixSTS) ? 1 : 2;
-                noUi.DevicePortConfiguration = portConfig;
+                AssignPort(noUi, Address);
             }
+        }
+
+        // Gives the device the port named PortName and that port's comms device.
+        public void AssignPort(IKT_NO_UI Device, string PortName)
+        {
+            IKT_DevicePortConfiguration2 portConfig = Device.DevicePortConfiguration;
+            portConfig.AssignedPort = PortName;
+            portConfig.CommsDevice = PortDevice(PortName, Device);
+            Device.DevicePortConfiguration = portConfig;
         }
 
         void CloseUnits()

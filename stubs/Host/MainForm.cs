@@ -32,6 +32,7 @@ namespace Host
             AddMenuItem("&File", "&Save Show File...", SaveShowFile);
             AddMenuItem("&File", "E&xit", delegate { Close(); });
             AddMenuItem("&Comms", "Comms &Settings...", ShowCommsDialog);
+            AddMenuItem("&Comms", "&Device Ports...", delegate { using (DevicePortsDialog dialog = new DevicePortsDialog(this)) dialog.ShowDialog(this); });
 
             LoadAddIn(new EthernetCommsAddIn.CKT_EthernetCommsAddIn());
             m_DN9340Units = new DN9340Units(this);
@@ -45,6 +46,10 @@ namespace Host
         public object ActiveDocument { get { return m_Document; } }
 
         public CommsManager Comms { get { return m_CommsManager; } }
+
+        public DN9340Units Units { get { return m_DN9340Units; } }
+
+        public ArrayList AddIns { get { return m_AddIns; } }
 
         public void LoadAddIn(IKT_AddIn AddIn)
         {
@@ -100,15 +105,8 @@ namespace Host
             using (OpenFileDialog dialog = new OpenFileDialog())
             {
                 dialog.Filter = "Show files (*.xml)|*.xml";
-                if (dialog.ShowDialog(this) == DialogResult.OK)
-                {
-                    // A show file opens into fresh comms device types, as for a new document: a
-                    // repeated Connect replaces the add-in's device type.
-                    foreach (IKT_AddIn addIn in m_AddIns)
-                        if (addIn is IKT_CommsAddIn) addIn.Connect();
-                    if (!ShowFile.Open(dialog.FileName, this))
-                        MessageBox.Show(this, "The show file could not be read.", Text);
-                }
+                if (dialog.ShowDialog(this) == DialogResult.OK && !ShowFile.Open(dialog.FileName, this))
+                    MessageBox.Show(this, "The show file could not be read.", Text);
             }
             RefreshPortList();
         }

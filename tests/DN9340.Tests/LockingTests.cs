@@ -1,9 +1,17 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Net;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
+using DN9340Managed;
+using DN9340Unit;
 using DN9340_UI;
+using DN9340_UI.GlobalGraphic;
+using EthernetCommsAddIn;
+using KTMidas;
+using KTMidas.Comms;
 using Xunit;
 
 namespace DN9340.Tests
@@ -16,14 +24,52 @@ namespace DN9340.Tests
         public readonly List<DN9340Parent> Parents = new List<DN9340Parent>();
         public readonly ArrayList Bars = new ArrayList();
 
-        public UnitBars(int count)
+        public readonly UnitServer Server;
+
+        /// <summary>The host's main window, which the unit windows are given as theApplication.</summary>
+        private sealed class MainWindow : Form, IKT_Application
         {
+            public IKT_CommsManager CommsManager { get { return null; } }
+            public IKT_GlobalDeviceList GlobalDeviceList { get { return null; } }
+            public object ActiveDocument { get { return null; } }
+        }
+        private static readonly MainWindow s_Main = new MainWindow();
+
+        /// <summary>
+        /// With online set, the units are simulated ones on a server of their own, all on one
+        /// socket, and go online as the host puts them (Get All).
+        /// </summary>
+        public UnitBars(int count, bool online = false)
+        {
+            CKT_Socket socket = null;
+            if (online)
+            {
+                List<UnitState> states = new List<UnitState>();
+                for (byte i = 1; i <= count; i++)
+                    states.Add(new UnitState(i, 0, "Unit " + i));
+                Server = new UnitServer(IPAddress.Loopback, 0, states);
+                Server.Start();
+                socket = new CKT_Socket();
+                socket.Address = new byte[] { 127, 0, 0, 1 };
+                socket.Port = Server.Port;
+            }
             for (short i = 1; i <= count; i++)
             {
                 DN9340Parent parent = new DN9340Parent();
                 parent.Unit.Address = i;
                 parent.MasterUnit = (1 == i);
                 Parents.Add(parent);
+                if (online)
+                {
+                    // Shown, as the host shows it: its pages then take the unit's events on
+                    // this thread.
+                    parent.theApplication = s_Main;
+                    parent.Show();
+                    IKT_DevicePortConfiguration2 config = new CKT_DevicePortConfiguration2();
+                    config.CommsDevice = socket;
+                    parent.DevicePortConfiguration = config;
+                    parent.GoOnline(KT_SynchroniseOption.ID_GETALL);
+                }
                 for (short ch = 1; ch <= 2; ch++)
                 {
                     DN9340NavBar bar = new DN9340NavBar(DN9340FastNav.GetInstance());
@@ -40,6 +86,21 @@ namespace DN9340.Tests
         {
             foreach (DN9340Parent parent in Parents)
                 parent.Dispose();
+            if (Server != null)
+                Server.Stop();
+        }
+
+        /// <summary>
+        /// Lets the UI thread run until done() or about timeout ms have passed.
+        /// </summary>
+        public static bool Pump(Func<bool> done, int timeout = 5000)
+        {
+            for (int t = 0; t < timeout && !done(); t += 20)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            return done();
         }
     }
 
@@ -49,7 +110,7 @@ namespace DN9340.Tests
     internal sealed class ModalDriver : IDisposable
     {
         public readonly List<string> Captions = new List<string>();
-        private readonly Timer m_Timer = new Timer();
+        private readonly System.Windows.Forms.Timer m_Timer = new System.Windows.Forms.Timer();
         private readonly List<Form> m_Seen = new List<Form>();
 
         public ModalDriver(Action<Form, bool> act)
@@ -156,15 +217,17 @@ namespace DN9340.Tests
         [Fact]
         public void LockBitsGoToEveryUnit()
         {
-            using (UnitBars units = new UnitBars(2))
+            using (UnitBars units = new UnitBars(2, true))
             using (CKT_FunctionLocking dlg = new CKT_FunctionLocking(units.Bars))
             {
                 EnterPassword(dlg, "PASSWORD");
                 Priv.Get<CheckBox>(dlg, "cbGraphics").Checked = true;
                 Priv.Get<CheckBox>(dlg, "cbFilters").Checked = true;
                 Priv.Call(dlg, "btnOK_Click", null, EventArgs.Empty);
-                Assert.Equal(9, units.Parents[0].Unit.FunctionLocks);
-                Assert.Equal(9, units.Parents[1].Unit.FunctionLocks);
+                UnitState one = units.Server[1], two = units.Server[2];
+                UnitBars.Pump(() => one.FunctionLocks[9] == 9 && two.FunctionLocks[9] == 9);
+                Assert.Equal(new byte[] { 9, 3 }, new[] { one.FunctionLocks[9], one.FunctionLocks[10] });
+                Assert.Equal(new byte[] { 9, 3 }, new[] { two.FunctionLocks[9], two.FunctionLocks[10] });
             }
         }
 
@@ -184,6 +247,27 @@ namespace DN9340.Tests
                     Assert.Equal(graphic, dlg.AllowGraphicChange);
                     Assert.Equal(copy, dlg.AllowChannelCopy);
                 }
+            }
+        }
+
+        [Fact]
+        public void GlobalGraphicSetsTheBandOfEveryGraphicOnTheUnits()
+        {
+            using (UnitBars units = new UnitBars(2, true))
+            using (CKT_GlobalGraphic dlg = new CKT_GlobalGraphic())
+            {
+                foreach (DN9340Parent parent in units.Parents)
+                {
+                    dlg.AddGraphic(parent.GraphicEQ(1));
+                    dlg.AddGraphic(parent.GraphicEQ(2));
+                }
+                dlg.Initialise();
+                Priv.Get<TrackBar[]>(dlg, "m_Bands")[2].Value = 60;         // 40 Hz to +6 dB
+                UnitState one = units.Server[1], two = units.Server[2];
+                // Band 3 of a channel is byte 35; +6 dB is (6 + 12) * 10.
+                Assert.True(UnitBars.Pump(() => one.Working.Channel[0][35] == 180 && one.Working.Channel[1][35] == 180
+                    && two.Working.Channel[0][35] == 180 && two.Working.Channel[1][35] == 180));
+                Assert.Equal(6.0F, units.Parents[1].GraphicEQ(2).get_Level(3));
             }
         }
 

@@ -43,9 +43,10 @@ namespace DN9340_UI.GlobalGraphic
 
 				m_Bands[i] = new TrackBar();
 				m_Bands[i].Orientation = Orientation.Vertical;
+				m_Bands[i].AutoSize = false;
+				m_Bands[i].TickStyle = TickStyle.None;
 				m_Bands[i].Minimum = -120;			// tenths of a dB, -12 to +12 dB
 				m_Bands[i].Maximum = 120;
-				m_Bands[i].TickFrequency = 30;
 				m_Bands[i].SmallChange = 5;
 				m_Bands[i].LargeChange = 30;
 				m_Bands[i].Location = new Point(8 + i * 26, 28);
