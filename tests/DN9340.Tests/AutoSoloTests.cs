@@ -144,12 +144,7 @@ namespace DN9340.Tests
             try
             {
                 rapide.AddGraphic(3, 2, unit.Memory.Channel(2).GraphicEQ);
-                CKT_Socket socket = new CKT_Socket();
-                socket.Address = new byte[] { 127, 0, 0, 1 };
-                socket.Port = remote.Port;
-                IKT_DevicePortConfiguration2 config = new CKT_DevicePortConfiguration2();
-                config.CommsDevice = socket;
-                rapide.DevicePortConfiguration = config;
+                rapide.DevicePortConfiguration = TestUnits.Port(TestUnits.Socket(remote.Port));
                 short address = 0, channel = -1;
                 rapide.OnActivateTab += delegate (short a, short c) { address = a; channel = c; };
 

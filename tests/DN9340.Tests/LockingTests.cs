@@ -49,9 +49,7 @@ namespace DN9340.Tests
                     states.Add(new UnitState(i, 0, "Unit " + i));
                 Server = new UnitServer(IPAddress.Loopback, 0, states);
                 Server.Start();
-                socket = new CKT_Socket();
-                socket.Address = new byte[] { 127, 0, 0, 1 };
-                socket.Port = Server.Port;
+                socket = TestUnits.Socket(Server.Port);
             }
             for (short i = 1; i <= count; i++)
             {
@@ -65,9 +63,7 @@ namespace DN9340.Tests
                     // this thread.
                     parent.theApplication = s_Main;
                     parent.Show();
-                    IKT_DevicePortConfiguration2 config = new CKT_DevicePortConfiguration2();
-                    config.CommsDevice = socket;
-                    parent.DevicePortConfiguration = config;
+                    parent.DevicePortConfiguration = TestUnits.Port(socket);
                     parent.GoOnline(KT_SynchroniseOption.ID_GETALL);
                 }
                 for (short ch = 1; ch <= 2; ch++)

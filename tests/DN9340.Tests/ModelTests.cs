@@ -13,22 +13,6 @@ namespace DN9340.Tests
     // The device model (006) against the simulated unit, as the host drives it.
     public class ModelTests
     {
-        private static CDN9340 Connect(int port, short address)
-        {
-            CDN9340 unit = new CDN9340();
-            unit.Initialise();
-            unit.Address = address;
-            CKT_Socket socket = new CKT_Socket();
-            socket.Address = new byte[] { 127, 0, 0, 1 };
-            socket.Port = port;
-            IKT_DevicePortConfiguration2 config = new CKT_DevicePortConfiguration2();
-            config.CommsDevice = socket;
-            unit.DevicePortConfiguration = config;
-            unit.Online = eDeviceStatus.Online;
-            Assert.Equal(eDeviceStatus.Online, unit.Online);
-            return unit;
-        }
-
         private static string Values(CDN9340 unit)
         {
             CDN9340Channel a = unit.Memory.Channel(1), b = unit.Memory.Channel(2);
@@ -55,7 +39,7 @@ namespace DN9340.Tests
             state.Working.Name = "Matinee";
             state.Working.Channel[0][0] = 0x01; state.Working.Channel[0][1] = 0x6D;   // -3.6 dB
             UnitServer server = Start(state);
-            CDN9340 unit = Connect(server.Port, 4);
+            CDN9340 unit = TestUnits.Connect(TestUnits.Socket(server.Port), 4);
             try
             {
                 Assert.True(unit.Memory.GetAllValues());
@@ -72,7 +56,7 @@ namespace DN9340.Tests
         {
             UnitState state = new UnitState(1, 0, "Rack");
             UnitServer server = Start(state);
-            CDN9340 unit = Connect(server.Port, 1);
+            CDN9340 unit = TestUnits.Connect(TestUnits.Socket(server.Port), 1);
             CDN9340 other = null;
             try
             {
@@ -99,7 +83,7 @@ namespace DN9340.Tests
                 Assert.True(unit.Memory.SetAllValues());
                 Assert.Equal("FOH Rack", state.Name);
 
-                other = Connect(server.Port, 1);
+                other = TestUnits.Connect(TestUnits.Socket(server.Port), 1);
                 Assert.True(other.Memory.GetAllValues());
                 Assert.Equal(Values(unit), Values(other));
             }
@@ -110,7 +94,7 @@ namespace DN9340.Tests
         public void StoreAndRecallUserMemory()
         {
             UnitServer server = Start(new UnitState(1, 0, "Rack"));
-            CDN9340 unit = Connect(server.Port, 1);
+            CDN9340 unit = TestUnits.Connect(TestUnits.Socket(server.Port), 1);
             try
             {
                 unit.Memory.Channel(1).Gain = -2.0f;
@@ -128,7 +112,7 @@ namespace DN9340.Tests
         {
             UnitState state = new UnitState(1, 0, "Rack");
             UnitServer server = Start(state);
-            CDN9340 unit = Connect(server.Port, 1);
+            CDN9340 unit = TestUnits.Connect(TestUnits.Socket(server.Port), 1);
             try
             {
                 byte[] packet = null;

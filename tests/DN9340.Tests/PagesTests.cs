@@ -16,19 +16,14 @@ namespace DN9340.Tests
 {
     public class PagesTests
     {
-        private static CDN9340 Connect(int port)
+        // The pages as a shown window has them: with handles, so that model events from the comms
+        // thread are posted to this thread rather than run on their own.
+        private static ChannelPage[] Pages(CDN9340 unit, short channel)
         {
-            CDN9340 unit = new CDN9340();
-            unit.Initialise();
-            unit.Address = 1;
-            CKT_Socket socket = new CKT_Socket();
-            socket.Address = new byte[] { 127, 0, 0, 1 };
-            socket.Port = port;
-            IKT_DevicePortConfiguration2 config = new CKT_DevicePortConfiguration2();
-            config.CommsDevice = socket;
-            unit.DevicePortConfiguration = config;
-            unit.Online = eDeviceStatus.Online;
-            return unit;
+            ChannelPage[] pages = ChannelPage.CreatePages(unit.Memory, channel, Enumerable.Range(0, 5).Select(i => new TabPage()).ToArray());
+            foreach (ChannelPage page in pages)
+                Assert.NotEqual(IntPtr.Zero, page.Handle);
+            return pages;
         }
 
         private static T Nth<T>(Control page, int n) where T : Control
@@ -49,10 +44,10 @@ namespace DN9340.Tests
             UnitState state = new UnitState(1, 0, "Stage Left");
             UnitServer server = new UnitServer(IPAddress.Loopback, 0, new[] { state });
             server.Start();
-            CDN9340 unit = Connect(server.Port);
+            CDN9340 unit = TestUnits.Connect(TestUnits.Socket(server.Port), 1);
             try
             {
-                ChannelPage[] pages = ChannelPage.CreatePages(unit.Memory, 2, Enumerable.Range(0, 5).Select(i => new TabPage()).ToArray());
+                ChannelPage[] pages = Pages(unit, 2);
                 byte[] c = state.Working.Channel[1];
                 foreach (ChannelPage page in pages)
                     page.UpdateFromModel();
@@ -81,10 +76,10 @@ namespace DN9340.Tests
             c[101] = 30;                              // band 1 level -9.0 dB
             UnitServer server = new UnitServer(IPAddress.Loopback, 0, new[] { state });
             server.Start();
-            CDN9340 unit = Connect(server.Port);
+            CDN9340 unit = TestUnits.Connect(TestUnits.Socket(server.Port), 1);
             try
             {
-                ChannelPage[] pages = ChannelPage.CreatePages(unit.Memory, 1, Enumerable.Range(0, 5).Select(i => new TabPage()).ToArray());
+                ChannelPage[] pages = Pages(unit, 1);
                 Assert.True(unit.Memory.GetAllValues());
                 pages[0].UpdateFromModel();
                 pages[2].UpdateFromModel();

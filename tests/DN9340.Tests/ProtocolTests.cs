@@ -84,14 +84,6 @@ namespace DN9340.Tests
             public void Dispose() { m_Listener.Stop(); }
         }
 
-        private static CKT_Socket Socket(int port)
-        {
-            CKT_Socket socket = new CKT_Socket();
-            socket.Address = new byte[] { 127, 0, 0, 1 };
-            socket.Port = port;
-            return socket;
-        }
-
         private static CPelneVio Connect(CPelneVioManager manager, CKT_Socket socket)
         {
             CPelneVio protocol = manager.Register(enProtocolType.DN9340, socket);
@@ -109,7 +101,7 @@ namespace DN9340.Tests
                 new[] { new UnitState(3, 2, "Left EQ"), new UnitState(5, 0, "Right EQ") });
             server.Start();
             CPelneVioManager manager = CPelneVioManager.GetInstance();
-            CKT_Socket socket = Socket(server.Port);
+            CKT_Socket socket = TestUnits.Socket(server.Port);
             try
             {
                 CPelneVio protocol = Connect(manager, socket);
@@ -158,7 +150,7 @@ namespace DN9340.Tests
                     return all;
                 };
                 CPelneVioManager manager = CPelneVioManager.GetInstance();
-                CKT_Socket socket = Socket(peer.Port);
+                CKT_Socket socket = TestUnits.Socket(peer.Port);
                 try
                 {
                     CPelneVio protocol = Connect(manager, socket);
@@ -187,7 +179,7 @@ namespace DN9340.Tests
             using (Peer peer = new Peer())
             {
                 CPelneVioManager manager = CPelneVioManager.GetInstance();
-                CKT_Socket socket = Socket(peer.Port);
+                CKT_Socket socket = TestUnits.Socket(peer.Port);
                 try
                 {
                     CPelneVio protocol = Connect(manager, socket);
@@ -216,7 +208,7 @@ namespace DN9340.Tests
                 peer.DelayFirstMs = 300;
                 peer.Reply = r => peer.Frame(r, null);
                 CPelneVioManager manager = CPelneVioManager.GetInstance();
-                CKT_Socket socket = Socket(peer.Port);
+                CKT_Socket socket = TestUnits.Socket(peer.Port);
                 try
                 {
                     CPelneVio protocol = Connect(manager, socket);
@@ -247,7 +239,7 @@ namespace DN9340.Tests
         public void ManagerSharesOneProtocolPerPortUntilTheLastUnRegister()
         {
             CPelneVioManager manager = CPelneVioManager.GetInstance();
-            CKT_Socket port = Socket(1), other = Socket(1), rapide = Socket(1);
+            CKT_Socket port = TestUnits.Socket(1), other = TestUnits.Socket(1), rapide = TestUnits.Socket(1);
             try
             {
                 Assert.Null(manager.Register(enProtocolType.DN9340, null));

@@ -12,34 +12,13 @@ namespace DN9340.Tests
     // Jobs 3 and 6: the link to a unit whose server went away and came back.
     public class ReconnectTests
     {
-        private static CDN9340 Connect(CKT_Socket socket, short address)
-        {
-            CDN9340 unit = new CDN9340();
-            unit.Initialise();
-            unit.Address = address;
-            IKT_DevicePortConfiguration2 config = new CKT_DevicePortConfiguration2();
-            config.CommsDevice = socket;
-            unit.DevicePortConfiguration = config;
-            unit.Online = eDeviceStatus.Online;
-            Assert.Equal(eDeviceStatus.Online, unit.Online);
-            return unit;
-        }
-
-        private static CKT_Socket Socket(int port)
-        {
-            CKT_Socket socket = new CKT_Socket();
-            socket.Address = new byte[] { 127, 0, 0, 1 };
-            socket.Port = port;
-            return socket;
-        }
-
         [Fact]
         public void StoppedUnitComesBackOnlineWhenItAnswersAgain()
         {
             UnitServer server = new UnitServer(IPAddress.Loopback, 0, new[] { new UnitState(1, 0, "Rack") });
             server.Start();
             int port = server.Port;
-            CDN9340 unit = Connect(Socket(port), 1);
+            CDN9340 unit = TestUnits.Connect(TestUnits.Socket(port), 1);
             try
             {
                 AutoResetEvent unavailable = new AutoResetEvent(false), online = new AutoResetEvent(false);
@@ -63,8 +42,8 @@ namespace DN9340.Tests
         {
             UnitServer server = new UnitServer(IPAddress.Loopback, 0, new[] { new UnitState(1, 0, "One"), new UnitState(2, 0, "Two") });
             server.Start();
-            CKT_Socket socket = Socket(server.Port);
-            CDN9340 one = Connect(socket, 1), two = Connect(socket, 2);
+            CKT_Socket socket = TestUnits.Socket(server.Port);
+            CDN9340 one = TestUnits.Connect(socket, 1), two = TestUnits.Connect(socket, 2);
             try
             {
                 one.Dispose();
