@@ -666,7 +666,7 @@ private void SetNames(Int16 Address, Int16 ChanIndex, string ShortName, string L
 	{
 		// Blanks are written after the long name, up to byte 22, when the name is shorter than 20
 		// characters.
-		for(index = nLL + 12; index < 23; index ++)
+		for(index = nLL + 10; index < 23; index ++)
 		{
 			cmd[index] = 32;
 		}
@@ -678,7 +678,7 @@ private void SetNames(Int16 Address, Int16 ChanIndex, string ShortName, string L
     Buffer.BlockCopy(encodedBytesSL, 0, cmd, 22, nSL);
 	if(nSL < 3)
 	{
-		for(index = 24 + nSL; index < 25; index ++)
+		for(index = 22 + nSL; index < 25; index ++)
 		{
 			cmd[index] = 32;
 		}
