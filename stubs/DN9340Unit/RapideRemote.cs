@@ -59,38 +59,14 @@ namespace DN9340Unit
 
         void Serve(TcpClient client)
         {
-            byte[] pending = new byte[4096];
-            int count = 0;
             NetworkStream stream = client.GetStream();
             lock (m_Streams)
                 m_Streams.Add(stream);
             Console.WriteLine("Rapide: link connected");
             try
             {
-                while (true)
-                {
-                    if (count == pending.Length)
-                        count = 0;
-                    int read = stream.Read(pending, count, pending.Length - count);
-                    if (read <= 0)
-                        break;
-                    count += read;
-
-                    int pos = 0;
-                    PelneVio.StackHeaderBlock request;
-                    while ((request = Unpack(pending, ref pos, count)) != null)
-                    {
-                        byte[] reply = Frame((byte)request.wFunctionCode, (byte)request.wChannelID, (byte)request.wItemIndex,
-                            Answer(request), (byte)request.wDestAddress);
-                        lock (stream)
-                            stream.Write(reply, 0, reply.Length);
-                    }
-                    Buffer.BlockCopy(pending, pos, pending, 0, count - pos);
-                    count -= pos;
-                }
-            }
-            catch (Exception)
-            {
+                m_Link.Serve(stream, request => Frame((byte)request.wFunctionCode, (byte)request.wChannelID,
+                    (byte)request.wItemIndex, Answer(request), (byte)request.wDestAddress), () => true);
             }
             finally
             {
@@ -98,12 +74,6 @@ namespace DN9340Unit
                     m_Streams.Remove(stream);
                 client.Close();
             }
-        }
-
-        PelneVio.StackHeaderBlock Unpack(byte[] buffer, ref int pos, int length)
-        {
-            lock (m_Link)
-                return m_Link.Unpack(buffer, ref pos, length);
         }
 
         byte[] Frame(byte functionCode, byte channel, byte item, byte[] data, byte dest)

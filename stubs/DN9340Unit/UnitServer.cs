@@ -71,34 +71,9 @@ namespace DN9340Unit
 
         void Serve(TcpClient client)
         {
-            byte[] pending = new byte[4096];
-            int count = 0;
             try
             {
-                NetworkStream stream = client.GetStream();
-                while (!m_Stopped)
-                {
-                    if (count == pending.Length)
-                        count = 0;      // no frame fits: drop the bytes
-                    int read = stream.Read(pending, count, pending.Length - count);
-                    if (read <= 0)
-                        break;
-                    count += read;
-
-                    int pos = 0;
-                    PelneVio.StackHeaderBlock request;
-                    while ((request = m_Link.Unpack(pending, ref pos, count)) != null)
-                    {
-                        byte[] reply = Answer(request);
-                        if (reply != null)
-                            stream.Write(reply, 0, reply.Length);   // one write per reply
-                    }
-                    Buffer.BlockCopy(pending, pos, pending, 0, count - pos);
-                    count -= pos;
-                }
-            }
-            catch (Exception)
-            {
+                m_Link.Serve(client.GetStream(), Answer, () => !m_Stopped);
             }
             finally
             {
