@@ -111,12 +111,6 @@ namespace DN9340_UI
 			set { m_Unit.UnitNumberGenerator = value; }
 		}
 
-		public bool IsDirty
-		{
-			get { return m_Unit.IsDirty; }
-			set { m_Unit.IsDirty = value; }
-		}
-
 		#endregion
 
 		#region Unit

@@ -1170,7 +1170,6 @@ namespace DN9340Managed
                             m_UnitName=m_UnitName + System.Convert.ToChar(myDeviceRead[0]);
                             myDeviceNullCounter=0;
                         }
-                        myDeviceRead[0] = 0; // the end of the stream reads as a zero
                         pstm.Read(myDeviceRead, myDeviceRead.Length, myIntPtr);
 
                     } while(2!= myDeviceNullCounter);
@@ -1208,7 +1207,6 @@ namespace DN9340Managed
                                     myDeviceNullCounter=0;
                                 }
                             }
-                            myDeviceRead[0] = 0; // the end of the stream reads as a zero
                             pstm.Read(myDeviceRead, myDeviceRead.Length, myIntPtr);
 
                         } while(2!= myDeviceNullCounter);

@@ -120,7 +120,7 @@ namespace DN9340Managed
         }
         /// <summary>
         /// Copies every ChannelData field, including the 8 marker frequencies. The mute event is
-        /// raised while m_Data is locked, so a handler runs under that lock.
+        /// raised while m_DataLock is held, so a handler runs under that lock.
         /// </summary>
         public void Initialise(ChannelData RHS)
         {
@@ -259,7 +259,7 @@ namespace DN9340Managed
             pTarget.ActiveFilterNumber = m_ActiveFilterNumber;
             pTarget.ActiveGraphicNumber = m_ActiveGraphicNumber;
             Monitor.Enter(m_DataLock);
-            // Initialise takes pTarget's own m_Data lock, and also raises its mute event, while
+            // Initialise takes pTarget's own m_DataLock, and also raises its mute event, while
             // this lock is held.
             pTarget.Initialise(m_Data);
             Monitor.Exit(m_DataLock);
@@ -2014,7 +2014,6 @@ namespace DN9340Managed
                         m_LongName = m_LongName + Convert.ToChar(aByte3[0]);
                         i2 = 0;
                     }
-                    aByte3[0] = 0; // the end of the stream reads as a zero
                     pstm.Read(aByte3, aByte3.Length, cbRead);
                 }
                 if (!m_SavingToFile)
@@ -2045,7 +2044,6 @@ namespace DN9340Managed
                         m_ShortName = m_ShortName + Convert.ToChar(aByte3[0]);
                         i2 = 0;
                     }
-                    aByte3[0] = 0; // the end of the stream reads as a zero
                     pstm.Read(aByte3, aByte3.Length, cbRead);
                 }
 

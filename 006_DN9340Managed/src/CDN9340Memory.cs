@@ -1171,7 +1171,7 @@ namespace DN9340Managed
                 Monitor.Enter(m_DataLock);
                 // Any nonzero byte means linked.
                 m_Data.m_ChannelsLinked = Convert.ToBoolean(Message[0]);
-                // The wait event is set while still holding m_Data, so the waiting request resumes
+                // The wait event is set while still holding m_DataLock, so the waiting request resumes
                 // only after the new link state is stored.
                 this.m_hWaitReplyEventGetChanLink.Set();
                 Monitor.Exit(m_DataLock);
@@ -1202,7 +1202,7 @@ namespace DN9340Managed
             String Text = "";
             ChannelData cdata = new ChannelData(8);
             Monitor.Enter(m_DataLock);
-            // m_Data is always taken before m_pChannels, matching the order in the stream Load and
+            // m_DataLock is always taken before m_pChannels, matching the order in the stream Load and
             // Save methods.
             Monitor.Enter(m_pChannels);
 
@@ -2157,7 +2157,6 @@ namespace DN9340Managed
                             NullsFound = 0;
                         }
 
-                        name[0] = 0; // the end of the stream reads as a zero
                         pstm.Read(name, name.Length, m_BytesRead);
                     }
                     

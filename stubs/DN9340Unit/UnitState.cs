@@ -45,8 +45,6 @@ namespace DN9340Unit
         public readonly Memory[] User = new Memory[32];
         public readonly Memory[] Preset = new Memory[32];     // null: erased
         public byte[] FunctionLocks = new byte[11];           // password[8], 0, lock bits, panel lock
-        public byte ConsoleSelection;
-        public byte GlobalMode;
 
         public UnitState(byte address, byte deviceType, string name)
         {
@@ -149,10 +147,7 @@ namespace DN9340Unit
                     Working.ActiveChannel = (byte)Math.Min((int)p[0], 1);
                     return Ack();
                 case 156:   // SetConsoleSelection [type]
-                    ConsoleSelection = p[0];
-                    return Ack();
                 case 185:   // SetGlobalMode [on]
-                    GlobalMode = p[0];
                     return Ack();
 
                 // ---- whole channel and channel text

@@ -28,9 +28,6 @@ namespace Host
 
         public ArrayList DeviceTypes { get { return m_DeviceTypes; } }
 
-        // Address strings offered to the Ethernet settings control.
-        public ArrayList Addresses { get { return m_Addresses; } }
-
         public IKT_CommsDeviceType2 FindDeviceType(string Name)
         {
             foreach (IKT_CommsDeviceType2 type in m_DeviceTypes)

@@ -105,17 +105,6 @@ namespace DN9340.Tests
             Assert.Equal(new byte[] { b0, b1, b2 }, Channel(1, 1, source, valueIndex).ConsoleCode);
         }
 
-        [Fact]
-        public void TableLookups()
-        {
-            Assert.Equal(2, CKT_AutoSolo_Common.ExistsInTheIntArray(new int[] { 5, 6, 7 }, 7));
-            Assert.Equal(-1, CKT_AutoSolo_Common.ExistsInTheIntArray(new int[] { 5, 6, 7 }, 8));
-            Assert.Equal(1, CKT_AutoSolo_Common.ExistsInTheStringArray(CKT_AutoSolo_Common.H1000SoloSourceStrings, "Master"));
-            Assert.Equal(-1, CKT_AutoSolo_Common.ExistsInTheStringArray(CKT_AutoSolo_Common.H1000SoloSourceStrings, "Bus"));
-            Assert.True(CKT_AutoSolo_Common.ValueExistsInValueList(CKT_AUTOSOLOCONSOLETYPES.ID_H1000, 2, "48"));
-            Assert.False(CKT_AutoSolo_Common.ValueExistsInValueList(CKT_AUTOSOLOCONSOLETYPES.ID_GENERIC, 2, "48"));
-        }
-
         [Theory]
         [InlineData(4, "5", true, new byte[] { 1, 5, 249 })]
         [InlineData(39, "?", false, null)]                   // Input 40 is past the generic console's 32

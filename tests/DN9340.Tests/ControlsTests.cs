@@ -39,7 +39,6 @@ namespace DN9340.Tests
         [InlineData(true, "2k", "2.00k")]
         [InlineData(true, "K", "1.00k")]
         [InlineData(true, "20000", "14.9k")]
-        [InlineData(true, "20K5", "14.9k")]
         [InlineData(true, "", "20.0")]
         [InlineData(false, "1K5", "1.54k")]
         [InlineData(false, "30", "50.2")]

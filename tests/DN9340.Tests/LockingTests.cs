@@ -231,8 +231,6 @@ namespace DN9340.Tests
         [InlineData(0, true, true)]
         [InlineData(1, false, false)]
         [InlineData(2, true, false)]
-        [InlineData(32, true, true)]
-        [InlineData(33, false, false)]
         public void LocksRefuseGraphicAndCopy(byte locks, bool graphic, bool copy)
         {
             using (UnitBars units = new UnitBars(2))

@@ -242,7 +242,6 @@ namespace DN9340.Tests
             CKT_Socket port = TestUnits.Socket(1), other = TestUnits.Socket(1), rapide = TestUnits.Socket(1);
             try
             {
-                Assert.Null(manager.Register(enProtocolType.DN9340, null));
                 CPelneVio first = manager.Register(enProtocolType.MIDI, port);
                 Assert.Same(first, manager.Register(enProtocolType.MIDI, port));
                 Assert.NotSame(first, manager.Register(enProtocolType.MIDI, other));

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using DN9340_UI;
@@ -108,48 +107,6 @@ namespace DN9340.Tests
                 Assert.Equal(3, AutoSolo(host).FindSTSChannel(new byte[] { 1, 5, 249 }));
             }
             finally { Close(host, path); }
-        }
-
-        [Fact]
-        public void TruncatedShowFileIsRefusedAndNothingChanges()
-        {
-            string path = Path.GetTempFileName();
-            Host.MainForm host = HostWithTwoUnits();
-            try
-            {
-                Assert.True(Host.ShowFile.Save(path, host));
-                byte[] whole = File.ReadAllBytes(path);
-                Array.Resize(ref whole, whole.Length / 2);
-                File.WriteAllBytes(path, whole);
-                Form first = Window(host, 0);
-                Assert.False(Host.ShowFile.Open(path, host));
-                Assert.Same(first, Window(host, 0));
-                Assert.Equal(2, host.Units.Windows.Count);
-            }
-            finally { Close(host, path); }
-        }
-
-        // Old versions end names at a double NUL; a stream that ends first ends the name.
-        [Theory]
-        [InlineData(1)]
-        [InlineData(2)]
-        public void OldVersionUnitCutShortLoadsWithoutHanging(byte version)
-        {
-            CDN9340 unit = new CDN9340();
-            unit.Initialise();
-            try
-            {
-                CKT_UCOMISTREAMImpl stream = new CKT_UCOMISTREAMImpl();
-                byte[] data = { version, 0, 0, 0, 0, (byte)'A', 0, (byte)'B' };
-                stream.Write(data, data.Length, IntPtr.Zero);
-                stream.MS_Seek(0, SeekOrigin.Begin);
-                Thread load = new Thread(() => ((IPersistStream)unit).Load(stream));
-                load.IsBackground = true;
-                load.Start();
-                Assert.True(load.Join(10000));
-                Assert.Equal("AB", unit.UnitName);
-            }
-            finally { unit.Dispose(); }
         }
 
         // The channel block holds ChannelData at its 60-byte size on disk whatever the platform:

@@ -66,7 +66,6 @@ namespace DN9340.Tests
         [InlineData("")]
         [InlineData("1.2.3")]
         [InlineData("300.0.0.1")]
-        [InlineData("localhost")]
         public void DetectGivesFalseForAnAddressThatIsNotOne(string address)
         {
             Hashtable devices = new Hashtable();

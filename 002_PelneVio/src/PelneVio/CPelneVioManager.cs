@@ -49,10 +49,6 @@ namespace PelneVio {
         /// </summary>
         public CPelneVio Register (enProtocolType Type, IKT_ManagedCommsDevice Port)
         {
-            if (null == Port)
-            {
-                return null;
-            }
             m_InstanceSync.WaitOne ();
             try
             {

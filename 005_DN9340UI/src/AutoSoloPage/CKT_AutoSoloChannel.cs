@@ -631,8 +631,9 @@ namespace DN9340_UI.AutoSoloPage
                     {
                         CKT_AutoSolo_Common.GenerateSendArray((int)m_CurrentConsoleType, m_SoloSource, Math.Max(m_iValue, 0), ref m_ConsoleCode);
                     }
-                    catch (Exception)
+                    catch (Exception excep)
                     {
+                        System.Windows.Forms.MessageBox.Show(excep.Message, "Error Generating Console Code");
                     }
                 }
 

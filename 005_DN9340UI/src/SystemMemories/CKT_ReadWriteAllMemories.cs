@@ -574,7 +574,7 @@ namespace DN9340_UI.SystemMemories
                                                 flag = false;
                                             }
 
-                                            if(j<=32)
+                                            if(i<=32)
                                             {
                                                 try
                                                 {
