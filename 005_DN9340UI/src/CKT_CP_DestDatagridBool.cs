@@ -8,6 +8,8 @@ namespace DN9340_UI
 	/// </summary>
 	public class CKT_CP_DestDatagridBool : DataGridBoolColumn
 	{
+		private bool m_bEditEnded = false;
+
 		/// <summary>
 		/// Edit is overridden empty, so cells of this column never enter edit mode and ignore typed
 		/// characters.
@@ -30,6 +32,19 @@ namespace DN9340_UI
 		protected override bool Commit(System.Windows.Forms.CurrencyManager dataSource, int rowNum)
 		{
 			return true;
+		}
+
+		// Mono's column starts out editing row 0, which Edit above never starts or ends, and paints
+		// that row from its empty edit state: Abort ends that edit before the first paint.
+		protected override void Paint(Graphics g, Rectangle bounds, System.Windows.Forms.CurrencyManager source, int rowNum,
+			Brush backBrush, Brush foreBrush, bool alignToRight)
+		{
+			if(!m_bEditEnded)
+			{
+				m_bEditEnded = true;
+				Abort(0);
+			}
+			base.Paint(g, bounds, source, rowNum, backBrush, foreBrush, alignToRight);
 		}
 	}
 }

@@ -367,7 +367,13 @@ namespace DN9340_UI
 
 		private void m_Unit_OnOnlineChanged(eDeviceStatus State)
 		{
+			if(InvokeRequired)
+			{
+				BeginInvoke(new CDN9340.OnlineChanged(m_Unit_OnOnlineChanged), new object[] { State });
+				return;
+			}
 			SetActivityLight(this, EventArgs.Empty);
+			AreMetersVisible(this, EventArgs.Empty);
 		}
 
 		private void m_Unit_OnUnitAddressChanged(short Address)

@@ -84,6 +84,8 @@ namespace DN9340_UI
 			graphic.OnByPassChanged += delegate { UpdateFromModel(); };
 			graphic.OnQTypeChanged += delegate { UpdateFromModel(); };
 			graphic.OnAutoGainChanged += delegate { UpdateFromModel(); };
+			graphic.OnFaderGroupChanged += delegate { UpdateFromModel(); };
+			graphic.OnRapideChange += delegate { UpdateFromModel(); };
 		}
 
 		private CDN9340GraphicEQ Graphic

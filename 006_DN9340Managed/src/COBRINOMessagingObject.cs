@@ -476,6 +476,7 @@ namespace DN9340Managed
 		    case DN9340Message.GetName:					retVal = 32; break;
 		    case DN9340Message.GetGlobalMode:
 		    case DN9340Message.GetChannelLink:
+		    case DN9340Message.GetRapideState:
 		    case DN9340Message.GetGraphicBypass:		retVal = 13; break;
 		    case DN9340Message.GetChannelText:			retVal = 38; break;
 		    case DN9340Message.GetChannel:				retVal = 222; break;
@@ -543,7 +544,6 @@ namespace DN9340Managed
 		    case DN9340Message.MsgEraseFlash:
 		    case DN9340Message.MsgRecallMemoryName:
 		    case DN9340Message.MsgSetFunctionLocks:      
-		    case DN9340Message.GetRapideState:
 		    case DN9340Message.MsgInvalidMessage:	
 			    retVal = 12; 
 			    break;

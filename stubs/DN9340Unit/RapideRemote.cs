@@ -17,6 +17,7 @@ namespace DN9340Unit
     {
         public const byte Address = 33;
         const byte SetRapideActiveChannel = 157;
+        const byte GetRapideState = 31;
         const byte GetGraphicChannel = 48;
         const byte SetGraphicLevel = 178;
         const int BlockSize = 69;       // GetGraphicChannel reply, 81 bytes less the 12 of the frame
@@ -25,6 +26,7 @@ namespace DN9340Unit
         readonly UnitServer m_Units;
         readonly UnitLink m_Link = new UnitLink();
         readonly List<NetworkStream> m_Streams = new List<NetworkStream>();
+        byte m_Channel;                 // the channel the remote has selected, 0 (A) or 1 (B)
 
         public RapideRemote(IPAddress address, int port, UnitServer units)
         {
@@ -83,7 +85,8 @@ namespace DN9340Unit
         }
 
         /// <summary>
-        /// The reply data: the band block for a GEQ request, an empty acknowledgement otherwise.
+        /// The reply data: the band block for a GEQ request, the selected channel for the state
+        /// poll, an empty acknowledgement otherwise.
         /// </summary>
         byte[] Answer(PelneVio.StackHeaderBlock request)
         {
@@ -96,6 +99,10 @@ namespace DN9340Unit
                     + " [" + BitConverter.ToString(p) + "]");
             if (request.wFunctionCode == GetGraphicChannel && p.Length >= 1)
                 return Block((byte)request.wDestAddress, p[0]);
+            if (request.wFunctionCode == SetRapideActiveChannel && p.Length >= 1)
+                m_Channel = p[0];
+            if (request.wFunctionCode == GetRapideState)
+                return new byte[] { m_Channel };
             return new byte[0];
         }
 
@@ -171,6 +178,7 @@ namespace DN9340Unit
             int sent;
             if (words[1] == "channel")
             {
+                m_Channel = ch;
                 sent = Send(SetRapideActiveChannel, ch, new byte[] { ch, 1 }, unit);
             }
             else

@@ -1,5 +1,6 @@
 // Stand-in for the host framework's error log (KTMidas.CKT_ErrorObject).
-// Records each error and writes it to the trace; never throws.
+// Records each error and writes it to the trace and to the host program's standard error;
+// never throws.
 using System;
 using System.Collections;
 using System.Diagnostics;
@@ -31,6 +32,7 @@ namespace KTMidas
         {
             lock (s_Errors) s_Errors.Add(text);
             Trace.WriteLine(text);
+            Console.Error.WriteLine(text);
         }
     }
 }

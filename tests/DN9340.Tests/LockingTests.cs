@@ -255,6 +255,9 @@ namespace DN9340.Tests
                     dlg.AddGraphic(parent.GraphicEQ(1));
                     dlg.AddGraphic(parent.GraphicEQ(2));
                 }
+                // Unit 1 linked after its graphics were registered, then its 8K raised by +1 dB.
+                units.Parents[0].Memory.LinkChannels = true;
+                units.Parents[0].GraphicEQ(1).set_Level(27, 1.0F);
                 dlg.Initialise();
                 Priv.Get<TrackBar[]>(dlg, "m_Bands")[2].Value = 60;         // 40 Hz to +6 dB
                 UnitState one = units.Server[1], two = units.Server[2];
@@ -262,6 +265,10 @@ namespace DN9340.Tests
                 Assert.True(UnitBars.Pump(() => one.Working.Channel[0][35] == 180 && one.Working.Channel[1][35] == 180
                     && two.Working.Channel[0][35] == 180 && two.Working.Channel[1][35] == 180));
                 Assert.Equal(6.0F, units.Parents[1].GraphicEQ(2).get_Level(3));
+                // The linked unit keeps its 8K (byte 59) on both channels.
+                Assert.Equal(new byte[] { 130, 130 }, new[] { one.Working.Channel[0][59], one.Working.Channel[1][59] });
+                // The open Graphic page of unit 2 channel A follows.
+                Assert.Equal(60, Priv.Get<TrackBar[]>(Priv.Get<ChannelPage[]>(units.Parents[1], "m_Pages")[3], "m_Faders")[2].Value);
             }
         }
 

@@ -115,12 +115,17 @@ namespace DN9340_UI.GlobalGraphic
 
 		/// <summary>
 		/// Sets one band on every registered graphic: the level is stored in group mode and sent
-		/// with the rest of the curve by SetGroupValues.
+		/// with the rest of the curve by SetGroupValues. A linked unit is set through channel A:
+		/// its channel B stands aside until unlinking copies A over it.
 		/// </summary>
 		private void SetBand(short Index, float Level)
 		{
 			foreach(CDN9340GraphicEQ Graphic in m_Graphics)
 			{
+				if(2 == Graphic.Number && Graphic.Channel.LinkedState)
+				{
+					continue;
+				}
 				Graphic.GroupMode = true;
 				Graphic.set_Level(Index, Level);
 				Graphic.SetGroupValues();
