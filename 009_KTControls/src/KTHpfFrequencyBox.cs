@@ -40,16 +40,15 @@ namespace KTControls
 			int indexK = str.IndexOf("K");
 			if (str == "K" || str == ".K" || str == ".") return; // 1 kHz, read by FrequencyBox_Leave
       
-			// "K" inside the text acts as the decimal point ("1K5" gives 1.5); a trailing "K"
-			// multiplies by 1000 ("2K" gives 2000).
+			// "K" inside the text acts as the decimal point of a kHz value ("1K5" gives 1500); a
+			// trailing "K" multiplies by 1000 ("2K" gives 2000).
 			if(indexK >= 0)
 			{
 				if((indexK+1) < str.Length)
 				{
 					str = str.Replace("K",".");            
-					// Inner "K" is parsed with no thousands scaling, so "1K5" gives 1.5 here and
-					// is not capped.
 					fTemp = Convert.ToSingle(str,UK_Format);
+					fTemp *= 1000;
 				}
 				else
 				{

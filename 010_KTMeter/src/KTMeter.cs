@@ -38,17 +38,26 @@ namespace KTMeter
 
             resourceName = "KTMeter.LEDOn.jpg";
 			Stream s1 = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName);
-			Bitmap bmpForground = new Bitmap(System.Drawing.Image.FromStream(s1));
+			Image img1 = System.Drawing.Image.FromStream(s1);
+			Bitmap bmpForground = new Bitmap(img1);
+			img1.Dispose();
+			s1.Close();
 			Picture.Image = bmpForground;
 
 			resourceName = "KTMeter.LEDOff.jpg";
 			Stream s3 = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName);
-			Bitmap bmpMask = new Bitmap(System.Drawing.Image.FromStream(s3));
+			Image img3 = System.Drawing.Image.FromStream(s3);
+			Bitmap bmpMask = new Bitmap(img3);
+			img3.Dispose();
+			s3.Close();
 			PictureMask.Image = bmpMask;
             
             resourceName = "KTMeter.LEDClipOff.jpg";
             Stream s4 = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName);
-            Bitmap bmpClip = new Bitmap(System.Drawing.Image.FromStream(s4));
+            Image img4 = System.Drawing.Image.FromStream(s4);
+            Bitmap bmpClip = new Bitmap(img4);
+            img4.Dispose();
+            s4.Close();
             ClipPicture.Image = bmpClip;
 		}
 
@@ -137,7 +146,7 @@ namespace KTMeter
 
         /// <summary>
         /// Loads a new bitmap from resources on every set, so setting it often means loading it
-        /// often.
+        /// often; the bitmap it replaces is disposed.
         /// </summary>
         public bool Clip
         {
@@ -155,8 +164,13 @@ namespace KTMeter
                     resourceName = "KTMeter.LEDClipOff.jpg";
                 }
                 Stream s3 = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName);
-                Bitmap bmpClip = new Bitmap(System.Drawing.Image.FromStream(s3));
+                Image img = System.Drawing.Image.FromStream(s3);
+                Bitmap bmpClip = new Bitmap(img);
+                img.Dispose();
+                s3.Close();
+                Image old = ClipPicture.Image;
                 ClipPicture.Image = bmpClip;
+                old.Dispose();
             }
         }
 

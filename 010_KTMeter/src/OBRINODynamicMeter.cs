@@ -42,12 +42,18 @@ namespace KTMeter
 
             resourceName = "KTMeter.GRMeterOn.jpg";
             Stream s1 = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName);
-            Bitmap bmpForground = new Bitmap(System.Drawing.Image.FromStream(s1));
+            Image img1 = System.Drawing.Image.FromStream(s1);
+            Bitmap bmpForground = new Bitmap(img1);
+            img1.Dispose();
+            s1.Close();
             Picture.Image = bmpForground;
 
             resourceName = "KTMeter.GRMeterOff.jpg";
             Stream s3 = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName);
-            Bitmap bmpMask = new Bitmap(System.Drawing.Image.FromStream(s3));
+            Image img3 = System.Drawing.Image.FromStream(s3);
+            Bitmap bmpMask = new Bitmap(img3);
+            img3.Dispose();
+            s3.Close();
             PictureMask.Image = bmpMask;
         }
 
@@ -174,7 +180,7 @@ namespace KTMeter
 
         /// <summary>
         /// Grows the mask in steps of 10 until it reaches 50, the height shown for step 0.
-        /// m_PrevSegments is left unchanged.
+        /// m_PrevSegments goes back to 0, so no fall-back starts from the old step.
         /// </summary>
         public void TurnMeterOff()
         {
@@ -182,6 +188,7 @@ namespace KTMeter
             {
                 PictureMask.Height = PictureMask.Height + 10;
             }
+            m_PrevSegments = 0;
         }
 		private void InitializeComponent() 
 		{

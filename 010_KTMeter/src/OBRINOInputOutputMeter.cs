@@ -145,7 +145,7 @@ namespace KTMeter
             this.SuspendLayout();
             Picture.Size = new System.Drawing.Size(18, 100);
             PictureMask.Size = new System.Drawing.Size(18, 100);
-            this.PictureMask.Resize += new System.EventHandler(this.PictureMask_Resize);
+            this.Resize += new System.EventHandler(this.PictureMask_Resize);
 
             Controls.AddRange(new System.Windows.Forms.Control[] {
                                                                  this.ClipPicture,
@@ -158,7 +158,7 @@ namespace KTMeter
         }
 
         /// <summary>
-        /// Hooked to the mask's own Resize, so any height set here raises this event again.
+        /// Hooked to the meter's Resize: the bar and mask fill the height left below the clip light.
         /// </summary>
         private void PictureMask_Resize(object sender, System.EventArgs e)
         {
@@ -170,7 +170,7 @@ namespace KTMeter
 
         /// <summary>
         /// Grows the mask past the lit bar in steps of 10 until it reaches at least 120, then turns
-        /// off the clip light. m_PrevSegments is left unchanged.
+        /// off the clip light. m_PrevSegments goes back to 0, so no fall-back starts from the old step.
         /// </summary>
         public void TurnMeterOff()
         {
@@ -178,6 +178,7 @@ namespace KTMeter
             {
                 PictureMask.Height = PictureMask.Height + 10;
             }
+            m_PrevSegments = 0;
             Clip = false;
             this.Invalidate();
         }

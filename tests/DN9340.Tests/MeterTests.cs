@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Windows.Forms;
 using KTMeter;
@@ -12,6 +13,7 @@ namespace DN9340.Tests
         {
             public int SetLevel(int level) { LevelChanged(level); return PictureMask.Height; }
             public Color ClipColour { get { return ((Bitmap) ClipPicture.Image).GetPixel(8, 5); } }
+            public Image ClipImage { get { return ClipPicture.Image; } }
         }
 
         [Fact]
@@ -47,11 +49,13 @@ namespace DN9340.Tests
         {
             Meter meter = new Meter();
             Color off = meter.ClipColour;
+            Image replaced = meter.ClipImage;
             meter.Clip = true;
             Color on = meter.ClipColour;
             meter.Clip = false;
             Assert.NotEqual(off, on);
             Assert.Equal(off, meter.ClipColour);
+            Assert.Throws<ArgumentException>(() => replaced.Width);   // the replaced bitmap is disposed
         }
 
         [Theory]
