@@ -511,9 +511,9 @@ namespace VslideLib
             try
             {
                 // m_aEventSinkHelpers is null before the first add_ call and after the last
-                // handler is removed, so calling a remove_ method in either state throws a
-                // NullReferenceException.
-                int count = this.m_aEventSinkHelpers.Count;
+                // handler is removed; a remove_ call in either state finds no helper and does
+                // nothing.
+                int count = (this.m_aEventSinkHelpers == null) ? 0 : this.m_aEventSinkHelpers.Count;
                 for (int i = 0; i < count; i++)
                 {
                     _DVslideEvents_SinkHelper helper = (_DVslideEvents_SinkHelper) this.m_aEventSinkHelpers[i];
@@ -549,7 +549,7 @@ namespace VslideLib
             Monitor.Enter(this);
             try
             {
-                int count = this.m_aEventSinkHelpers.Count;
+                int count = (this.m_aEventSinkHelpers == null) ? 0 : this.m_aEventSinkHelpers.Count;
                 for (int i = 0; i < count; i++)
                 {
                     _DVslideEvents_SinkHelper helper = (_DVslideEvents_SinkHelper) this.m_aEventSinkHelpers[i];
@@ -578,7 +578,7 @@ namespace VslideLib
             Monitor.Enter(this);
             try
             {
-                int count = this.m_aEventSinkHelpers.Count;
+                int count = (this.m_aEventSinkHelpers == null) ? 0 : this.m_aEventSinkHelpers.Count;
                 for (int i = 0; i < count; i++)
                 {
                     _DVslideEvents_SinkHelper helper = (_DVslideEvents_SinkHelper) this.m_aEventSinkHelpers[i];
@@ -607,7 +607,7 @@ namespace VslideLib
             Monitor.Enter(this);
             try
             {
-                int count = this.m_aEventSinkHelpers.Count;
+                int count = (this.m_aEventSinkHelpers == null) ? 0 : this.m_aEventSinkHelpers.Count;
                 for (int i = 0; i < count; i++)
                 {
                     _DVslideEvents_SinkHelper helper = (_DVslideEvents_SinkHelper) this.m_aEventSinkHelpers[i];
@@ -636,7 +636,7 @@ namespace VslideLib
             Monitor.Enter(this);
             try
             {
-                int count = this.m_aEventSinkHelpers.Count;
+                int count = (this.m_aEventSinkHelpers == null) ? 0 : this.m_aEventSinkHelpers.Count;
                 for (int i = 0; i < count; i++)
                 {
                     _DVslideEvents_SinkHelper helper = (_DVslideEvents_SinkHelper) this.m_aEventSinkHelpers[i];
@@ -665,7 +665,7 @@ namespace VslideLib
             Monitor.Enter(this);
             try
             {
-                int count = this.m_aEventSinkHelpers.Count;
+                int count = (this.m_aEventSinkHelpers == null) ? 0 : this.m_aEventSinkHelpers.Count;
                 for (int i = 0; i < count; i++)
                 {
                     _DVslideEvents_SinkHelper helper = (_DVslideEvents_SinkHelper) this.m_aEventSinkHelpers[i];
@@ -694,7 +694,7 @@ namespace VslideLib
             Monitor.Enter(this);
             try
             {
-                int count = this.m_aEventSinkHelpers.Count;
+                int count = (this.m_aEventSinkHelpers == null) ? 0 : this.m_aEventSinkHelpers.Count;
                 for (int i = 0; i < count; i++)
                 {
                     _DVslideEvents_SinkHelper helper = (_DVslideEvents_SinkHelper) this.m_aEventSinkHelpers[i];
@@ -723,7 +723,7 @@ namespace VslideLib
             Monitor.Enter(this);
             try
             {
-                int count = this.m_aEventSinkHelpers.Count;
+                int count = (this.m_aEventSinkHelpers == null) ? 0 : this.m_aEventSinkHelpers.Count;
                 for (int i = 0; i < count; i++)
                 {
                     _DVslideEvents_SinkHelper helper = (_DVslideEvents_SinkHelper) this.m_aEventSinkHelpers[i];

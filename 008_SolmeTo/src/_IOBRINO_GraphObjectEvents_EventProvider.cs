@@ -62,7 +62,7 @@ namespace SolmeTo
             {
                 // The count is read before the loop, and the loop stops right after a removal, so
                 // removing an entry never shifts the indexes of entries still to be checked.
-                int tmp = m_aEventSinkHelpers.Count;
+                int tmp = ((m_aEventSinkHelpers == null) ? 0 : m_aEventSinkHelpers.Count);
                 for (int i = 0; (i < tmp); i = (i + 1))
                 {
                     _IOBRINO_GraphObjectEvents_SinkHelper tmp2 = ((_IOBRINO_GraphObjectEvents_SinkHelper)(m_aEventSinkHelpers[i]));
@@ -78,8 +78,7 @@ namespace SolmeTo
                             break;
                         }
                         // Releasing the connection point and nulling the list makes the next add
-                        // go through Init again. Until then, calling any remove reads Count on a
-                        // null list and throws.
+                        // go through Init again. Until then, a remove finds no sink and does nothing.
                         System.Runtime.InteropServices.Marshal.ReleaseComObject(m_ConnectionPoint);
                         m_ConnectionPoint = null;
                         m_aEventSinkHelpers = null;
@@ -110,7 +109,7 @@ namespace SolmeTo
         {
             lock (this)
             {
-                int tmp = m_aEventSinkHelpers.Count;
+                int tmp = ((m_aEventSinkHelpers == null) ? 0 : m_aEventSinkHelpers.Count);
                 for (int i = 0; (i < tmp); i = (i + 1))
                 {
                     _IOBRINO_GraphObjectEvents_SinkHelper tmp2 = ((_IOBRINO_GraphObjectEvents_SinkHelper)(m_aEventSinkHelpers[i]));
@@ -153,7 +152,7 @@ namespace SolmeTo
         {
             lock (this)
             {
-                int tmp = m_aEventSinkHelpers.Count;
+                int tmp = ((m_aEventSinkHelpers == null) ? 0 : m_aEventSinkHelpers.Count);
                 for (int i = 0; (i < tmp); i = (i + 1))
                 {
                     _IOBRINO_GraphObjectEvents_SinkHelper tmp2 = ((_IOBRINO_GraphObjectEvents_SinkHelper)(m_aEventSinkHelpers[i]));
@@ -196,7 +195,7 @@ namespace SolmeTo
         {
             lock (this)
             {
-                int tmp = m_aEventSinkHelpers.Count;
+                int tmp = ((m_aEventSinkHelpers == null) ? 0 : m_aEventSinkHelpers.Count);
                 for (int i = 0; (i < tmp); i = (i + 1))
                 {
                     _IOBRINO_GraphObjectEvents_SinkHelper tmp2 = ((_IOBRINO_GraphObjectEvents_SinkHelper)(m_aEventSinkHelpers[i]));
@@ -239,7 +238,7 @@ namespace SolmeTo
         {
             lock (this)
             {
-                int tmp = m_aEventSinkHelpers.Count;
+                int tmp = ((m_aEventSinkHelpers == null) ? 0 : m_aEventSinkHelpers.Count);
                 for (int i = 0; (i < tmp); i = (i + 1))
                 {
                     _IOBRINO_GraphObjectEvents_SinkHelper tmp2 = ((_IOBRINO_GraphObjectEvents_SinkHelper)(m_aEventSinkHelpers[i]));
@@ -282,7 +281,7 @@ namespace SolmeTo
         {
             lock (this)
             {
-                int tmp = m_aEventSinkHelpers.Count;
+                int tmp = ((m_aEventSinkHelpers == null) ? 0 : m_aEventSinkHelpers.Count);
                 for (int i = 0; (i < tmp); i = (i + 1))
                 {
                     _IOBRINO_GraphObjectEvents_SinkHelper tmp2 = ((_IOBRINO_GraphObjectEvents_SinkHelper)(m_aEventSinkHelpers[i]));

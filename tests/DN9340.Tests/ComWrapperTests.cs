@@ -110,6 +110,7 @@ namespace DN9340.Tests
             var got = new List<string>();
             SolmeTo._IOBRINO_GraphObjectEvents_FilterGainChangedEventHandler first = (c, t, b, g) => got.Add("gain " + c + " " + t + " " + b + " " + g);
             SolmeTo._IOBRINO_GraphObjectEvents_MultiBandGraphicEQChangeEventHandler second = (c, b, g) => got.Add("bands " + c + " " + ((short[]) b)[1] + " " + ((float[]) g)[1]);
+            events.FilterGainChanged -= first;   // nothing added yet: does nothing
             events.FilterGainChanged += first;
             events.MultiBandGraphicEQChange += second;
             foreach (SolmeTo._IOBRINO_GraphObjectEvents sink in ocx.Sinks.Values) sink.FilterGainChanged(1, 3, 2, -4.5f);
