@@ -54,9 +54,9 @@ namespace EthernetCommsAddIn
 		public  KTMidas.IKT_ManagedPortConfiguration Clone()
 		{
 			CKT_EthernetDevicePortSettings o = new CKT_EthernetDevicePortSettings();
-			// The clone receives the same array reference, so a byte changed through one object is
-			// seen by the other.
-			o.Address = Address;
+			// The clone gets its own copy of the address, so a byte changed through one object is
+			// not seen by the other.
+			o.Address = (byte[])Address.Clone();
 			o.PortNumber = PortNumber;
             o.Echo = Echo;
 

@@ -529,9 +529,9 @@ namespace EthernetCommsAddIn
 				else	{
 
 					for ( int i=0 ; i < m_cbEthernetPorts.Items.Count ; i++ )	{
-						// The first item whose text contains the address string is selected. It
-						// need not be an exact match.
-						if (m_cbEthernetPorts.Items[i].ToString().IndexOf(Add) > -1 ) {
+						// The first item that is the address itself, or the address followed by
+						// its unit's name, is selected.
+						if ((m_cbEthernetPorts.Items[i].ToString() + " ").StartsWith(Add + " ")) {
 							m_cbEthernetPorts.SelectedIndex = m_cbEthernetPorts.Items.IndexOf(m_cbEthernetPorts.Items[i]);
 							bInSearch	=	true;
 							break;

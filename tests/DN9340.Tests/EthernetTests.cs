@@ -95,6 +95,23 @@ namespace DN9340.Tests
             }
         }
 
+        // An address stored in the settings that is part of a listed one (27.0.0.1 in 127.0.0.1)
+        // is not taken for it when the dialog opens.
+        [Fact]
+        public void StoredAddressInsideAListedOneIsKeptAndShownMissing()
+        {
+            Host.CommsManager comms = new Host.CommsManager();
+            CKT_EthernetDeviceType type = Registered(comms);
+            type.Address = new byte[] { 27, 0, 0, 1 };
+            using (Host.CommsDialog dialog = new Host.CommsDialog(comms))
+            {
+                dialog.Show();
+                Assert.Equal(new byte[] { 27, 0, 0, 1 }, type.Address);
+                Assert.Equal("Resource Missing (27.0.0.1) Off", type.CommsSettings);
+                dialog.Close();
+            }
+        }
+
         private static string Xml(Func<XmlWriter, bool> write)
         {
             StringWriter text = new StringWriter();
