@@ -72,6 +72,10 @@ namespace PelneVio {
                 if ( OnlineEvent != null )
                     OnlineEvent.Set ();
                 base.Dispose ();
+                // The service thread is done with the online event by now, so its handle is closed.
+                if ( OnlineEvent != null )
+                    OnlineEvent.Close ();
+                OnlineEvent = null;
                 }
             catch ( Exception e ) {
                 // Errors during teardown are only logged, so Dispose never throws to the caller.

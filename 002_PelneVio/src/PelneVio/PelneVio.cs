@@ -161,7 +161,9 @@ namespace PelneVio
 			{
 				if(null != m_MsgStack)
 				{
+					Monitor.Enter(m_MsgStack);
 					m_MsgStack.Clear();
+					Monitor.Exit(m_MsgStack);
 				}
 
 				// Signal the service thread to exit and wait up to 500 ms for it to confirm,
@@ -282,7 +284,8 @@ namespace PelneVio
 		public bool Close()
 		{
 			bool ret = true;
-			Monitor.Enter(this);
+			// The queue's own lock, the one the service thread and Send take.
+			Monitor.Enter(m_MsgStack);
 			// Pending messages are discarded before the port is closed.
 			if(null != m_MsgStack)
 			{
@@ -293,7 +296,7 @@ namespace PelneVio
 			{
 				ret = m_Port.Close();
 			}
-			Monitor.Exit(this);
+			Monitor.Exit(m_MsgStack);
 			return ret;
 		}
 
@@ -533,7 +536,7 @@ namespace PelneVio
 		{
 			int i;
 			bool bRet = false;
-			Monitor.Enter(this);
+			Monitor.Enter(m_MsgStack);
 			Debug.Assert(null != m_MsgStack);
 			if(0 < m_MsgStack.Count)
 			{
@@ -548,7 +551,7 @@ namespace PelneVio
 					}
 				}
 			}
-			Monitor.Exit(this);
+			Monitor.Exit(m_MsgStack);
 			return bRet;
 		}
 
@@ -682,7 +685,7 @@ namespace PelneVio
             try
             { 
                 // A zero timeout only polls the exit event. Once shutdown has been signalled,
-                // nothing more is queued, yet the method still reports success.
+                // nothing more is queued and false is returned.
                 bool bRet = m_hMsgThreadExitEvent.WaitOne(0,false);
                 if(false == bRet)
 			    {
@@ -713,6 +716,13 @@ namespace PelneVio
 					    AddHelper(-1, pKT_StackFrame, pHeaderBlock, bAckRequired, bRetryOnFail);
 				    }
 			    }
+                else
+                {
+                    // The poll took the exit signal from the auto-reset event; it is put back
+                    // for the service thread.
+                    m_hMsgThreadExitEvent.Set();
+                    ret = false;
+                }
             }
             catch (Exception e1)
             {
@@ -723,9 +733,7 @@ namespace PelneVio
                 if(bEntered)
                     Monitor.Exit(m_MsgStack);
             }
-            // Always true, so callers cannot tell whether the message was queued, replaced or
-            // dropped.
-            return true;
+            return ret;
 		}
 
         private void AddHelper(int nIndex, KT_StackFrame pKT_StackFrame, StackHeaderBlock pHeaderBlock, [MarshalAs(UnmanagedType.I1)]  bool  bAckRequired, [MarshalAs(UnmanagedType.I1)]  bool  bRetryOnFail)
