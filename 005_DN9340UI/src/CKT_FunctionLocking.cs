@@ -78,8 +78,8 @@ namespace DN9340_UI
 							m_MasterUnit = NavBar.TargetUnit;
 							NavBar.TargetUnit.MasterUnit = true;
 							m_PassWord = m_MasterUnit.Password;
-							byte flags = m_MasterUnit.FunctionLocks;
-							InitLock(flags);
+							m_LockFlags = m_MasterUnit.FunctionLocks;
+							InitLock(m_LockFlags);
 							break;
 						}
 					}
@@ -394,15 +394,17 @@ namespace DN9340_UI
 		}
 		
 		/// <summary>
-		/// Checks the entered password.
+		/// Checks the entered password. The reset code is the host's PasswordResetCode setting;
+		/// without one, no entry resets the password.
 		/// </summary>
 		private void EnterPassword()
 		{
+			string ResetCode = System.Configuration.ConfigurationManager.AppSettings["PasswordResetCode"];
 			if(txtPassword.Text == m_MasterUnit.Password)
 			{
 				PasswordAccepted();
 			}
-			else if("DN9340UN" == txtPassword.Text)
+			else if(!string.IsNullOrEmpty(ResetCode) && ResetCode == txtPassword.Text)
 			{
 				// Reset the password
 				foreach(DN9340NavBar navbar in m_NavBarList)

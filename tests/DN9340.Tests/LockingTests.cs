@@ -162,7 +162,7 @@ namespace DN9340.Tests
         [Theory]
         [InlineData("SECRET", true, "SECRET")]
         [InlineData("WRONG", false, "SECRET")]
-        [InlineData("DN9340UN", true, "PASSWORD")]
+        [InlineData("DN9340UN", false, "SECRET")]    // no reset code without the host's setting
         public void PasswordCheckOpensTheLocks(string entered, bool accepted, string passwordAfter)
         {
             using (UnitBars units = new UnitBars(2))
