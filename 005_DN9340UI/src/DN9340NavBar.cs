@@ -34,15 +34,22 @@ namespace DN9340_UI
             //The CDN9340Channel is going to be set by the parent page so set to null
             m_ParentForm = null;
 
-            //Load the status images
+            //Load the status images. Each is copied into its own bitmap, so the stream and the
+            //image read from it are disposed straight after.
             Stream image = Assembly.GetExecutingAssembly().GetManifestResourceStream("DN9340_UI.status online.bmp");
-            m_OnlineImage = new System.Drawing.Bitmap(System.Drawing.Image.FromStream(image));
+            using (image)
+            using (System.Drawing.Image temp = System.Drawing.Image.FromStream(image))
+                m_OnlineImage = new System.Drawing.Bitmap(temp);
 
             image = Assembly.GetExecutingAssembly().GetManifestResourceStream("DN9340_UI.status offline.bmp");
-            m_OfflineImage = new System.Drawing.Bitmap(System.Drawing.Image.FromStream(image));
+            using (image)
+            using (System.Drawing.Image temp = System.Drawing.Image.FromStream(image))
+                m_OfflineImage = new System.Drawing.Bitmap(temp);
 
             image = Assembly.GetExecutingAssembly().GetManifestResourceStream("DN9340_UI.status unavailable.bmp");
-            m_UnavailableImage = new System.Drawing.Bitmap(System.Drawing.Image.FromStream(image));
+            using (image)
+            using (System.Drawing.Image temp = System.Drawing.Image.FromStream(image))
+                m_UnavailableImage = new System.Drawing.Bitmap(temp);
 
             //I load these images as data streams instead of through resources
             //because I need to set a specific resolution to mkae them scale properly
@@ -52,7 +59,9 @@ namespace DN9340_UI
             // FromStream throws on a null stream.
             if (image != null)
             {
-                m_MuteOnImage = new System.Drawing.Bitmap(System.Drawing.Image.FromStream(image));
+                using (image)
+                using (System.Drawing.Image temp = System.Drawing.Image.FromStream(image))
+                    m_MuteOnImage = new System.Drawing.Bitmap(temp);
                 // Fixing the resolution at 96 dpi keeps the PNGs from being scaled by their own
                 // stored dpi when drawn as the button background.
                 m_MuteOnImage.SetResolution(96, 96);
@@ -61,7 +70,9 @@ namespace DN9340_UI
             image = Assembly.GetExecutingAssembly().GetManifestResourceStream("DN9340_UI.Images.MuteOff.png");
             if (image != null)
             {
-                m_MuteOffImage = new System.Drawing.Bitmap(System.Drawing.Image.FromStream(image));
+                using (image)
+                using (System.Drawing.Image temp = System.Drawing.Image.FromStream(image))
+                    m_MuteOffImage = new System.Drawing.Bitmap(temp);
                 m_MuteOffImage.SetResolution(96, 96);
             }
             // The mute state is shown only by the background image, so any designer text is
@@ -90,6 +101,18 @@ namespace DN9340_UI
                 {
                     m_UnavailableImage.Dispose();
                     m_UnavailableImage = null;
+                }
+
+                if(m_MuteOnImage != null)
+                {
+                    m_MuteOnImage.Dispose();
+                    m_MuteOnImage = null;
+                }
+
+                if(m_MuteOffImage != null)
+                {
+                    m_MuteOffImage.Dispose();
+                    m_MuteOffImage = null;
                 }
 
                 if (m_Channel != null)

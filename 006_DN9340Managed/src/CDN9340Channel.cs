@@ -448,7 +448,7 @@ namespace DN9340Managed
 
                 System.Text.Encoding ae = System.Text.Encoding.ASCII;
                 byte[] b = ae.GetBytes(tbuf);
-                Buffer.BlockCopy(b, 0, aDummyLongName, 1, b.Length);
+                Buffer.BlockCopy(b, 0, aDummyLongName, 1, Math.Min(b.Length, 20));
 
                 if (nLongLen < 20)
                 {

@@ -80,6 +80,20 @@ namespace DN9340.Tests
             }
         }
 
+        [Fact]
+        public void AutoSoloDataKeepsEachNameInItsField()
+        {
+            CKT_AutoSoloChannel channel = Channel(3, 2, 2, 4);     // Input 5
+            channel.LongName = "Lead Vocal Mic Left";
+            channel.ShortName = "VOCALS1";
+
+            byte[] data = channel.AutoSoloData;
+
+            Assert.Equal("Chan  3B:Lead Vocal M", System.Text.Encoding.ASCII.GetString(data, 1, 21));
+            Assert.Equal("VOCA", System.Text.Encoding.ASCII.GetString(data, 22, 4));
+            Assert.Equal(new byte[] { 1, 5 }, new[] { data[26], data[27] });
+        }
+
         [Theory]
         [InlineData(new byte[] { 0x10, 0x20, 207 }, true)]
         [InlineData(new byte[] { 200, 100, 211 }, true)]
@@ -121,6 +135,31 @@ namespace DN9340.Tests
                 Assert.Equal(code, channel.ConsoleCode);
         }
     
+        [Fact]
+        public void LongChannelNameReachesTheUnitWithTheRapideWatching()
+        {
+            UnitState state = new UnitState(3, 0, "Unit 3");
+            UnitServer units = new UnitServer(IPAddress.Loopback, 0, new[] { state });
+            units.Start();
+            CDN9340 unit = TestUnits.Connect(TestUnits.Socket(units.Port), 3);
+            CKT_Rapide rapide = new CKT_Rapide();
+            try
+            {
+                rapide.AddGraphic(3, 2, unit.Memory.Channel(2).GraphicEQ);
+
+                unit.Memory.Channel(2).LongName = "Lead Vocal Mic Left";
+
+                // The frame holds the prefix and the first 11 characters of the name.
+                Assert.Equal("Chan  3B:Lead Vocal ", System.Text.Encoding.ASCII.GetString(state.Working.Text[1], 1, 20));
+            }
+            finally
+            {
+                rapide.Dispose();
+                unit.Dispose();
+                units.Stop();
+            }
+        }
+
         [Fact]
         public void ResyncActivatesTheLowestChannelZeroBased()
         {

@@ -151,21 +151,17 @@ namespace DN9340_UI.AutoSoloPage
 
                 temp[0] = (byte)LogicalChannel;
 
-                // The long name is written from byte 1 on with no length check. A full long name
-                // over 27 characters runs past the end of the array and throws
-                // IndexOutOfRangeException.
+                // The full long name is written from byte 1 on and cut at byte 21.
                 char[] TempLongName = FullLongName.ToCharArray();
-                for (int i = 0; i < TempLongName.Length; ++i)
+                for (int i = 0; i < TempLongName.Length && i < 21; ++i)
                 {
                     // Each char is cut to its low byte, so characters beyond 0xFF are not kept.
                     temp[i + 1] = (byte)TempLongName[i];
                 }
 
-                // The short name is written from byte 22 on. A short name over 4 characters
-                // overwrites bytes 26 and 27, and one over 6 characters throws
-                // IndexOutOfRangeException.
+                // The short name is written from byte 22 on and cut at byte 25.
                 char[] TempShortName = ShortName.ToCharArray();
-                for (int i = 0; i < TempShortName.Length; ++i)
+                for (int i = 0; i < TempShortName.Length && i < 4; ++i)
                 {
                     temp[i + 22] = (byte)TempShortName[i];
                 }
@@ -488,11 +484,11 @@ namespace DN9340_UI.AutoSoloPage
                         if (-1 != ListIndex)
                         {
                             m_UnitCode = ((Int16[])((object[])CKT_AutoSolo_Common.ShortSourceValueList[(int)m_CurrentConsoleType])[m_SoloSource])[ListIndex];
+                            // The value index follows the value to its place on the new console.
+                            m_iValue = ListIndex;
 
                             try
                             {
-                                // This passes the stored m_iValue and not the ListIndex just found
-                                // on the new console.
                                 CKT_AutoSolo_Common.GenerateSendArray((int)m_CurrentConsoleType, m_SoloSource, m_iValue, ref m_ConsoleCode);
                             }
                             catch (Exception excep)
