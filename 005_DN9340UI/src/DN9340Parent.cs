@@ -309,11 +309,12 @@ namespace DN9340_UI
 		}
 
 		/// <summary>
-		/// Switches the meters and activity light off while the memory dialogs work.
+		/// Switches the meter lights off while the memory and copy dialogs work. Metering itself
+		/// is left as it is, so the meters light again with the unit's next meter packet.
 		/// </summary>
 		private void DeactivateMeLights()
 		{
-			m_Unit.Metering = false;
+			ChannelPage.MetersOff(m_Pages);
 		}
 
 		#endregion

@@ -77,5 +77,21 @@ namespace DN9340.Tests
                 Assert.Equal(0.0F, units.Parents[0].Memory.Channel(1).Gain, 3);
             }
         }
+
+        // The memory dialog switches the unit's meter lights off while it works; the unit window
+        // shows its meters again once the recall is done.
+        [Fact]
+        public void RecallLeavesTheUnitMetering()
+        {
+            using (UnitBars units = new UnitBars(1, true))
+            using (CKT_SystemMemories dlg = Open(units))
+            {
+                Assert.True(units.Parents[0].Unit.Metering);
+                Priv.Call(dlg, "m_btSR_RecallMemory_Click", null, EventArgs.Empty);
+                Assert.True(UnitBars.Pump(() => Status(dlg) == "Finished", 15000));
+                UnitBars.Pump(() => false, 500);
+                Assert.True(units.Parents[0].Unit.Metering);
+            }
+        }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Threading;
 using System.Windows.Forms;
 using DN9340Managed;
+using KTMidas;
 
 
 namespace DN9340_UI.SystemMemories
@@ -299,9 +300,6 @@ namespace DN9340_UI.SystemMemories
                                         sReportMessage = "Failed to Write All Memories"+sErrorMessage;
                                     }
 
-                                    // start metering again
-                                    RalralixUnit.NavBar.TargetUnit.Metering = true;
-
                                 }
                                 catch
                                 {
@@ -318,6 +316,8 @@ namespace DN9340_UI.SystemMemories
                                         bSetChannelA = false;
                                         RalralixUnit.NavBar.TargetForm.BeginInvoke(RalralixUnit.NavBar.TargetForm.m_DelegateSetChannelA);
                                     }
+                                    // start metering again
+                                    RalralixUnit.NavBar.TargetUnit.Metering = true;
                                 }
                             }
                             // This is the outcome shown in the grid. A unit that was not online
@@ -413,8 +413,9 @@ namespace DN9340_UI.SystemMemories
                     }
                 }
             }
-            catch(Exception)
+            catch(Exception ex)
             {
+                CKT_ErrorObject.AddError(KT_ErrorSeverity.ESMajor, ex.Message, "Writing All Memories");
             }
             finally
             {
@@ -574,7 +575,7 @@ namespace DN9340_UI.SystemMemories
                                                 flag = false;
                                             }
 
-                                            if(i<=32)
+                                            if(flag && j<=32)
                                             {
                                                 try
                                                 {
@@ -691,9 +692,7 @@ namespace DN9340_UI.SystemMemories
                                     }
 
                                     RalralixUnit.NavBar.TargetUnit.Metering = true;
-                                    // This is called directly on the worker thread, not through
-                                    // BeginInvoke like the other light updates.
-                                    RalralixUnit.NavBar.TargetForm.m_DelegateDeactivateMeLights();
+                                    RalralixUnit.NavBar.TargetForm.BeginInvoke(RalralixUnit.NavBar.TargetForm.m_DelegateDeactivateMeLights);
                                 }
                                 RalralixUnit.Comment = sReportMessage;
                                 frmParent.BeginInvoke(frmParent.m_DelegateUpdateRWUnitProgress);
@@ -769,8 +768,9 @@ namespace DN9340_UI.SystemMemories
                     }
                 }
             }
-            catch(Exception)
+            catch(Exception ex)
             {
+                CKT_ErrorObject.AddError(KT_ErrorSeverity.ESMajor, ex.Message, "Reading All Memories");
             }
             finally
             {

@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using PelneVio;
+using KTMidas;
 
 namespace DN9340_UI.SystemMemories
 {
@@ -194,9 +195,7 @@ namespace DN9340_UI.SystemMemories
                                         sComment = "Failed to transfer data";
                                     }
 
-                                    // Called directly on this worker thread, unlike the
-                                    // BeginInvoke calls to the same delegate before and after it.
-                                    TheChannel.NavBar.TargetForm.m_DelegateDeactivateMeLights();
+                                    TheChannel.NavBar.TargetForm.BeginInvoke(TheChannel.NavBar.TargetForm.m_DelegateDeactivateMeLights, null);
                                 }
                                 catch (Exception)
                                 {
@@ -287,8 +286,9 @@ namespace DN9340_UI.SystemMemories
                     }
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                CKT_ErrorObject.AddError(KT_ErrorSeverity.ESMajor, ex.Message, "Recalling Memory");
             }
             finally
             {
@@ -501,8 +501,9 @@ namespace DN9340_UI.SystemMemories
                     }
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                CKT_ErrorObject.AddError(KT_ErrorSeverity.ESMajor, ex.Message, "Storing Memory");
             }
             finally
             {

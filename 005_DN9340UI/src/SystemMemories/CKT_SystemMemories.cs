@@ -99,6 +99,10 @@ namespace DN9340_UI.SystemMemories
 		private System.Threading.Thread				m_WorkerThread;
 
 		private bool								m_bProcessing = false;
+		/// <summary>
+		/// The memory list's selection, read on the UI thread when Recall or Store is clicked.
+		/// </summary>
+		private int									m_SelectedMemory;
 
 		public CKT_SystemMemories( ArrayList NavBarList )
 		{
@@ -773,6 +777,8 @@ namespace DN9340_UI.SystemMemories
 			// Checking this fires m_rbGetAll_CheckedChanged. That sets the sync option to
 			// ID_GETALL, replacing the ID_SETALL field default.
 			m_rbGetAll.Checked = true;
+
+			UpdateReadWriteButtons();
 		}
 
 		private void InitialiseReadWriteDatagrid()
@@ -1261,6 +1267,7 @@ namespace DN9340_UI.SystemMemories
 			m_EventStopThread.Reset();
 			m_EventThreadStopped.Reset();
 
+			m_SelectedMemory = m_cbSR_MemoryList.SelectedIndex;
 			m_WorkerThread = new Thread( new ThreadStart( WorkerThreadRecallMemory ) );
             
 			m_WorkerThread.Name = "Recalling Helix Memory";
@@ -1273,9 +1280,9 @@ namespace DN9340_UI.SystemMemories
 		void WorkerThreadRecallMemory()
 		{
 			m_RecallMemory = new CKT_RecallStoreMemory( m_EventStopThread, m_EventThreadStopped );
-			// The selected index and sync option are read when the worker starts and passed to the
-			// recall object along with this form for callbacks.
-			m_RecallMemory.RecallMemory( m_cbSR_MemoryList.SelectedIndex, ref m_arrSR_UnitList, m_SyncOption, this );
+			// The selected index, read when Recall was clicked, and the sync option are passed to
+			// the recall object along with this form for callbacks.
+			m_RecallMemory.RecallMemory( m_SelectedMemory, ref m_arrSR_UnitList, m_SyncOption, this );
 		}
 
 		private void InitialiseSRProgressBar()
@@ -1307,7 +1314,7 @@ namespace DN9340_UI.SystemMemories
 			m_RecallMemory = new CKT_RecallStoreMemory( m_EventStopThread, m_EventThreadStopped );
 			// Store uses the same index numbering as recall, limited to user memories by
 			// UpdateStoreRecallButtons.
-			m_RecallMemory.StoreMemory( m_cbSR_MemoryList.SelectedIndex, m_arrSR_UnitList, m_SyncOption, this );
+			m_RecallMemory.StoreMemory( m_SelectedMemory, m_arrSR_UnitList, m_SyncOption, this );
 		}
 
 		private void m_btSR_StoreMemory_Click(object sender, System.EventArgs e)
@@ -1347,6 +1354,7 @@ namespace DN9340_UI.SystemMemories
 			m_EventStopThread.Reset();
 			m_EventThreadStopped.Reset();
 
+			m_SelectedMemory = m_cbSR_MemoryList.SelectedIndex;
 			m_WorkerThread = new Thread( new ThreadStart( WorkerThreadStoreMemory ) );
             
 			m_WorkerThread.Name = "Storing Helix Memory";

@@ -4,8 +4,8 @@ namespace DN9340_UI.SystemMemories
 {
 		/// <summary>
 		/// Orders unit rows by the address of their nav bar, then by channel number within one
-		/// address. Rows with the same address and channel never compare as equal, and anything
-		/// that is not a CKT_DGUnit compares as 0.
+		/// address. Rows with the same address and channel compare as 0, as does anything that is
+		/// not a CKT_DGUnit.
 		/// </summary>
 		public class CKT_UnitComparer : IComparer
 		{
@@ -29,7 +29,7 @@ namespace DN9340_UI.SystemMemories
 										{
 												iComparison = -1;
 										}
-										else
+										else if (navOne.NavBar.ChannelNumber > navTwo.NavBar.ChannelNumber)
 										{
 												iComparison = 1;
 										}
