@@ -4,7 +4,7 @@ namespace DN9340_UI
 {
 		/// <summary>
 		/// Orders nav bars by unit address, then by channel number. Two bars with the same address
-		/// and channel never compare as equal, and any other type compares as 0.
+		/// and channel compare as 0, as does any other type.
 		/// </summary>
 		public class CKT_NavBarComparer : IComparer
 		{
@@ -28,7 +28,7 @@ namespace DN9340_UI
 										{
 												iComparison = -1;
 										}
-										else
+										else if (navOne.ChannelNumber > navTwo.ChannelNumber)
 										{
 												iComparison = 1;
 										}

@@ -37,7 +37,7 @@ namespace DN9340_UI
 				{
 					if (pLeftSource.NavBar.ChannelNumber < pRightSource.NavBar.ChannelNumber)
 						Retval = -1;
-					else
+					else if (pLeftSource.NavBar.ChannelNumber > pRightSource.NavBar.ChannelNumber)
 						Retval = 1;
 				}
 				else if (pLeftSource.NavBar.UnitAddress > pRightSource.NavBar.UnitAddress)

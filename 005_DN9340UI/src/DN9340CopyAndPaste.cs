@@ -407,9 +407,7 @@ namespace DN9340_UI
 
 		private void SetStereoChannels(bool bValue)
 		{
-			// The stereo list is only changed when it holds more than one pair, which matches the
-			// <= 2 check in the load handler that disables stereo view.
-			if(m_arrStereoNavBarsDestination.Count >2)
+			if(m_arrStereoNavBarsDestination.Count > 0)
 			{
 				// update the page
 				foreach(COBRINOMonoChannel NavBar in m_arrStereoNavBarsDestination)
@@ -1013,12 +1011,12 @@ namespace DN9340_UI
 									{
 										// When the "B" channel of the same unit is also ticked, it sends the unit memory.
 										bool bSendValues = true;
-										// When "B" of the same unit is also ticked, the send is
-										// left to the "B" pass, so the unit memory is sent once,
-										// after both channels have been cloned. SetAllValues
-										// writes the whole unit, so sending on "A" as well would
-										// only repeat it.
-										if ("A" == ((COBRINOMonoChannel)m_arrMonoNavBarsDestination[iLoop]).Channel && ((COBRINOMonoChannel)m_arrMonoNavBarsDestination[iLoop+1]).Ticked)
+										// When "B" of the same unit is also ticked and is not the
+										// source, the send is left to the "B" pass, so the unit
+										// memory is sent once, after both channels have been
+										// cloned. SetAllValues writes the whole unit, so sending on
+										// "A" as well would only repeat it.
+										if ("A" == ((COBRINOMonoChannel)m_arrMonoNavBarsDestination[iLoop]).Channel && ((COBRINOMonoChannel)m_arrMonoNavBarsDestination[iLoop+1]).Ticked && SelectedSource != iLoop+1)
 											bSendValues = false;
 
 										// Copy the unit memory
@@ -1151,8 +1149,8 @@ namespace DN9340_UI
 				SelectedChannel = GetFirstStereoChannelSelected(grid,count);
 				
 				// We only have to do anything if we aren't at the top channel (or none selected, ie all shown)
-				// We also have to make sure that if we aren't selected, we make sure we are on a valid row
-				if(SelectedChannel % 2 != 0)
+				// None selected (-1) is left as it is and handled below.
+				if(SelectedChannel % 2 == 1)
 				{
 					SelectedChannel--;
 					if(SelectedChannel < 0)

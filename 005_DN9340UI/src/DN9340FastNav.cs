@@ -49,6 +49,10 @@ namespace DN9340_UI
         private ToolTip m_ToolTips;
         private CKT_KTProgressBar m_ProgressBar = null;
         /// <summary>
+        /// Set by the progress thread once it has assigned m_ProgressBar.
+        /// </summary>
+        private AutoResetEvent m_ProgressBarCreated = new AutoResetEvent(false);
+        /// <summary>
         /// Raw channel ID of the last solo message that was acted on, stored before the 128 offset
         /// is removed. It starts at 255 so the first message is never treated as a repeat.
         /// </summary>
@@ -967,9 +971,9 @@ namespace DN9340_UI
                     progressBarThread.Priority = ThreadPriority.Highest;
                     progressBarThread.IsBackground = true;
                     progressBarThread.Start();
-                    // m_ProgressBar is assigned inside the new thread. The pause gives it time to
-                    // exist before the delegates below are used.
-                    Thread.Sleep(1000);
+                    // m_ProgressBar is assigned inside the new thread. The wait lets it exist
+                    // before the delegates below are used.
+                    m_ProgressBarCreated.WaitOne();
 
                     ///Show message to cancel.
                     string message = "Cancel Setting All Units Online Yes \\No?\n";
@@ -1056,7 +1060,7 @@ namespace DN9340_UI
 
 
                     ///Ensure the Activity Light is applied to the correct windows.
-                    object bottomNavbar = this.Controls[(this.Controls.Count)-1];
+                    object bottomNavbar = m_NavBarPanel.Controls[(m_NavBarPanel.Controls.Count)-1];
                     if(bottomNavbar is DN9340NavBar)
                     {
                         ((DN9340NavBar)bottomNavbar).TargetForm.SetActivityLight(this, e);
@@ -1196,6 +1200,7 @@ namespace DN9340_UI
             m_ProgressBar.Top  = 250;
             m_ProgressBar.Left = 400;
             m_ProgressBar.TopMost = true;
+            m_ProgressBarCreated.Set();
 
             Application.Run(m_ProgressBar);
         }
