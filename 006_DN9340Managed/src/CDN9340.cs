@@ -688,6 +688,7 @@ namespace DN9340Managed
             // with spaces, and byte 8 stays 0. Byte 9 holds the lock bitfield and byte 10 the
             // panel lock, which is 0 or 3.
             byte[] myLockBuffer = new byte[11];
+            Monitor.Enter(m_DataLock);
             try
             {
                 int PassWordLength=m_PassWord.Length;
@@ -712,7 +713,6 @@ namespace DN9340Managed
                         }
                     }
                 }
-                Monitor.Enter(m_DataLock);
                 myLockBuffer[9]=m_Data.m_LockFlags;
                 // Any lock bit that is set also locks the panel buttons, using the value 3. Panel
                 // buttons are unlocked only when all the flags are zero.
@@ -1505,7 +1505,7 @@ namespace DN9340Managed
         // Wait 10 timer ticks between meter requests when metering is off
         // </summary>
         private short m_TimerCounter=0;
-        private bool m_Dirty=false;
+        private bool m_Dirty=true;
         private IKT_DevicePortConfiguration2 m_PortConfig=new CKT_DevicePortConfiguration2();
         private IKT_UnitNumberGenerator m_UnitNumberGenerator=null;
         #endregion

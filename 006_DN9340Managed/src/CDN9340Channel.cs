@@ -448,7 +448,7 @@ namespace DN9340Managed
 
                 System.Text.Encoding ae = System.Text.Encoding.ASCII;
                 byte[] b = ae.GetBytes(tbuf);
-                Buffer.BlockCopy(b, 0, aDummyLongName, 1, b.Length);
+                Buffer.BlockCopy(b, 0, aDummyLongName, 1, Math.Min(b.Length, aDummyLongName.Length - 1));
 
                 if (nLongLen < 20)
                 {
@@ -851,9 +851,9 @@ namespace DN9340Managed
                     {
                         m_MsgObj.SendMessage(DN9340Message.SetDynamicDisplay, (short)(m_Number - 1), aDummyVerify, false, true);
                     }
-                    Monitor.Exit(m_DataLock);
                     DirtyFlag.g_bIsDirty = true;
                 }
+                Monitor.Exit(m_DataLock);
             }
         }
 

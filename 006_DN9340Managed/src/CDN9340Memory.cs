@@ -1226,7 +1226,7 @@ namespace DN9340Managed
                 {
                     this.m_hWaitReplyEventSetChanLink.Reset();
                     m_MsgObj.SendMessage(DN9340Message.SetChannelLink, ba, true, true);
-                    retVal = this.WaitForAck(m_hWaitReplyEventSetChanLink, 1000);
+                    retVal &= this.WaitForAck(m_hWaitReplyEventSetChanLink, 1000);
                 }
             }
             catch (Exception e)
@@ -1549,7 +1549,7 @@ namespace DN9340Managed
                     {
                         this.m_hWaitReplyEventSetChan.Reset();
                         m_MsgObj.SendMessage(DN9340Message.SetChannel, bb, true, true);
-                        retVal = this.WaitForAck(m_hWaitReplyEventSetChan, 2000);
+                        retVal &= this.WaitForAck(m_hWaitReplyEventSetChan, 2000);
 
                     }
                 }
@@ -1680,7 +1680,7 @@ namespace DN9340Managed
                 bSource = enc.GetBytes(UnitName);
                 UnitNameArrayLength = UnitName.Length;
 
-                System.Buffer.BlockCopy(bSource, 0, b, 0, UnitNameArrayLength);
+                System.Buffer.BlockCopy(bSource, 0, b, 0, Math.Min(UnitNameArrayLength, b.Length));
 
                 //if we have less than 20 characters in our name we need to pad it with spaces.
                 if (UnitNameArrayLength < 20)
@@ -1695,9 +1695,9 @@ namespace DN9340Managed
                 {
                     this.m_hWaitReplyEventSetUnitName.Reset();
                     m_MsgObj.SendMessage(DN9340Message.SetUnitName, b, true, true);
-                    // Each acknowledged send overwrites retVal, so the value returned is the
-                    // result of the unit name step; the memory name ack result is not kept.
-                    retVal = this.WaitForAck(m_hWaitReplyEventSetUnitName, 1000);
+                    // Each acknowledged send clears retVal when it fails, so the value returned
+                    // is false if any of them failed; the memory name ack result is not kept.
+                    retVal &= this.WaitForAck(m_hWaitReplyEventSetUnitName, 1000);
                 }
             }
             catch (Exception e)
@@ -2105,8 +2105,9 @@ namespace DN9340Managed
             }
             finally
             {
-
-                Monitor.Exit(m_pChannels);
+                // The channels are locked only in the branch that reads a known version.
+                if (Monitor.IsEntered(m_pChannels))
+                    Monitor.Exit(m_pChannels);
                 Monitor.Exit(m_DataLock);
                 
             }
@@ -2212,8 +2213,9 @@ namespace DN9340Managed
             }
             finally
             {
-
-                Monitor.Exit(m_pChannels);
+                // The channels are locked only in the branch that reads a known version.
+                if (Monitor.IsEntered(m_pChannels))
+                    Monitor.Exit(m_pChannels);
                 Monitor.Exit(m_DataLock);
 
             }

@@ -83,8 +83,10 @@ namespace DN9340Managed
                 Thread.Sleep(m_SleepTime);
                 // Handlers run on the timer thread, not the UI thread. A handler that throws ends
                 // the loop and the thread.
-                if (ar != null)
-                    ar();
+                // Read once: another thread may remove the last handler after the check.
+                TimerDelagate Handlers = ar;
+                if (Handlers != null)
+                    Handlers();
             }
             // A timer that is stopping is replaced by GetInstance, so only this timer's own
             // instance is cleared.

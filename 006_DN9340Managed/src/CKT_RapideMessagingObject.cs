@@ -149,8 +149,8 @@ namespace DN9340Managed
                             
                             m_ProtocolMgr.UnRegister(m_Protocol.CommsDevice);
                         }
-                        // A null value only detaches; m_Protocol keeps pointing at the
-                        // unregistered protocol.
+                        // A null value detaches and drops the protocol, so it is neither used
+                        // nor unregistered again.
                         if (value != null)
                         {
                             // The manager may hand back a protocol already shared with other
@@ -172,6 +172,8 @@ namespace DN9340Managed
                                 m_Protocol.Open();
                             }
                         }
+                        else
+                            m_Protocol = null;
                     }
                 }
                 
@@ -190,9 +192,9 @@ namespace DN9340Managed
         /// </summary>
         public bool SendMessage(Int16 Address, DN9340Message FuncCode, Int16 ChannelNumber, Int16 ItemIndex, byte[] Data,bool AckRequired,bool Retry)
         {
-            // Starts as true, so a message skipped because the device is NotAvailable, or one that
-            // throws, still reports success.
-            bool Success = true;
+            // Starts as false, so a message skipped because the device is NotAvailable, or one
+            // that throws, reports failure.
+            bool Success = false;
             try
             {
                 eDeviceStatus MessageStatus = m_Status;
@@ -211,7 +213,7 @@ namespace DN9340Managed
                             SetMessageTimeOut(FuncCode, ref LongTimeout);
 
                             // Data must not be null; its length is sent as the payload size. A
-                            // null throws, gets logged, and true is still returned.
+                            // null throws, gets logged, and false is returned.
                             Success = m_Protocol.Send((ushort)FuncCode, ChannelNumber, ItemIndex, (ushort)Length, Data, Address, (ushort)Data.Length, (short)m_DeviceID, LongTimeout, AckRequired, Retry);
                     
 
@@ -230,7 +232,7 @@ namespace DN9340Managed
         /// </summary>
         public bool SendMessage(Int16 Address, DN9340Message FuncCode, Int16 ChannelNumber, Int16 ItemIndex, bool AckRequired, bool Retry)
         {
-            bool Success = true;
+            bool Success = false;
             try
             {
                 eDeviceStatus MessageStatus = m_Status;

@@ -69,9 +69,9 @@ namespace DN9340Managed
 			m_ParametricType		= RHS.m_ParametricType;
 			m_NumberParametricsUsed = RHS.m_NumberParametricsUsed;
 			m_Mute					= RHS.m_Mute;
-			// Always makes an 8-entry marker array, whatever length RHS holds, and copies its own
-			// array so the copy shares no storage with RHS.
-			m_MarkerFrequency = new byte[8];			
+			// Makes a marker array as long as RHS's and copies it, so the copy shares no storage
+			// with RHS.
+			m_MarkerFrequency = new byte[RHS.m_MarkerFrequency.Length];			
 			for(int i = 0; i < m_MarkerFrequency.Length; i++)
 			{
 				m_MarkerFrequency[i] = RHS.m_MarkerFrequency[i];

@@ -134,6 +134,67 @@ namespace DN9340.Tests
             finally { unit.Dispose(); server.Stop(); }
         }
 
+        // A long name that the setter takes reaches the unit in the 11 characters its text holds,
+        // and a display set to the value it has leaves the channel free for other threads.
+        [Fact]
+        public void LongNameReachesTheUnitAndAnUnchangedDisplayFreesTheChannel()
+        {
+            UnitState state = new UnitState(1, 0, "Rack");
+            UnitServer server = Start(state);
+            CDN9340 unit = TestUnits.Connect(TestUnits.Socket(server.Port), 1);
+            try
+            {
+                CDN9340Channel a = unit.Memory.Channel(1);
+                a.LongName = "Lead Vocal Mic 01";
+                Assert.Equal("Chan  1A:Lead Vocal ", System.Text.Encoding.ASCII.GetString(state.Working.Text[0], 1, 20));
+
+                a.DynamicDisplay = a.DynamicDisplay;
+                Thread other = new Thread(() => a.Gain = -1.0f);
+                other.IsBackground = true;
+                other.Start();
+                Assert.True(other.Join(2000));
+            }
+            finally { unit.Dispose(); server.Stop(); }
+        }
+
+        // Set All fails when a step is not acknowledged in time, though the later steps are; the
+        // unit name goes out cut to the 20 characters the unit holds.
+        [Fact]
+        public void SetAllReportsAStepTheUnitDidNotAcknowledge()
+        {
+            UnitState state = new UnitState(1, 0, "Rack");
+            UnitServer server = Start(state);
+            CDN9340 unit = TestUnits.Connect(TestUnits.Socket(server.Port), 1);
+            try
+            {
+                // The unit answers nothing for 2 s: the link's 1 s wait runs out, the protocol's
+                // retries do not, and the channels, names and unit name are acknowledged after.
+                ManualResetEvent held = new ManualResetEvent(false);
+                Thread busy = new Thread(() => { lock (state) { held.Set(); Thread.Sleep(2000); } });
+                busy.Start();
+                held.WaitOne();
+                Assert.False(unit.Memory.SetAllValues());
+                Assert.Equal("Lornelix Ixtenex DN9", state.Name);
+            }
+            finally { unit.Dispose(); server.Stop(); }
+        }
+
+        // The Rapide's link set to no port lets go of it, and a message it cannot send fails.
+        [Fact]
+        public void RapideLinkWithoutAPortSendsNothingAndSaysSo()
+        {
+            CKT_RapideMessagingObject rapide = new CKT_RapideMessagingObject(eDeviceType.DEVICE_DN9340, 33);
+            try
+            {
+                rapide.CommsDevice = TestUnits.Socket(10003);
+                rapide.CommsDevice = null;
+                Assert.Null(rapide.CommsDevice);
+                Assert.False(rapide.SendMessage(1, DN9340Message.RapideGEQRequest, 0, -1, new byte[] { 0 }, false, true));
+                Assert.False(rapide.SendMessage(33, DN9340Message.RapideGetUnitAddress, 0, -1, false, false));
+            }
+            finally { rapide.Dispose(); }
+        }
+
         [Fact]
         public void SavedUnitLoadsIntoANewUnit()
         {

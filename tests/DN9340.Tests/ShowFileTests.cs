@@ -109,6 +109,27 @@ namespace DN9340.Tests
             finally { Close(host, path); }
         }
 
+        // A memory block of a version that the memory does not read (below 2, or other than 1 in
+        // the old format) is skipped, and the memory keeps its values.
+        [Fact]
+        public void MemoryOfAnUnreadVersionIsSkipped()
+        {
+            CDN9340 unit = new CDN9340();
+            unit.Initialise();
+            try
+            {
+                unit.Memory.Channel(1).Gain = -2.5f;
+                CKT_UCOMISTREAMImpl stream = new CKT_UCOMISTREAMImpl();
+                stream.Write(new byte[] { 0, 0, 0, 0, 0 }, 5, IntPtr.Zero);
+                stream.MS_Seek(0, SeekOrigin.Begin);
+                ((IPersistStream)unit.Memory).Load(stream);
+                stream.MS_Seek(0, SeekOrigin.Begin);
+                unit.Memory.LoadCOMVersion(stream);
+                Assert.Equal(-2.5f, unit.Memory.Channel(1).Gain);
+            }
+            finally { unit.Dispose(); }
+        }
+
         // The channel block holds ChannelData at its 60-byte size on disk whatever the platform:
         // 1 + 60 + 21 + 4 + 4 filters (21) + 12 parametrics (17) + 2 dynamics (41) + graphic (213).
         [Fact]

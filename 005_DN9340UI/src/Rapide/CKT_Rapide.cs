@@ -661,7 +661,7 @@ private void SetNames(Int16 Address, Int16 ChanIndex, string ShortName, string L
 	LN += LongName;
 	System.Text.Encoding encoder = System.Text.Encoding.ASCII;
 	byte[] encodedBytes = encoder.GetBytes(LN);
-    Buffer.BlockCopy(encodedBytes, 0, cmd, 1, encodedBytes.Length);
+    Buffer.BlockCopy(encodedBytes, 0, cmd, 1, Math.Min(encodedBytes.Length, cmd.Length - 1));
 	if(nLL < 20)
 	{
 		// Blanks are written after the long name, up to byte 22, when the name is shorter than 20
