@@ -851,9 +851,9 @@ namespace DN9340Managed
                     {
                         m_MsgObj.SendMessage(DN9340Message.SetDynamicDisplay, (short)(m_Number - 1), aDummyVerify, false, true);
                     }
-                    Monitor.Exit(m_DataLock);
                     DirtyFlag.g_bIsDirty = true;
                 }
+                Monitor.Exit(m_DataLock);
             }
         }
 
