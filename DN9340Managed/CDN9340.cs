@@ -223,7 +223,7 @@ namespace DN9340Managed
                 // assigned to a port? could be trying to set online outside of blue book
                 if(eDeviceStatus.Online==value )
                 {
-                    if(enPortStatus.PortAssigned!=m_MsgObj.PortStatus)
+                    if(enPortStatus.PORT_OPEN!=m_MsgObj.PortStatus)
                     {
                         // After opening, the port gets 300 ms to become assigned. If it is still
                         // not assigned, the status goes back to Offline and the user is told, so
@@ -231,10 +231,10 @@ namespace DN9340Managed
                         m_MsgObj.Open();
                         // mini pause to allow port to come online
                         System.Threading.Thread.Sleep(300);
-                        if(enPortStatus.PortAssigned!=m_MsgObj.PortStatus)
+                        if(enPortStatus.PORT_OPEN!=m_MsgObj.PortStatus)
                         {
                             m_MsgObj.Status=eDeviceStatus.Offline;
-                            CKT_ZMessageBox myMBox=new CKT_ZMessageBox(KT_ErrorSeverity.KT_SEVERITY_INFORMATIONAL,"Failed to Open Port.\r\nPlease ensure a port has been assigned to this unit.","Online");
+                            CKT_ZMessageBox myMBox=new CKT_ZMessageBox(KT_ErrorSeverity.Information,"Failed to Open Port.\r\nPlease ensure a port has been assigned to this unit.","Online");
                             myMBox.ShowDialog();
                             myMBox.Dispose();
                             myMBox=null;
@@ -730,7 +730,7 @@ namespace DN9340Managed
             }
             catch(Exception ex)
             {
-                CKT_ErrorObject.AddError(KT_ErrorSeverity.KT_SEVERITY_ERROR,ex.Message,"Set Locks");
+                CKT_ErrorObject.AddError(KT_ErrorSeverity.Error,ex.Message,"Set Locks");
             }
             finally
             {
@@ -1119,7 +1119,7 @@ namespace DN9340Managed
             }
             catch(Exception ex)
             {
-                CKT_ErrorObject.AddError(KT_ErrorSeverity.KT_SEVERITY_ERROR,ex.Message,"Error Loading Helix EQ Unit");
+                CKT_ErrorObject.AddError(KT_ErrorSeverity.Error,ex.Message,"Error Loading Helix EQ Unit");
             }
             finally
             {
@@ -1267,7 +1267,7 @@ namespace DN9340Managed
             }
             catch(Exception ex)
             {
-                CKT_ErrorObject.AddError(KT_ErrorSeverity.KT_SEVERITY_ERROR,ex.Message,"Error Loading Helix EQ Unit");
+                CKT_ErrorObject.AddError(KT_ErrorSeverity.Error,ex.Message,"Error Loading Helix EQ Unit");
             }
         }
 
@@ -1432,7 +1432,7 @@ namespace DN9340Managed
             }
             catch(Exception ex)
             {
-                CKT_ErrorObject.AddError(KT_ErrorSeverity.KT_SEVERITY_ERROR,ex.Message,"Error Saving Helix EQ Unit");
+                CKT_ErrorObject.AddError(KT_ErrorSeverity.Error,ex.Message,"Error Saving Helix EQ Unit");
             }
         }
         #endregion

@@ -445,7 +445,7 @@ namespace DN9340Managed
 			    {
 			    	// A failed load is logged and not rethrown. m_Data may then hold partly loaded
 			    	// values.
-			    	CKT_ErrorObject.AddError(KT_ErrorSeverity.ERROR_SEVERITY_ERROR, ex.Message, "Error Loading Helix EQ Parametric EQ");
+			    	CKT_ErrorObject.AddError(KT_ErrorSeverity.Error, ex.Message, "Error Loading Helix EQ Parametric EQ");
 			    }
 			}
 			
@@ -480,7 +480,7 @@ namespace DN9340Managed
 				}
 			    catch (Exception ex)
 			    {
-			    	CKT_ErrorObject.AddError(KT_ErrorSeverity.ERROR_SEVERITY_ERROR, ex.Message, "Error Loading Helix EQ Parametric EQ");
+			    	CKT_ErrorObject.AddError(KT_ErrorSeverity.Error, ex.Message, "Error Loading Helix EQ Parametric EQ");
 			    }
 			}
 			
@@ -522,7 +522,7 @@ namespace DN9340Managed
 				}
 			    catch (Exception ex)
 			    {
-			    	CKT_ErrorObject.AddError(KT_ErrorSeverity.ERROR_SEVERITY_ERROR, ex.Message, "Error Saving Helix EQ Parametric EQ");
+			    	CKT_ErrorObject.AddError(KT_ErrorSeverity.Error, ex.Message, "Error Saving Helix EQ Parametric EQ");
 			    }
 			}
 			

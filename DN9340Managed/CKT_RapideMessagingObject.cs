@@ -131,7 +131,7 @@ namespace DN9340Managed
                 try
                 {
                     // Keeps the old port's open state so a new device can be reopened to match.
-                    enPortStatus PortStatus = enPortStatus.Closed;
+                    enPortStatus PortStatus = enPortStatus.PORT_CLOSED;
                     
                     if (m_ProtocolMgr != null)
                     {
@@ -167,7 +167,7 @@ namespace DN9340Managed
                             }
                             // Reopens the port only if the old one was open; a device that was
                             // closed stays closed.
-                            if (PortStatus == enPortStatus.Open && m_Protocol.PortStatus != enPortStatus.Open)
+                            if (PortStatus == enPortStatus.PORT_OPEN && m_Protocol.PortStatus != enPortStatus.PORT_OPEN)
                             {
                                 m_Protocol.Open();
                             }
@@ -179,7 +179,7 @@ namespace DN9340Managed
                 
                 catch (Exception ex)
                 {
-                    CKT_ErrorObject.AddError(KT_ErrorSeverity.esMessage, ex.Message, "Message Object Set CommsDevice");
+                    CKT_ErrorObject.AddError(KT_ErrorSeverity.Information, ex.Message, "Message Object Set CommsDevice");
                 }
                 finally
                 {
@@ -222,7 +222,7 @@ namespace DN9340Managed
             }
             catch (Exception ex)
             {
-                CKT_ErrorObject.AddError(KT_ErrorSeverity.esMessage, ex.Message, "Message Object Message Error");
+                CKT_ErrorObject.AddError(KT_ErrorSeverity.Information, ex.Message, "Message Object Message Error");
             }
             return Success;
         }
@@ -256,7 +256,7 @@ namespace DN9340Managed
             }
             catch (Exception ex)
             {
-                CKT_ErrorObject.AddError(KT_ErrorSeverity.esMessage, ex.Message, "Message Object Message Error");
+                CKT_ErrorObject.AddError(KT_ErrorSeverity.Information, ex.Message, "Message Object Message Error");
             }
             return Success;
         }
@@ -386,7 +386,7 @@ namespace DN9340Managed
 
             catch (Exception ex)
             {
-                CKT_ErrorObject.AddError(KT_ErrorSeverity.esMessage, ex.Message, "Message Object Message Received");
+                CKT_ErrorObject.AddError(KT_ErrorSeverity.Information, ex.Message, "Message Object Message Received");
             }
 
 

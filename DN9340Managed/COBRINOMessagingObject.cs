@@ -164,7 +164,7 @@ namespace DN9340Managed
 			    }
 			    catch (Exception e)
 			    {
-				    CKT_ErrorObject.AddError(KT_ErrorSeverity.KTWarning, 
+				    CKT_ErrorObject.AddError(KT_ErrorSeverity.Warning, 
 					    e.Message, "Message Object Set Device Status");
 			    }
 			    finally
@@ -240,7 +240,7 @@ namespace DN9340Managed
 			    }
 			    catch (Exception e)
 			    {
-                    CKT_ErrorObject.AddError(KT_ErrorSeverity.KTWarning, e.Message, "Message Object Message Received");
+                    CKT_ErrorObject.AddError(KT_ErrorSeverity.Warning, e.Message, "Message Object Message Received");
 			    }
 		    }
 	    }
@@ -338,7 +338,7 @@ namespace DN9340Managed
 		    {
                 // An exception thrown by a subscriber is logged with the numeric function code and
                 // does not reach the protocol layer.
-                CKT_ErrorObject.AddError(KT_ErrorSeverity.KTWarning, e.Message, FuncCode.ToString());
+                CKT_ErrorObject.AddError(KT_ErrorSeverity.Warning, e.Message, FuncCode.ToString());
 		    }
 	    }
 
@@ -381,7 +381,7 @@ namespace DN9340Managed
 		    }
 		    catch (Exception e)
 		    {
-			    CKT_ErrorObject.AddError(KT_ErrorSeverity.KTWarning, e.Message, "Message Object Message Error");
+			    CKT_ErrorObject.AddError(KT_ErrorSeverity.Warning, e.Message, "Message Object Message Error");
 		    }
 	    }
 
@@ -431,7 +431,7 @@ namespace DN9340Managed
 		    }
 		    catch (Exception e)
 		    {
-			    CKT_ErrorObject.AddError(KT_ErrorSeverity.KTWarning, e.Message, "Message Object Message Error");
+			    CKT_ErrorObject.AddError(KT_ErrorSeverity.Warning, e.Message, "Message Object Message Error");
 		    }
 		    return retVal;
 	    }
@@ -456,7 +456,7 @@ namespace DN9340Managed
 		    }
 		    catch (Exception e)
 		    {
-			    CKT_ErrorObject.AddError(KT_ErrorSeverity.KTWarning, e.Message, "Message Object Send Message");
+			    CKT_ErrorObject.AddError(KT_ErrorSeverity.Warning, e.Message, "Message Object Send Message");
 		    }
 		    return retVal;
 	    }
@@ -550,7 +550,7 @@ namespace DN9340Managed
 		    // An unlisted code is logged as fatal but still sent, expecting the 12-byte
 		    // acknowledgement length.
 		    default:
-			    CKT_ErrorObject.AddError(KT_ErrorSeverity.KTFatal, "An unknown Function Code has been detected.", "DN9340 Messaging Object Get Message Length");
+			    CKT_ErrorObject.AddError(KT_ErrorSeverity.SevereError, "An unknown Function Code has been detected.", "DN9340 Messaging Object Get Message Length");
 			    retVal = 12;
 			    break;
 		    }
@@ -634,7 +634,7 @@ namespace DN9340Managed
                 // new one is not, the new port is opened, so the link stays open across the swap.
                 try
                 {
-                    enPortStatus status = enPortStatus.disconnected;
+                    enPortStatus status = enPortStatus.PORT_CLOSED;
                     
                     if (m_ProtocolMgr != null)
                     {
@@ -658,7 +658,7 @@ namespace DN9340Managed
                         {
                             m_Protocol = m_ProtocolMgr.Register(protocl, value);
                             m_Protocol.RegisterMessageCallBack(Address, this);
-                            if (status == enPortStatus.connected && m_Protocol.PortStatus != enPortStatus.connected)
+                            if (status == enPortStatus.PORT_OPEN && m_Protocol.PortStatus != enPortStatus.PORT_OPEN)
                                 m_Protocol.Open();
                         }
                         else
@@ -667,7 +667,7 @@ namespace DN9340Managed
                 }
                 catch (Exception e)
                 {
-                    CKT_ErrorObject.AddError(KT_ErrorSeverity.KTWarning, e.Message, "Message Object Set CommsDevice");
+                    CKT_ErrorObject.AddError(KT_ErrorSeverity.Warning, e.Message, "Message Object Set CommsDevice");
                 }
                 finally
                 {
@@ -697,7 +697,7 @@ namespace DN9340Managed
             }
             catch (Exception e)
             {
-                CKT_ErrorObject.AddError(KT_ErrorSeverity.KTWarning, e.Message, "Message Object Open");
+                CKT_ErrorObject.AddError(KT_ErrorSeverity.Warning, e.Message, "Message Object Open");
             }
             finally
             {
@@ -722,7 +722,7 @@ namespace DN9340Managed
             }
             catch (Exception e)
             {
-                CKT_ErrorObject.AddError(KT_ErrorSeverity.KTWarning, e.Message, "Message Object Close");
+                CKT_ErrorObject.AddError(KT_ErrorSeverity.Warning, e.Message, "Message Object Close");
             }
             finally
             {
@@ -737,7 +737,7 @@ namespace DN9340Managed
         {
             get
             {
-                enPortStatus retVal = enPortStatus.disconnected;
+                enPortStatus retVal = enPortStatus.PORT_CLOSED;
                 if (m_Protocol != null)
                 {
                     retVal = m_Protocol.PortStatus;

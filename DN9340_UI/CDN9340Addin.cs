@@ -58,7 +58,7 @@ namespace DN9340_UI
 			else
 			{
 				CKT_ErrorObject.AddError((uint) 0, 
-					(ushort) KT_ErrorSeverity.ERROR, "Application object is null", 
+					(ushort) KT_ErrorSeverity.Error, "Application object is null", 
 					"DN9340Parent.Connect","DN9340_UI");
 			}
 		}
@@ -138,7 +138,7 @@ namespace DN9340_UI
 						Thread.Sleep(500);
 					
 						bool bSuccess = false;
-						if (m_Protocol.PortStatus == enPortStatus.OPEN)
+						if (m_Protocol.PortStatus == enPortStatus.PORT_OPEN)
 						{
 							// Probes unit numbers 1 to 31 in turn, with 500 ms between probes and
 							// up to 500 ms for each reply. It stops at the first unit that

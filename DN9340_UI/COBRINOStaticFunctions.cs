@@ -42,7 +42,7 @@ namespace DN9340_UI
 			}
 			catch(Exception except)
 			{
-				CKT_ErrorObject.AddError(KT_ErrorSeverity.ERROR, except.Message, "Channel List Navigation Error");
+				CKT_ErrorObject.AddError(KT_ErrorSeverity.Error, except.Message, "Channel List Navigation Error");
 			}
 			finally
 			{
@@ -76,7 +76,7 @@ namespace DN9340_UI
 			}
 			catch(Exception except)
 			{
-				CKT_ErrorObject.AddError(KT_ErrorSeverity.ERROR, except.Message, "Channel List Navigation Error");
+				CKT_ErrorObject.AddError(KT_ErrorSeverity.Error, except.Message, "Channel List Navigation Error");
 			}
 			finally
 			{

@@ -394,7 +394,7 @@ namespace DN9340_UI
 			}
 			catch(Exception ex)
 			{
-				CKT_ErrorObject.AddError(KT_ErrorSeverity.ESMajor, ex.Message, "Initialising Copy Channel Form");
+				CKT_ErrorObject.AddError(KT_ErrorSeverity.Error, ex.Message, "Initialising Copy Channel Form");
 			}
 			finally
 			{
@@ -518,7 +518,7 @@ namespace DN9340_UI
                 }
                 catch (Exception ex)
                 {
-                    CKT_ErrorObject.AddError(KT_ErrorSeverity.ESMajor, ex.Message, "Assigning Units to Copy Channels Form");
+                    CKT_ErrorObject.AddError(KT_ErrorSeverity.Error, ex.Message, "Assigning Units to Copy Channels Form");
                 }
 			}
 		}
@@ -588,7 +588,7 @@ namespace DN9340_UI
 			}
 			catch (Exception ex)
 			{
-				CKT_ErrorObject.AddError(KT_ErrorSeverity.ESMajor, ex.Message, "Initialising Source Channel View");
+				CKT_ErrorObject.AddError(KT_ErrorSeverity.Error, ex.Message, "Initialising Source Channel View");
 			}
 		}
 
@@ -731,7 +731,7 @@ namespace DN9340_UI
 			}
 			catch (Exception ex)
 			{
-				CKT_ErrorObject.AddError(KT_ErrorSeverity.ESMajor, ex.Message, "Initialising Destination Channel View");
+				CKT_ErrorObject.AddError(KT_ErrorSeverity.Error, ex.Message, "Initialising Destination Channel View");
 			}
 		}
 
@@ -775,7 +775,7 @@ namespace DN9340_UI
 			}
 			catch(Exception ex)
 			{
-				CKT_ErrorObject.AddError(KT_ErrorSeverity.ESMajor, ex.Message, "Channel List Navigation Error");
+				CKT_ErrorObject.AddError(KT_ErrorSeverity.Error, ex.Message, "Channel List Navigation Error");
 			}
 		}
 
@@ -815,7 +815,7 @@ namespace DN9340_UI
 					}
 					catch(Exception ex)
 					{
-						CKT_ErrorObject.AddError(KT_ErrorSeverity.ESMajor, ex.Message, "Channel List Navigation Error");
+						CKT_ErrorObject.AddError(KT_ErrorSeverity.Error, ex.Message, "Channel List Navigation Error");
 					}
 				}				
 			}
@@ -916,7 +916,7 @@ namespace DN9340_UI
 			}
 			catch(Exception ex)
 			{
-				CKT_ErrorObject.AddError(KT_ErrorSeverity.ESMajor, ex.Message, "Copy Channels to Destination");
+				CKT_ErrorObject.AddError(KT_ErrorSeverity.Error, ex.Message, "Copy Channels to Destination");
 			}
 			finally
 			{
@@ -950,7 +950,7 @@ namespace DN9340_UI
 			}
 			catch(Exception ex)
 			{
-				CKT_ErrorObject.AddError(KT_ErrorSeverity.ESMajor, ex.Message, "Copy Channels to Destination");
+				CKT_ErrorObject.AddError(KT_ErrorSeverity.Error, ex.Message, "Copy Channels to Destination");
 			}
 			finally
 			{
@@ -1091,7 +1091,7 @@ namespace DN9340_UI
 			}
 			catch(Exception ex)
 			{
-				CKT_ErrorObject.AddError(KT_ErrorSeverity.ESMajor, ex.Message, "Copy Channels to Destination");
+				CKT_ErrorObject.AddError(KT_ErrorSeverity.Error, ex.Message, "Copy Channels to Destination");
 			}
 		}
 
@@ -1133,7 +1133,7 @@ namespace DN9340_UI
 			}
 			catch(Exception ex)
 			{
-				CKT_ErrorObject.AddError(KT_ErrorSeverity.ESMajor, ex.Message, "Channel List Navigation Error");
+				CKT_ErrorObject.AddError(KT_ErrorSeverity.Error, ex.Message, "Channel List Navigation Error");
 			}
 		}
 
@@ -1197,7 +1197,7 @@ namespace DN9340_UI
 			}
 			catch(Exception ex)
 			{
-				CKT_ErrorObject.AddError(KT_ErrorSeverity.ESMajor, ex.Message, "Channel List Navigation Error");
+				CKT_ErrorObject.AddError(KT_ErrorSeverity.Error, ex.Message, "Channel List Navigation Error");
 			}
 			finally
 			{
@@ -1244,7 +1244,7 @@ namespace DN9340_UI
 			}
 			catch(Exception ex)
 			{
-				CKT_ErrorObject.AddError(KT_ErrorSeverity.ESMajor, ex.Message, "Channel List Navigation Error");
+				CKT_ErrorObject.AddError(KT_ErrorSeverity.Error, ex.Message, "Channel List Navigation Error");
 			}
 			finally
 			{
@@ -1328,7 +1328,7 @@ namespace DN9340_UI
 					}
 					catch(Exception ex)
 					{
-						CKT_ErrorObject.AddError(KT_ErrorSeverity.ESMajor, ex.Message, "Channel List Navigation Error");
+						CKT_ErrorObject.AddError(KT_ErrorSeverity.Error, ex.Message, "Channel List Navigation Error");
 					}
 				}
 

@@ -567,7 +567,7 @@ namespace DN9340_UI
                     if(!m_bFirstTimeConsoleDirectReceived)
                     {
                         m_bFirstTimeConsoleDirectReceived = true;
-                        CKT_ErrorObject.AddError(KT_ErrorSeverity.enAdvisory, "A STS message has come in via Ethernet and the STS is not in Console Direct Mode.\nPlease put the STS page into Console Direct Mode", "STS Data Received");
+                        CKT_ErrorObject.AddError(KT_ErrorSeverity.Information, "A STS message has come in via Ethernet and the STS is not in Console Direct Mode.\nPlease put the STS page into Console Direct Mode", "STS Data Received");
                     }
                     OK = false;
                 }   
@@ -581,7 +581,7 @@ namespace DN9340_UI
                     if(!m_bFirstTimeRapideReceived)
                     {
                         m_bFirstTimeRapideReceived = true;
-                        CKT_ErrorObject.AddError(KT_ErrorSeverity.enAdvisory, "A STS message has come in via the Rapide and the STS is not in Rapide Mode.\nPlease put the STS page into Rapide Mode", "STS Data Received");
+                        CKT_ErrorObject.AddError(KT_ErrorSeverity.Information, "A STS message has come in via the Rapide and the STS is not in Rapide Mode.\nPlease put the STS page into Rapide Mode", "STS Data Received");
                     }
                     OK = false;
                 }
@@ -595,7 +595,7 @@ namespace DN9340_UI
                     if(!m_bFirstTimeHelixReceived)
                     {
                         m_bFirstTimeHelixReceived = true;
-                        CKT_ErrorObject.AddError(KT_ErrorSeverity.enAdvisory, "A STS message has come in via the a Helix Unit and the STS is not in Helix Mode.\nPlease put the STS page into Helix Mode", "STS Data Received");
+                        CKT_ErrorObject.AddError(KT_ErrorSeverity.Information, "A STS message has come in via the a Helix Unit and the STS is not in Helix Mode.\nPlease put the STS page into Helix Mode", "STS Data Received");
                     }
                     OK = false;
                 }
@@ -1078,7 +1078,7 @@ namespace DN9340_UI
                     /////Check that all the units have gone "ONLINE"
                     if(userCancelledOperation)
                     {               
-                        CKT_ZMessageBox dlgBoxZ = new CKT_ZMessageBox(KT_ErrorSeverity.enInformation, "Setting All Units Online Cancelled.", "Set All Units Online");
+                        CKT_ZMessageBox dlgBoxZ = new CKT_ZMessageBox(KT_ErrorSeverity.Information, "Setting All Units Online Cancelled.", "Set All Units Online");
                         dlgBoxZ.ShowDialog();
                         dlgBoxZ.Dispose();
                         dlgBoxZ = null;
@@ -1088,14 +1088,14 @@ namespace DN9340_UI
                         // The failure message names the synchronisation direction that was used.
                         if( (int)(synchroniseDialog.SychroniseOption) == (int)eSynchronisationType.enSetAllValues)
                         {
-                           CKT_ZMessageBox dlgBoxZ = new CKT_ZMessageBox(KT_ErrorSeverity.enInformation, "Not All Units Have Gone Online.", "Set All Units Online (Set All Values)" );
+                           CKT_ZMessageBox dlgBoxZ = new CKT_ZMessageBox(KT_ErrorSeverity.Information, "Not All Units Have Gone Online.", "Set All Units Online (Set All Values)" );
                             dlgBoxZ.ShowDialog();
                             dlgBoxZ.Dispose();
                             dlgBoxZ = null;
                         }
                         else
                         {
-                            CKT_ZMessageBox dlgBoxZ = new CKT_ZMessageBox(KT_ErrorSeverity.enInformation, "Not All Units Have Gone Online.", "Set All Units Online (Get All Values)" );
+                            CKT_ZMessageBox dlgBoxZ = new CKT_ZMessageBox(KT_ErrorSeverity.Information, "Not All Units Have Gone Online.", "Set All Units Online (Get All Values)" );
                             dlgBoxZ.ShowDialog();
                             dlgBoxZ.Dispose();
                             dlgBoxZ = null;
@@ -1103,7 +1103,7 @@ namespace DN9340_UI
                     }
                     else
                     {
-                        CKT_ZMessageBox dlgBoxZ = new CKT_ZMessageBox(KT_ErrorSeverity.enInformation, "Successfully Set All Units Online.", "Set All Units Online");
+                        CKT_ZMessageBox dlgBoxZ = new CKT_ZMessageBox(KT_ErrorSeverity.Information, "Successfully Set All Units Online.", "Set All Units Online");
                         dlgBoxZ.ShowDialog();
                         dlgBoxZ.Dispose();
                         dlgBoxZ = null;
@@ -1117,7 +1117,7 @@ namespace DN9340_UI
             }
             catch
             {
-                CKT_ZMessageBox dlgBoxZ = new CKT_ZMessageBox(KT_ErrorSeverity.enInformation,
+                CKT_ZMessageBox dlgBoxZ = new CKT_ZMessageBox(KT_ErrorSeverity.Information,
                                                                               "An error has occurred in the Global online function.",
                                                                               "Set All Units Online");
                 dlgBoxZ.ShowDialog();

@@ -120,13 +120,13 @@ namespace EthernetCommsAddIn
         {
           // Reached when no comms manager has been supplied yet; nothing is registered and only a
           // warning is logged.
-          CKT_ErrorObject.AddError( KT_ErrorSeverity.TWARNING, "Error in Connecting to AddIN", "Connect" );
+          CKT_ErrorObject.AddError( KT_ErrorSeverity.Warning, "Error in Connecting to AddIN", "Connect" );
         }
       }
       catch ( Exception ex )
       {
         // Any failure while registering is logged rather than passed back to the host.
-        CKT_ErrorObject.AddError( KT_ErrorSeverity.EERROR,
+        CKT_ErrorObject.AddError( KT_ErrorSeverity.Error,
                                   ex.Message,
                                   "Connect", "DN9848.Connect", "KT_H1000AddIn" );
       }

@@ -62,7 +62,7 @@ namespace EthernetCommsAddIn
 			}
 			catch (System.Exception e)	{
 				CKT_ErrorObject.AddError(
-					KT_ErrorSeverity.KT_Error,
+					KT_ErrorSeverity.Error,
 					e.Message,
 					"XML error reading Ethernet Port settings",
 					"CKT_EthernetDevicePortSettings.Read",
@@ -113,7 +113,7 @@ namespace EthernetCommsAddIn
 
 			catch (System.Exception e)	{
 				CKT_ErrorObject.AddError(
-					KT_ErrorSeverity.KT_Error,
+					KT_ErrorSeverity.Error,
 					e.Message,
 					"XML error saving Ethernet Port settings",
 					"CKT_EthernetDevicePortSettings.Save",

@@ -216,7 +216,7 @@ namespace EthernetCommsAddIn
 			catch( System.Exception E )
 			{
 				CKT_ErrorObject.AddError(
-					KTMidas.KT_ErrorSeverity.KT_Error,
+					KTMidas.KT_ErrorSeverity.Error,
 					E.Message,
 					"Create EthernetCommsAddIn Clone" );
 			}
@@ -549,7 +549,7 @@ namespace EthernetCommsAddIn
 			} 
 			catch ( System.Exception E ) {
 				CKT_ErrorObject.AddError(
-					KTMidas.KT_ErrorSeverity.KT_Warning,
+					KTMidas.KT_ErrorSeverity.Warning,
 					E.Message,
 					"Validating Serial Device Resources on Machine");
 
@@ -602,7 +602,7 @@ namespace EthernetCommsAddIn
 			}
 			catch (System.Exception e)	{
 				CKT_ErrorObject.AddError(
-					KT_ErrorSeverity.KT_Error,
+					KT_ErrorSeverity.Error,
 					e.Message,
 					"XML error reading Ethernet Port settings",
 					"Load Communcation Settings",
@@ -645,7 +645,7 @@ namespace EthernetCommsAddIn
 			}	
 			catch (System.Exception e)	{
 				CKT_ErrorObject.AddError(
-					KT_ErrorSeverity.KT_Error,
+					KT_ErrorSeverity.Error,
 					e.Message,
 					"XML error saving Ethernet Port settings",
 					"Save Communcation Settings",

@@ -199,7 +199,7 @@ namespace EthernetCommsAddIn
             }
             catch
             {
-                CKT_ErrorObject.AddError( KT_ErrorSeverity.TWARNING, "Error in CKT_Socket::Send(string)", "Send Error" );
+                CKT_ErrorObject.AddError( KT_ErrorSeverity.Warning, "Error in CKT_Socket::Send(string)", "Send Error" );
             }
             finally
             {
@@ -222,7 +222,7 @@ namespace EthernetCommsAddIn
             {
                 if ( Msg == null )
                 {
-                    CKT_ErrorObject.AddError( KT_ErrorSeverity.TWARNING, "NULL Message string.", "Send Error" );
+                    CKT_ErrorObject.AddError( KT_ErrorSeverity.Warning, "NULL Message string.", "Send Error" );
                     return ( ret );
                 }
                 else if ( m_Socket != null )
@@ -271,7 +271,7 @@ namespace EthernetCommsAddIn
             }
             catch ( Exception e )
             {
-                CKT_ErrorObject.AddError( KT_ErrorSeverity.TWARNING, e.Message, "CKT_Socket::Send(byte[])" );
+                CKT_ErrorObject.AddError( KT_ErrorSeverity.Warning, e.Message, "CKT_Socket::Send(byte[])" );
             }
             finally
             {
@@ -376,7 +376,7 @@ namespace EthernetCommsAddIn
             }
             catch ( Exception ex )
             {
-                CKT_ErrorObject.AddError( KT_ErrorSeverity.WWARNING, ex.ToString(), "Receive Message" );
+                CKT_ErrorObject.AddError( KT_ErrorSeverity.Warning, ex.ToString(), "Receive Message" );
             }
         }
 
@@ -406,7 +406,7 @@ namespace EthernetCommsAddIn
             }
             catch ( Exception ex )
             {
-                CKT_ErrorObject.AddError( KT_ErrorSeverity.WWARNING, ex.ToString(), "Receive Callback" );
+                CKT_ErrorObject.AddError( KT_ErrorSeverity.Warning, ex.ToString(), "Receive Callback" );
 
             }
             finally
@@ -474,7 +474,7 @@ namespace EthernetCommsAddIn
             }
             catch ( Exception ex )
             {
-                CKT_ErrorObject.AddError( KT_ErrorSeverity.WWARNING, ex.ToString(), "CKT_Socket::ReceiveMsg" );
+                CKT_ErrorObject.AddError( KT_ErrorSeverity.Warning, ex.ToString(), "CKT_Socket::ReceiveMsg" );
             }
             return ret;
         }
@@ -526,7 +526,7 @@ namespace EthernetCommsAddIn
             catch ( Exception ex )
             {
 
-                CKT_ErrorObject.AddError( KT_ErrorSeverity.EERROR,
+                CKT_ErrorObject.AddError( KT_ErrorSeverity.Error,
                                           ex.ToString(),
                                           "Send Message" );
 
@@ -721,7 +721,7 @@ namespace EthernetCommsAddIn
                         str.Append
                             ( ( " has refused a connection because it already has an active connection. Cycle to power to the device to clear the old connection." ) );
                         CKT_ErrorObject.AddError
-                            ( KT_ErrorSeverity.TWARNING, str.ToString(), "Ethernet Socket" );
+                            ( KT_ErrorSeverity.Warning, str.ToString(), "Ethernet Socket" );
                     }
                     break;
 
@@ -731,7 +731,7 @@ namespace EthernetCommsAddIn
                     if ( sAddress == "\0\0\0\0" )
                     {
                         CKT_ErrorObject.AddError
-                            ( KT_ErrorSeverity.WWARNING, "An Ethernet Socket has not been assigned an IP addrerss in the Comms. Manager.", "Ethernet Socket" );
+                            ( KT_ErrorSeverity.Warning, "An Ethernet Socket has not been assigned an IP addrerss in the Comms. Manager.", "Ethernet Socket" );
                         return;
                     }
                     address = DisplayAddress();
@@ -748,7 +748,7 @@ namespace EthernetCommsAddIn
                     {
                         address = DisplayAddress();
 
-                        CKT_ErrorObject.AddError( KT_ErrorSeverity.WWARNING, "An Ethernet Socket connection has been refused. " + address.ToString() + ".\nCycle to power to the device to clear the old connection.", "Ethernet Socket" );
+                        CKT_ErrorObject.AddError( KT_ErrorSeverity.Warning, "An Ethernet Socket connection has been refused. " + address.ToString() + ".\nCycle to power to the device to clear the old connection.", "Ethernet Socket" );
                     }
                     break;
 
@@ -885,7 +885,7 @@ namespace EthernetCommsAddIn
             }
             catch ( Exception ex )
             {
-                CKT_ErrorObject.AddError( KT_ErrorSeverity.WWARNING, ex.ToString(), "Receive Message" );
+                CKT_ErrorObject.AddError( KT_ErrorSeverity.Warning, ex.ToString(), "Receive Message" );
             }
             return ret;
         }

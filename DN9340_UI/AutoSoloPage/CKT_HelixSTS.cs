@@ -217,7 +217,7 @@ namespace DN9340_UI.AutoSoloPage
 				{
 					// On any failure the error is reported and m_PortConfig keeps its previous
 					// value.
-					CKT_ErrorObject.AddError(KT_ErrorSeverity.e_Error, err.Message, "Error loading Comms Information");
+					CKT_ErrorObject.AddError(KT_ErrorSeverity.Error, err.Message, "Error loading Comms Information");
 				}
 			}
 		}

@@ -415,7 +415,7 @@ namespace DN9340_UI.SystemMemories
             }
             catch(Exception ex)
             {
-                CKT_ErrorObject.AddError(KT_ErrorSeverity.ESMajor, ex.Message, "Writing All Memories");
+                CKT_ErrorObject.AddError(KT_ErrorSeverity.Error, ex.Message, "Writing All Memories");
             }
             finally
             {
@@ -770,7 +770,7 @@ namespace DN9340_UI.SystemMemories
             }
             catch(Exception ex)
             {
-                CKT_ErrorObject.AddError(KT_ErrorSeverity.ESMajor, ex.Message, "Reading All Memories");
+                CKT_ErrorObject.AddError(KT_ErrorSeverity.Error, ex.Message, "Reading All Memories");
             }
             finally
             {

@@ -288,7 +288,7 @@ namespace DN9340_UI.SystemMemories
             }
             catch (System.Exception ex)
             {
-                CKT_ErrorObject.AddError(KT_ErrorSeverity.ESMajor, ex.Message, "Recalling Memory");
+                CKT_ErrorObject.AddError(KT_ErrorSeverity.Error, ex.Message, "Recalling Memory");
             }
             finally
             {
@@ -503,7 +503,7 @@ namespace DN9340_UI.SystemMemories
             }
             catch (System.Exception ex)
             {
-                CKT_ErrorObject.AddError(KT_ErrorSeverity.ESMajor, ex.Message, "Storing Memory");
+                CKT_ErrorObject.AddError(KT_ErrorSeverity.Error, ex.Message, "Storing Memory");
             }
             finally
             {

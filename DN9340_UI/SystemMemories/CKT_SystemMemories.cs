@@ -850,7 +850,7 @@ namespace DN9340_UI.SystemMemories
 			}
 			catch(System.Exception err)
 			{
-				CKT_ErrorObject.AddError( KT_ErrorSeverity.C_ERROR_ERROR, err.Message, "Initialising Read Write Memories View" );
+				CKT_ErrorObject.AddError( KT_ErrorSeverity.Error, err.Message, "Initialising Read Write Memories View" );
 			}
 		}
 
@@ -948,7 +948,7 @@ namespace DN9340_UI.SystemMemories
 			}
 			catch(System.Exception err)
 			{
-				CKT_ErrorObject.AddError( KT_ErrorSeverity.C_ERROR_ERROR, err.Message, "Initialising Read Write Memories View" );
+				CKT_ErrorObject.AddError( KT_ErrorSeverity.Error, err.Message, "Initialising Read Write Memories View" );
 			}
 		}
 

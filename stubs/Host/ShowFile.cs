@@ -71,7 +71,7 @@ namespace Host
             }
             catch (Exception e)
             {
-                CKT_ErrorObject.AddError(KT_ErrorSeverity.KT_Error, e.Message, "ShowFile.Open");
+                CKT_ErrorObject.AddError(KT_ErrorSeverity.Error, e.Message, "ShowFile.Open");
                 return false;
             }
             try
@@ -124,7 +124,7 @@ namespace Host
             }
             catch (Exception e)
             {
-                CKT_ErrorObject.AddError(KT_ErrorSeverity.KT_Error, e.Message, "ShowFile.Open");
+                CKT_ErrorObject.AddError(KT_ErrorSeverity.Error, e.Message, "ShowFile.Open");
                 ok = false;
             }
             return ok;
