@@ -145,7 +145,7 @@ namespace KTMeter
             this.SuspendLayout();
             Picture.Size = new System.Drawing.Size(18, 100);
             PictureMask.Size = new System.Drawing.Size(18, 100);
-            this.Resize += new System.EventHandler(this.PictureMask_Resize);
+            this.Resize += new System.EventHandler(this.OBRINOInputOutputMeter_Resize);
 
             Controls.AddRange(new System.Windows.Forms.Control[] {
                                                                  this.ClipPicture,
@@ -160,7 +160,7 @@ namespace KTMeter
         /// <summary>
         /// Hooked to the meter's Resize: the bar and mask fill the height left below the clip light.
         /// </summary>
-        private void PictureMask_Resize(object sender, System.EventArgs e)
+        private void OBRINOInputOutputMeter_Resize(object sender, System.EventArgs e)
         {
             Picture.Height = this.Height - ClipPicture.Height;
             Picture.Width = this.Width - ClipPicture.Width;
