@@ -152,10 +152,9 @@ namespace KTMeter
         {
             set
             {
-                bool Clip = value;
                 string resourceName;
 
-                if (Clip == true)
+                if (value == true)
                 {
                     resourceName = "KTMeter.LEDClipOn.jpg";
                 }
