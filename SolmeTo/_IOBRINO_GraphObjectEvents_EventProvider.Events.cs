@@ -24,11 +24,11 @@ namespace SolmeTo
                 {
                     if ((m_ConnectionPoint != null))
                     {
-                        int tmp = m_aEventSinkHelpers.Count;
-                        for (int i = 0; (i < tmp); i = (i + 1))
+                        int count = m_aEventSinkHelpers.Count;
+                        for (int i = 0; (i < count); i = (i + 1))
                         {
-                            _IOBRINO_GraphObjectEvents_SinkHelper tmp2 = ((_IOBRINO_GraphObjectEvents_SinkHelper)(m_aEventSinkHelpers[i]));
-                            m_ConnectionPoint.Unadvise(tmp2.m_dwCookie);
+                            _IOBRINO_GraphObjectEvents_SinkHelper helper = ((_IOBRINO_GraphObjectEvents_SinkHelper)(m_aEventSinkHelpers[i]));
+                            m_ConnectionPoint.Unadvise(helper.m_dwCookie);
                         }
                         Marshal.ReleaseComObject(m_ConnectionPoint);
                     }

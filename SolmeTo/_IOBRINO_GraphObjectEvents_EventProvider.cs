@@ -20,14 +20,14 @@ namespace SolmeTo
         /// </summary>
         private void Init()
         {
-            UCOMIConnectionPoint tmp = null;
+            UCOMIConnectionPoint pPoint = null;
             // The connection point is looked up by the interface id of the event interface, so
             // these bytes must match the id the control publishes for it.
-            System.Guid tmp2 = new System.Guid(new byte[] { 15, 76, 114, 70, 149, 104, 113, 76, 143, 102, 73, 226, 108, 49, 91, 55 });
+            System.Guid iid = new System.Guid(new byte[] { 15, 76, 114, 70, 149, 104, 113, 76, 143, 102, 73, 226, 108, 49, 91, 55 });
             // FindConnectionPoint fails if the container does not expose that event interface, and
             // the error comes out of whichever add call first triggered Init.
-            m_ConnectionPointContainer.FindConnectionPoint(ref tmp2, out tmp);
-            m_ConnectionPoint = tmp;
+            m_ConnectionPointContainer.FindConnectionPoint(ref iid, out pPoint);
+            m_ConnectionPoint = pPoint;
             m_aEventSinkHelpers = new ArrayList();
         }
         
@@ -41,14 +41,14 @@ namespace SolmeTo
                 {
                     Init();
                 }
-                _IOBRINO_GraphObjectEvents_SinkHelper tmp = new _IOBRINO_GraphObjectEvents_SinkHelper();
-                int tmp2 = 0;
+                _IOBRINO_GraphObjectEvents_SinkHelper helper = new _IOBRINO_GraphObjectEvents_SinkHelper();
+                int pdwCookie = 0;
                 // Advise runs before the handler is stored, so an event fired in between reaches a
                 // sink whose delegate is still null, and the null check drops it.
-                m_ConnectionPoint.Advise(tmp, out tmp2);
-                tmp.m_dwCookie = tmp2;
-                tmp.m_MouseUpDelegate = handler;
-                m_aEventSinkHelpers.Add(tmp);
+                m_ConnectionPoint.Advise(helper, out pdwCookie);
+                helper.m_dwCookie = pdwCookie;
+                helper.m_MouseUpDelegate = handler;
+                m_aEventSinkHelpers.Add(helper);
             }
         }
         
@@ -62,18 +62,18 @@ namespace SolmeTo
             {
                 // The count is read before the loop, and the loop stops right after a removal, so
                 // removing an entry never shifts the indexes of entries still to be checked.
-                int tmp = ((m_aEventSinkHelpers == null) ? 0 : m_aEventSinkHelpers.Count);
-                for (int i = 0; (i < tmp); i = (i + 1))
+                int count = ((m_aEventSinkHelpers == null) ? 0 : m_aEventSinkHelpers.Count);
+                for (int i = 0; (i < count); i = (i + 1))
                 {
-                    _IOBRINO_GraphObjectEvents_SinkHelper tmp2 = ((_IOBRINO_GraphObjectEvents_SinkHelper)(m_aEventSinkHelpers[i]));
-                    if (((tmp2.m_MouseUpDelegate != null) 
-                                && tmp2.m_MouseUpDelegate.Equals(handler)))
+                    _IOBRINO_GraphObjectEvents_SinkHelper helper = ((_IOBRINO_GraphObjectEvents_SinkHelper)(m_aEventSinkHelpers[i]));
+                    if (((helper.m_MouseUpDelegate != null) 
+                                && helper.m_MouseUpDelegate.Equals(handler)))
                     {
                         m_aEventSinkHelpers.RemoveAt(i);
-                        m_ConnectionPoint.Unadvise(tmp2.m_dwCookie);
+                        m_ConnectionPoint.Unadvise(helper.m_dwCookie);
                         // If more than one sink was present, the connection point stays alive for
                         // the others. Only removing the last one releases it.
-                        if ((tmp > 1))
+                        if ((count > 1))
                         {
                             break;
                         }
@@ -96,12 +96,12 @@ namespace SolmeTo
                 {
                     Init();
                 }
-                _IOBRINO_GraphObjectEvents_SinkHelper tmp = new _IOBRINO_GraphObjectEvents_SinkHelper();
-                int tmp2 = 0;
-                m_ConnectionPoint.Advise(tmp, out tmp2);
-                tmp.m_dwCookie = tmp2;
-                tmp.m_MultiBandGraphicEQChangeDelegate = handler;
-                m_aEventSinkHelpers.Add(tmp);
+                _IOBRINO_GraphObjectEvents_SinkHelper helper = new _IOBRINO_GraphObjectEvents_SinkHelper();
+                int pdwCookie = 0;
+                m_ConnectionPoint.Advise(helper, out pdwCookie);
+                helper.m_dwCookie = pdwCookie;
+                helper.m_MultiBandGraphicEQChangeDelegate = handler;
+                m_aEventSinkHelpers.Add(helper);
             }
         }
         
@@ -109,16 +109,16 @@ namespace SolmeTo
         {
             lock (this)
             {
-                int tmp = ((m_aEventSinkHelpers == null) ? 0 : m_aEventSinkHelpers.Count);
-                for (int i = 0; (i < tmp); i = (i + 1))
+                int count = ((m_aEventSinkHelpers == null) ? 0 : m_aEventSinkHelpers.Count);
+                for (int i = 0; (i < count); i = (i + 1))
                 {
-                    _IOBRINO_GraphObjectEvents_SinkHelper tmp2 = ((_IOBRINO_GraphObjectEvents_SinkHelper)(m_aEventSinkHelpers[i]));
-                    if (((tmp2.m_MultiBandGraphicEQChangeDelegate != null) 
-                                && tmp2.m_MultiBandGraphicEQChangeDelegate.Equals(handler)))
+                    _IOBRINO_GraphObjectEvents_SinkHelper helper = ((_IOBRINO_GraphObjectEvents_SinkHelper)(m_aEventSinkHelpers[i]));
+                    if (((helper.m_MultiBandGraphicEQChangeDelegate != null) 
+                                && helper.m_MultiBandGraphicEQChangeDelegate.Equals(handler)))
                     {
                         m_aEventSinkHelpers.RemoveAt(i);
-                        m_ConnectionPoint.Unadvise(tmp2.m_dwCookie);
-                        if ((tmp > 1))
+                        m_ConnectionPoint.Unadvise(helper.m_dwCookie);
+                        if ((count > 1))
                         {
                             break;
                         }
@@ -139,12 +139,12 @@ namespace SolmeTo
                 {
                     Init();
                 }
-                _IOBRINO_GraphObjectEvents_SinkHelper tmp = new _IOBRINO_GraphObjectEvents_SinkHelper();
-                int tmp2 = 0;
-                m_ConnectionPoint.Advise(tmp, out tmp2);
-                tmp.m_dwCookie = tmp2;
-                tmp.m_DynamicsBandGainChangedDelegate = handler;
-                m_aEventSinkHelpers.Add(tmp);
+                _IOBRINO_GraphObjectEvents_SinkHelper helper = new _IOBRINO_GraphObjectEvents_SinkHelper();
+                int pdwCookie = 0;
+                m_ConnectionPoint.Advise(helper, out pdwCookie);
+                helper.m_dwCookie = pdwCookie;
+                helper.m_DynamicsBandGainChangedDelegate = handler;
+                m_aEventSinkHelpers.Add(helper);
             }
         }
         
@@ -152,16 +152,16 @@ namespace SolmeTo
         {
             lock (this)
             {
-                int tmp = ((m_aEventSinkHelpers == null) ? 0 : m_aEventSinkHelpers.Count);
-                for (int i = 0; (i < tmp); i = (i + 1))
+                int count = ((m_aEventSinkHelpers == null) ? 0 : m_aEventSinkHelpers.Count);
+                for (int i = 0; (i < count); i = (i + 1))
                 {
-                    _IOBRINO_GraphObjectEvents_SinkHelper tmp2 = ((_IOBRINO_GraphObjectEvents_SinkHelper)(m_aEventSinkHelpers[i]));
-                    if (((tmp2.m_DynamicsBandGainChangedDelegate != null) 
-                                && tmp2.m_DynamicsBandGainChangedDelegate.Equals(handler)))
+                    _IOBRINO_GraphObjectEvents_SinkHelper helper = ((_IOBRINO_GraphObjectEvents_SinkHelper)(m_aEventSinkHelpers[i]));
+                    if (((helper.m_DynamicsBandGainChangedDelegate != null) 
+                                && helper.m_DynamicsBandGainChangedDelegate.Equals(handler)))
                     {
                         m_aEventSinkHelpers.RemoveAt(i);
-                        m_ConnectionPoint.Unadvise(tmp2.m_dwCookie);
-                        if ((tmp > 1))
+                        m_ConnectionPoint.Unadvise(helper.m_dwCookie);
+                        if ((count > 1))
                         {
                             break;
                         }
@@ -182,12 +182,12 @@ namespace SolmeTo
                 {
                     Init();
                 }
-                _IOBRINO_GraphObjectEvents_SinkHelper tmp = new _IOBRINO_GraphObjectEvents_SinkHelper();
-                int tmp2 = 0;
-                m_ConnectionPoint.Advise(tmp, out tmp2);
-                tmp.m_dwCookie = tmp2;
-                tmp.m_FilterQChangedDelegate = handler;
-                m_aEventSinkHelpers.Add(tmp);
+                _IOBRINO_GraphObjectEvents_SinkHelper helper = new _IOBRINO_GraphObjectEvents_SinkHelper();
+                int pdwCookie = 0;
+                m_ConnectionPoint.Advise(helper, out pdwCookie);
+                helper.m_dwCookie = pdwCookie;
+                helper.m_FilterQChangedDelegate = handler;
+                m_aEventSinkHelpers.Add(helper);
             }
         }
         
@@ -195,16 +195,16 @@ namespace SolmeTo
         {
             lock (this)
             {
-                int tmp = ((m_aEventSinkHelpers == null) ? 0 : m_aEventSinkHelpers.Count);
-                for (int i = 0; (i < tmp); i = (i + 1))
+                int count = ((m_aEventSinkHelpers == null) ? 0 : m_aEventSinkHelpers.Count);
+                for (int i = 0; (i < count); i = (i + 1))
                 {
-                    _IOBRINO_GraphObjectEvents_SinkHelper tmp2 = ((_IOBRINO_GraphObjectEvents_SinkHelper)(m_aEventSinkHelpers[i]));
-                    if (((tmp2.m_FilterQChangedDelegate != null) 
-                                && tmp2.m_FilterQChangedDelegate.Equals(handler)))
+                    _IOBRINO_GraphObjectEvents_SinkHelper helper = ((_IOBRINO_GraphObjectEvents_SinkHelper)(m_aEventSinkHelpers[i]));
+                    if (((helper.m_FilterQChangedDelegate != null) 
+                                && helper.m_FilterQChangedDelegate.Equals(handler)))
                     {
                         m_aEventSinkHelpers.RemoveAt(i);
-                        m_ConnectionPoint.Unadvise(tmp2.m_dwCookie);
-                        if ((tmp > 1))
+                        m_ConnectionPoint.Unadvise(helper.m_dwCookie);
+                        if ((count > 1))
                         {
                             break;
                         }
@@ -225,12 +225,12 @@ namespace SolmeTo
                 {
                     Init();
                 }
-                _IOBRINO_GraphObjectEvents_SinkHelper tmp = new _IOBRINO_GraphObjectEvents_SinkHelper();
-                int tmp2 = 0;
-                m_ConnectionPoint.Advise(tmp, out tmp2);
-                tmp.m_dwCookie = tmp2;
-                tmp.m_FilterFrequencyChangedDelegate = handler;
-                m_aEventSinkHelpers.Add(tmp);
+                _IOBRINO_GraphObjectEvents_SinkHelper helper = new _IOBRINO_GraphObjectEvents_SinkHelper();
+                int pdwCookie = 0;
+                m_ConnectionPoint.Advise(helper, out pdwCookie);
+                helper.m_dwCookie = pdwCookie;
+                helper.m_FilterFrequencyChangedDelegate = handler;
+                m_aEventSinkHelpers.Add(helper);
             }
         }
         
@@ -238,16 +238,16 @@ namespace SolmeTo
         {
             lock (this)
             {
-                int tmp = ((m_aEventSinkHelpers == null) ? 0 : m_aEventSinkHelpers.Count);
-                for (int i = 0; (i < tmp); i = (i + 1))
+                int count = ((m_aEventSinkHelpers == null) ? 0 : m_aEventSinkHelpers.Count);
+                for (int i = 0; (i < count); i = (i + 1))
                 {
-                    _IOBRINO_GraphObjectEvents_SinkHelper tmp2 = ((_IOBRINO_GraphObjectEvents_SinkHelper)(m_aEventSinkHelpers[i]));
-                    if (((tmp2.m_FilterFrequencyChangedDelegate != null) 
-                                && tmp2.m_FilterFrequencyChangedDelegate.Equals(handler)))
+                    _IOBRINO_GraphObjectEvents_SinkHelper helper = ((_IOBRINO_GraphObjectEvents_SinkHelper)(m_aEventSinkHelpers[i]));
+                    if (((helper.m_FilterFrequencyChangedDelegate != null) 
+                                && helper.m_FilterFrequencyChangedDelegate.Equals(handler)))
                     {
                         m_aEventSinkHelpers.RemoveAt(i);
-                        m_ConnectionPoint.Unadvise(tmp2.m_dwCookie);
-                        if ((tmp > 1))
+                        m_ConnectionPoint.Unadvise(helper.m_dwCookie);
+                        if ((count > 1))
                         {
                             break;
                         }
@@ -268,12 +268,12 @@ namespace SolmeTo
                 {
                     Init();
                 }
-                _IOBRINO_GraphObjectEvents_SinkHelper tmp = new _IOBRINO_GraphObjectEvents_SinkHelper();
-                int tmp2 = 0;
-                m_ConnectionPoint.Advise(tmp, out tmp2);
-                tmp.m_dwCookie = tmp2;
-                tmp.m_FilterGainChangedDelegate = handler;
-                m_aEventSinkHelpers.Add(tmp);
+                _IOBRINO_GraphObjectEvents_SinkHelper helper = new _IOBRINO_GraphObjectEvents_SinkHelper();
+                int pdwCookie = 0;
+                m_ConnectionPoint.Advise(helper, out pdwCookie);
+                helper.m_dwCookie = pdwCookie;
+                helper.m_FilterGainChangedDelegate = handler;
+                m_aEventSinkHelpers.Add(helper);
             }
         }
         
@@ -281,16 +281,16 @@ namespace SolmeTo
         {
             lock (this)
             {
-                int tmp = ((m_aEventSinkHelpers == null) ? 0 : m_aEventSinkHelpers.Count);
-                for (int i = 0; (i < tmp); i = (i + 1))
+                int count = ((m_aEventSinkHelpers == null) ? 0 : m_aEventSinkHelpers.Count);
+                for (int i = 0; (i < count); i = (i + 1))
                 {
-                    _IOBRINO_GraphObjectEvents_SinkHelper tmp2 = ((_IOBRINO_GraphObjectEvents_SinkHelper)(m_aEventSinkHelpers[i]));
-                    if (((tmp2.m_FilterGainChangedDelegate != null) 
-                                && tmp2.m_FilterGainChangedDelegate.Equals(handler)))
+                    _IOBRINO_GraphObjectEvents_SinkHelper helper = ((_IOBRINO_GraphObjectEvents_SinkHelper)(m_aEventSinkHelpers[i]));
+                    if (((helper.m_FilterGainChangedDelegate != null) 
+                                && helper.m_FilterGainChangedDelegate.Equals(handler)))
                     {
                         m_aEventSinkHelpers.RemoveAt(i);
-                        m_ConnectionPoint.Unadvise(tmp2.m_dwCookie);
-                        if ((tmp > 1))
+                        m_ConnectionPoint.Unadvise(helper.m_dwCookie);
+                        if ((count > 1))
                         {
                             break;
                         }
@@ -307,9 +307,9 @@ namespace SolmeTo
         /// The argument must be the control's COM object. The cast to UCOMIConnectionPointContainer
         /// throws if the object does not support connection points.
         /// </summary>
-        public _IOBRINO_GraphObjectEvents_EventProvider(object param0)
+        public _IOBRINO_GraphObjectEvents_EventProvider(object pContainer)
         {
-            m_ConnectionPointContainer = ((UCOMIConnectionPointContainer)(param0));
+            m_ConnectionPointContainer = ((UCOMIConnectionPointContainer)(pContainer));
         }
 
         /// <summary>
