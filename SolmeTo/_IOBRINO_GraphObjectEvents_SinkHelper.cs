@@ -42,43 +42,43 @@ namespace SolmeTo
             }
         }
         
-        public void MultiBandGraphicEQChange(short a, object b, object c)
+        public void MultiBandGraphicEQChange(short sChannel, object avnBands, object avfGains)
         {
             if ((this.m_MultiBandGraphicEQChangeDelegate != null))
             {
-                this.m_MultiBandGraphicEQChangeDelegate(a, b, c);
+                this.m_MultiBandGraphicEQChangeDelegate(sChannel, avnBands, avfGains);
             }
         }
         
-        public void DynamicsBandGainChanged(short a, short b, float c, bool d)
+        public void DynamicsBandGainChanged(short cChannel, short snDx, float fGain, bool bHighBand)
         {
             if ((this.m_DynamicsBandGainChangedDelegate != null))
             {
-                this.m_DynamicsBandGainChangedDelegate(a, b, c, d);
+                this.m_DynamicsBandGainChangedDelegate(cChannel, snDx, fGain, bHighBand);
             }
         }
         
-        public void FilterQChanged(short a, int b, short c, float d)
+        public void FilterQChanged(short sChannel, int lType, short snDx, float fQ)
         {
             if ((this.m_FilterQChangedDelegate != null))
             {
-                this.m_FilterQChangedDelegate(a, b, c, d);
+                this.m_FilterQChangedDelegate(sChannel, lType, snDx, fQ);
             }
         }
         
-        public void FilterFrequencyChanged(short a, int b, short c, float d)
+        public void FilterFrequencyChanged(short sChannel, int lType, short snDx, float fFrequency)
         {
             if ((this.m_FilterFrequencyChangedDelegate != null))
             {
-                this.m_FilterFrequencyChangedDelegate(a, b, c, d);
+                this.m_FilterFrequencyChangedDelegate(sChannel, lType, snDx, fFrequency);
             }
         }
         
-        public void FilterGainChanged(short a, int b, short c, float d)
+        public void FilterGainChanged(short sChannel, int lType, short snDx, float fGain)
         {
             if ((this.m_FilterGainChangedDelegate != null))
             {
-                this.m_FilterGainChangedDelegate(a, b, c, d);
+                this.m_FilterGainChangedDelegate(sChannel, lType, snDx, fGain);
             }
         }
 

@@ -221,11 +221,11 @@ namespace VslideLib
         /// The key code is passed by ref so a handler can change or clear it and the control sees
         /// the new value.
         /// </summary>
-        public void KeyDown(ref short a, short b)
+        public void KeyDown(ref short KeyCode, short Shift)
         {
             if (this.m_KeyDownDelegate != null)
             {
-                this.m_KeyDownDelegate(ref a, b);
+                this.m_KeyDownDelegate(ref KeyCode, Shift);
             }
         }
 
@@ -233,43 +233,43 @@ namespace VslideLib
         /// A handler may change KeyAscii, for example set it to 0, and the change goes back to the
         /// control through the ref argument.
         /// </summary>
-        public void KeyPress(ref short a)
+        public void KeyPress(ref short KeyAscii)
         {
             if (this.m_KeyPressDelegate != null)
             {
-                this.m_KeyPressDelegate(ref a);
+                this.m_KeyPressDelegate(ref KeyAscii);
             }
         }
 
-        public void KeyUp(ref short a, short b)
+        public void KeyUp(ref short KeyCode, short Shift)
         {
             if (this.m_KeyUpDelegate != null)
             {
-                this.m_KeyUpDelegate(ref a, b);
+                this.m_KeyUpDelegate(ref KeyCode, Shift);
             }
         }
 
-        public void MouseDown(short a, short b, int c, int d)
+        public void MouseDown(short Button, short Shift, int X, int Y)
         {
             if (this.m_MouseDownDelegate != null)
             {
-                this.m_MouseDownDelegate(a, b, c, d);
+                this.m_MouseDownDelegate(Button, Shift, X, Y);
             }
         }
 
-        public void MouseMove(short a, short b, int c, int d)
+        public void MouseMove(short Button, short Shift, int X, int Y)
         {
             if (this.m_MouseMoveDelegate != null)
             {
-                this.m_MouseMoveDelegate(a, b, c, d);
+                this.m_MouseMoveDelegate(Button, Shift, X, Y);
             }
         }
 
-        public void MouseUp(short a, short b, int c, int d)
+        public void MouseUp(short Button, short Shift, int X, int Y)
         {
             if (this.m_MouseUpDelegate != null)
             {
-                this.m_MouseUpDelegate(a, b, c, d);
+                this.m_MouseUpDelegate(Button, Shift, X, Y);
             }
         }
 
