@@ -18,23 +18,23 @@ namespace SolmeTo
         /// The first four members use DispIds from 0x60010000 upward, while the rest start at 1.
         /// Each id is fixed by the control, so they cannot be renumbered to make them consecutive.
         /// </summary>
-        [DispIdAttribute(unchecked(((int)(0x60010000))))]
+        [DispIdAttribute(0x60010000)]
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
         void SetGraphicLevel([In()] [MarshalAs(UnmanagedType.I2)] short Channel, [In()] [MarshalAs(UnmanagedType.I2)] short GraphicIndex, [In()] [MarshalAs(UnmanagedType.R4)] float GraphicLevel, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bRedraw);
         
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
-        [DispIdAttribute(unchecked(((int)(0x60010001))))]
+        [DispIdAttribute(0x60010001)]
         void SetParametricLevel([In()] [MarshalAs(UnmanagedType.I2)] short Channel, [In()] [MarshalAs(UnmanagedType.I2)] short ParametricIndex, [In()] [MarshalAs(UnmanagedType.R4)] float ParametricLevel, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bRedraw);
         
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
-        [DispIdAttribute(unchecked(((int)(0x60010002))))]
+        [DispIdAttribute(0x60010002)]
         void SetParametricFrequency([In()] [MarshalAs(UnmanagedType.I2)] short Channel, [In()] [MarshalAs(UnmanagedType.I2)] short ParametricIndex, [In()] [MarshalAs(UnmanagedType.R4)] float ParametricFrequency, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bRedraw);
         
-        [DispIdAttribute(unchecked(((int)(0x60010003))))]
+        [DispIdAttribute(0x60010003)]
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
         void SetParametricQ([In()] [MarshalAs(UnmanagedType.I2)] short Channel, [In()] [MarshalAs(UnmanagedType.I2)] short ParametricIndex, [In()] [MarshalAs(UnmanagedType.R4)] float ParametricQ, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bRedraw);
         
-        [DispIdAttribute(unchecked(((int)(0x1))))]
+        [DispIdAttribute(1)]
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
         void SetEditMode([In()] [MarshalAs(UnmanagedType.U4)] tag_enEditModeType lEditMode, [MarshalAs(UnmanagedType.VariantBool)] bool bRedraw);
         
@@ -42,16 +42,16 @@ namespace SolmeTo
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
         void SetFilterEx([In()] [MarshalAs(UnmanagedType.I2)] short sChannel, [In()] [MarshalAs(UnmanagedType.I2)] short sFilternDx, [In()] [MarshalAs(UnmanagedType.U4)] tag_enFilterType lFilterType, [In()] [MarshalAs(UnmanagedType.I4)] int lFilterSlope, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bRedraw);
         
-        [DispIdAttribute(unchecked(((int)(0x3))))]
+        [DispIdAttribute(3)]
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
         void SetQLaw([In()] [MarshalAs(UnmanagedType.I2)] short sChannel, [In()] [MarshalAs(UnmanagedType.U4)] tag_enEditModeType lFilterType, [In()] [MarshalAs(UnmanagedType.I4)] int lQLaw, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bRedraw);
         
-        [DispIdAttribute(unchecked(((int)(0x4))))]
+        [DispIdAttribute(4)]
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
         void SetCurrentChannel([In()] [MarshalAs(UnmanagedType.I4)] int lCurrentChannel, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bRedraw);
         
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
-        [DispIdAttribute(unchecked(((int)(0x5))))]
+        [DispIdAttribute(5)]
         void AddFilter([In()] [MarshalAs(UnmanagedType.I2)] short sChannel, [In()] [MarshalAs(UnmanagedType.I2)] short snDx, [In()] [MarshalAs(UnmanagedType.U4)] tag_enFilterType lFilterType, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bRedraw);
         
         [DispIdAttribute(6)]
@@ -74,7 +74,7 @@ namespace SolmeTo
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
         void SetDynamicsHiBandActive([In()] [MarshalAs(UnmanagedType.I2)] short sChannel, [In()] [MarshalAs(UnmanagedType.I2)] short snDx, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bActive, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bRedraw);
         
-        [DispIdAttribute(unchecked(((int)(0xb))))]
+        [DispIdAttribute(11)]
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
         void SetGeneralFilterBypass([In()] [MarshalAs(UnmanagedType.I2)] short sChannel, [In()] [MarshalAs(UnmanagedType.U4)] tag_enEditModeType lFilterType, [In()] [MarshalAs(UnmanagedType.I2)] short snDx, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bBypass, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bRedraw);
         
@@ -82,11 +82,11 @@ namespace SolmeTo
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
         void SetDynamicsFrequency([In()] [MarshalAs(UnmanagedType.I2)] short sChannel, [In()] [MarshalAs(UnmanagedType.I2)] short snDx, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bHighBand, [In()] [MarshalAs(UnmanagedType.R4)] float fFrequency, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bRedraw);
         
-        [DispIdAttribute(unchecked(((int)(0xd))))]
+        [DispIdAttribute(13)]
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
         void SetDynamicsQ([In()] [MarshalAs(UnmanagedType.I2)] short sChannel, [In()] [MarshalAs(UnmanagedType.I2)] short snDx, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bHighBand, [In()] [MarshalAs(UnmanagedType.R4)] float fQ, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bRedraw);
         
-        [DispIdAttribute(unchecked(((int)(0xe))))]
+        [DispIdAttribute(14)]
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
         void SetDynamicsLevel([In()] [MarshalAs(UnmanagedType.I2)] short sChannel, [In()] [MarshalAs(UnmanagedType.I2)] short snDx, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bHighBand, [In()] [MarshalAs(UnmanagedType.R4)] float fLevel, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bRedraw);
         
@@ -98,15 +98,15 @@ namespace SolmeTo
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
         void SetFilterLevel([In()] [MarshalAs(UnmanagedType.I2)] short sChannel, [In()] [MarshalAs(UnmanagedType.I2)] short snDx, [In()] [MarshalAs(UnmanagedType.R4)] float fLevel, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bRedraw);
         
-        [DispIdAttribute(unchecked(((int)(0x11))))]
+        [DispIdAttribute(17)]
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
         void SetAllFlat([In()] [MarshalAs(UnmanagedType.I2)] short sChannel, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bFlat, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bRedraw);
         
-        [DispIdAttribute(unchecked(((int)(0x12))))]
+        [DispIdAttribute(18)]
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
         void SetGeneralFilterFlat([In()] [MarshalAs(UnmanagedType.I2)] short sChannel, [In()] [MarshalAs(UnmanagedType.U4)] tag_enEditModeType lFilterType, [In()] [MarshalAs(UnmanagedType.I2)] short snDx, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bFlat, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bRedraw);
         
-        [DispIdAttribute(unchecked(((int)(0x13))))]
+        [DispIdAttribute(19)]
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
         void SetGraphFilled([In()] [MarshalAs(UnmanagedType.VariantBool)] bool bFilled, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bRedraw);
         
@@ -115,7 +115,7 @@ namespace SolmeTo
         void SetFilterQ([In()] [MarshalAs(UnmanagedType.I2)] short sChannel, [In()] [MarshalAs(UnmanagedType.I2)] short snDx, [In()] [MarshalAs(UnmanagedType.R4)] float fQ, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bRedraw);
         
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
-        [DispIdAttribute(unchecked(((int)(0x15))))]
+        [DispIdAttribute(21)]
         void SetDynamicsSlope([In()] [MarshalAs(UnmanagedType.I2)] short sChannel, [In()] [MarshalAs(UnmanagedType.I2)] short snDx, [In()] [MarshalAs(UnmanagedType.U4)] tag_enDynamcsSlopeType sDynamicsSlope, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bRedraw);
         
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
@@ -135,18 +135,18 @@ namespace SolmeTo
         void RemoveAllParametrics([In()] [MarshalAs(UnmanagedType.I2)] short sChannel);
         
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
-        [DispIdAttribute(unchecked(((int)(0x1a))))]
+        [DispIdAttribute(26)]
         void SetGraphicQ([In()] [MarshalAs(UnmanagedType.I2)] short sChannel, [In()] [MarshalAs(UnmanagedType.I2)] short sGraphicIndex, [In()] [MarshalAs(UnmanagedType.R4)] float fQ, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bRedraw);
         
-        [DispIdAttribute(unchecked(((int)(0x1b))))]
+        [DispIdAttribute(27)]
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
         void SetGeneralFilterIn([In()] [MarshalAs(UnmanagedType.I2)] short sChannel, [In()] [MarshalAs(UnmanagedType.U4)] tag_enEditModeType lType, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bIn, [In()] [MarshalAs(UnmanagedType.VariantBool)] bool bRedraw);
         
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
-        [DispIdAttribute(unchecked(((int)(0x1c))))]
+        [DispIdAttribute(28)]
         void GetSelectedGraphics([In()] [Out()] ref short sStart, [In()] [Out()] ref short sFinish);
         
-        [DispIdAttribute(unchecked(((int)(0x1d))))]
+        [DispIdAttribute(29)]
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
         void InitialiseImages([In()] [MarshalAs(UnmanagedType.BStr)] string pstrDirectory);
     }

@@ -309,7 +309,7 @@ namespace VslideLib
             // must stay in step.
             Guid iidVslide = new Guid(new byte[] { 0xe7, 0x3b, 0xe3, 0xaf, 0xfc, 0x6d, 0x1d, 0x10, 0x85, 0xf5, 110, 0xba, 30, 0xe9, 0x3a, 0xf4 });
             this.m_ConnectionPointContainer.FindConnectionPoint(ref iidVslide, out pPoint);
-            this.m_ConnectionPoint = (UCOMIConnectionPoint) pPoint;
+            this.m_ConnectionPoint = pPoint;
             this.m_aEventSinkHelpers = new ArrayList();
         }
 
