@@ -40,7 +40,7 @@ namespace DN9340Managed
             
         }
 
-        private TimerDelagate ar;
+        private TimerDelagate m_Elapsed;
         public event TimerDelagate Elapsed
         {
             // Synchronized add and remove lock on this instance, so handlers attached from several
@@ -48,12 +48,12 @@ namespace DN9340Managed
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             add
             { 
-                ar += value;
+                m_Elapsed += value;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             remove
             {
-                ar -= value;
+                m_Elapsed -= value;
             }
         }
 
@@ -84,7 +84,7 @@ namespace DN9340Managed
                 // Handlers run on the timer thread, not the UI thread. A handler that throws ends
                 // the loop and the thread.
                 // Read once: another thread may remove the last handler after the check.
-                TimerDelagate Handlers = ar;
+                TimerDelagate Handlers = m_Elapsed;
                 if (Handlers != null)
                     Handlers();
             }
