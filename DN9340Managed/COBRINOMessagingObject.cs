@@ -567,22 +567,22 @@ namespace DN9340Managed
 		    {
 		    case DN9340Message.GetMeters:
 		    case DN9340Message.SetMeters:
-			    TimeOut = 400;
+			    TimeOut = (short)DN9340Timeouts.MSG_METER_TIMEOUT;
 			    break;
 		    case DN9340Message.GetChannelLink:
-			    TimeOut = 2000;
+			    TimeOut = (short)DN9340Timeouts.MSG_SPECIAL_TIMEOUT;
 			    break;
 		    case DN9340Message.GetChannel:
 		    case DN9340Message.SetChannel:
 		    case DN9340Message.SetChannelLink:
 		    case DN9340Message.MsgEraseFlash:
-			    TimeOut = 1200;
+			    TimeOut = (short)DN9340Timeouts.MSG_VERY_LONG_TIMEOUT;
 			    break;
 		    case DN9340Message.MsgReadUserMemory:
 		    case DN9340Message.MsgReadPresetMemory:
 		    case DN9340Message.MsgWritePresetMemory:
 		    case DN9340Message.MsgWriteUserMemory:
-			    TimeOut = 5000;
+			    TimeOut = (short)DN9340Timeouts.MSG_EXTRA_SPECIAL_TIMEOUT;
 			    break;
 		    case DN9340Message.GetChannelText:
 		    case DN9340Message.GetGraphicChannel:
@@ -592,7 +592,7 @@ namespace DN9340Managed
 		    case DN9340Message.SetParametricLevel:
 		    case DN9340Message.SetParametricQ:
 		    case DN9340Message.MsgAddParametric:
-			    TimeOut = 800; 
+			    TimeOut = (short)DN9340Timeouts.MSG_LONG_TIMEOUT; 
 			    break;
 		    case DN9340Message.SetParametricType:
 		    case DN9340Message.SetParametricDisplay:
@@ -600,7 +600,7 @@ namespace DN9340Managed
 		    // SetParametricType, SetParametricDisplay and SetChannelLongName share the default of
 		    // 500.
 		    default:
-			    TimeOut = 500;
+			    TimeOut = (short)DN9340Timeouts.MSG_NORMAL_TIMEOUT;
 			    break;
 		    }
 	    }
