@@ -338,7 +338,7 @@ namespace DN9340Managed
                 if (NotifyClients)
                 {
                     if (m_RapideMessageReceived != null)
-                        m_RapideMessageReceived(UnitAddress, MessageData[0], -1, (DN9340Message)FunctionCode, MessageData);
+                        m_RapideMessageReceived(UnitAddress, MessageData[0], DN9340MessageConstant.NULL_ITEM, (DN9340Message)FunctionCode, MessageData);
                 }
 
                 // Pumps pending UI events after each message.

@@ -386,21 +386,21 @@ namespace DN9340Managed
 	    }
 
 	    /// <summary>
-	    /// Passing -1 for the channel or item means "not used" in the calls to the full overloads.
+	    /// Passing NULL_ITEM for the channel or item means "not used" in the calls to the full overloads.
 	    /// </summary>
 	    public bool SendMessage(DN9340Message FuncCode, short ChannelID, byte[] Data, bool AckRequired, bool Retry)
 	    {
-		    return (SendMessage(FuncCode, ChannelID, -1, Data, AckRequired, Retry));
+		    return (SendMessage(FuncCode, ChannelID, DN9340MessageConstant.NULL_ITEM, Data, AckRequired, Retry));
 	    }
 
 	    public bool SendMessage(DN9340Message FuncCode, bool AckRequired, bool Retry)
 	    {
-		    return (SendMessage(FuncCode, -1, -1, AckRequired, Retry));
+		    return (SendMessage(FuncCode, DN9340MessageConstant.NULL_ITEM, DN9340MessageConstant.NULL_ITEM, AckRequired, Retry));
 	    }
 
 	    public bool SendMessage(DN9340Message FuncCode, byte[] Data, bool AckRequired, bool Retry)
 	    {
-		    return (SendMessage(FuncCode, -1, -1, Data, AckRequired, Retry));
+		    return (SendMessage(FuncCode, DN9340MessageConstant.NULL_ITEM, DN9340MessageConstant.NULL_ITEM, Data, AckRequired, Retry));
 	    }
 
 	    /// <summary>
