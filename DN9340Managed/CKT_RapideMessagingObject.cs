@@ -161,9 +161,7 @@ namespace DN9340Managed
                             {
                                 ((CKT_MultiMasterProtocol)m_Protocol).OnMultiMasterMsgReceived += new CKT_MultiMasterProtocol.ReceivedDelegate(m_Protocol_OnMultiMasterMsgReceived);
                                 ((CKT_MultiMasterProtocol)m_Protocol).OnMultiMasterMsgError += new CKT_MultiMasterProtocol.MessageErrorDelegate(CKT_RapideMessagingObject_OnMultiMasterMsgError);
-                                // Registers for protocol id 1, the same as
-                                // RAPIDE_CALLBACK_ADDRESS.
-                                m_Protocol.RegisterMessageCallBack(1, this);
+                                m_Protocol.RegisterMessageCallBack(COBRINOConstants.RAPIDE_CALLBACK_ADDRESS, this);
                             }
                             // Reopens the port only if the old one was open; a device that was
                             // closed stays closed.
