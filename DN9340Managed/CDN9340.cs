@@ -356,13 +356,13 @@ namespace DN9340Managed
                     OnMeterPacketReceived(m_Data.m_Address,Message);
                 }
                 // Send the new auto solo state
-                if((m_LastSoloChannel!=Message[12]))
+                if((m_LastSoloChannel!=Message[(int)MeterData.AutoSolo]))
                 {
                     if(null!=this.OnAutoSoloReceived)
                     {
-                        this.OnAutoSoloReceived(Message[12],KT_STSModeOption.ID_HELIX_EQ);
+                        this.OnAutoSoloReceived(Message[(int)MeterData.AutoSolo],KT_STSModeOption.ID_HELIX_EQ);
                     }
-                    m_LastSoloChannel=Message[12];
+                    m_LastSoloChannel=Message[(int)MeterData.AutoSolo];
                 }
             }
         }
