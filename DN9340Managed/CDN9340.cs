@@ -378,7 +378,7 @@ namespace DN9340Managed
             // The sector is cast to a byte, so only values from 0 to 255 reach the unit. The reply
             // is waited for for up to 2000 ms.
             m_MsgObj.SendMessage(DN9340Message.MsgEraseFlash, Data, true,true);
-            bool bResult = m_hWaitReplyEventEraseFlash.WaitOne(2000,false);
+            bool bResult = m_hWaitReplyEventEraseFlash.WaitOne(COBRINOConstants.MSG_ACK_SPECIAL_TIMEOUT,false);
             int numberOfPresets= m_ActiveMemory.NumberOfPresets;
         }
         #endregion

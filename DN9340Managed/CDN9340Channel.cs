@@ -480,7 +480,7 @@ namespace DN9340Managed
                 {
                     // Waits up to 2 seconds for the set-text acknowledgement. While offline,
                     // WaitForAck returns false straight away.
-                    bOK = WaitForAck(m_hWaitReplyEventSetChanTxt, 2000);
+                    bOK = WaitForAck(m_hWaitReplyEventSetChanTxt, COBRINOConstants.MSG_ACK_SPECIAL_TIMEOUT);
                 }
                 DirtyFlag.g_bIsDirty = true;
             }
@@ -981,7 +981,7 @@ namespace DN9340Managed
                         m_hWaitReplyEventRemovePara.Reset();
                         m_MsgObj.SendMessage(DN9340Message.MsgRemoveParametric, (short)(m_Number - 1), aVerify, true, true);
                     }
-                    WaitForAck(m_hWaitReplyEventRemovePara, 500);
+                    WaitForAck(m_hWaitReplyEventRemovePara, COBRINOConstants.MSG_ACK_TIMEOUT);
                 }
             }
             Monitor.Enter(m_DataLock);

@@ -36,8 +36,8 @@ namespace DN9340Managed
     {
         public const Int16 MAX_ADDRESS = 32;
         /// <summary>
-        /// Ack timeouts in milliseconds. The longer ones are picked per function code through
-        /// SetMessageTimeOut.
+        /// Ack timeouts in milliseconds: how long a caller waits for the unit's acknowledgement
+        /// of a message.
         /// </summary>
         public const Int16 MSG_ACK_TIMEOUT = 500;
         public const Int16 MSG_ACK_LONG_TIMEOUT = 1000;
