@@ -71,14 +71,14 @@ namespace DN9340Managed
             }
 
             // Create 64 memories
-            m_UnitMemories = new CKT_UCOMISTREAMImpl[64];
+            m_UnitMemories = new CKT_UCOMISTREAMImpl[COBRINOConstants.MAX_MEMORIES];
             // Save each active memory to the memories
             if(null!=m_UnitMemories)
             {
                 // Every slot is seeded with a copy of the default active memory, so each of the 64
                 // slots can be loaded before any real data is stored in it.
                 IPersistStream myMemory = (IPersistStream)m_ActiveMemory;
-                for(int i=0;i<64;i++)
+                for(int i=0;i<COBRINOConstants.MAX_MEMORIES;i++)
                 {
                     m_UnitMemories[i]= new CKT_UCOMISTREAMImpl();
                     if(null!=m_UnitMemories[i])
@@ -271,14 +271,14 @@ namespace DN9340Managed
                     m_UnitName=value;
                     myStringLength=m_UnitName.Length;
                     // Copy to data to be sent to DN9340
-                    byte[] myString= new byte[20];
+                    byte[] myString= new byte[COBRINOConstants.UNIT_NAME_LENGTH];
                     System.Text.Encoding myAscii=System.Text.Encoding.ASCII;
                     Byte[] myBytes=myAscii.GetBytes(m_UnitName);
                     System.Buffer.BlockCopy(myBytes, 0, myString, 0, Math.Min(myBytes.Length, myString.Length));
                     // Fill rest of data with spaces
-                    if(myStringLength<20)
+                    if(myStringLength<COBRINOConstants.UNIT_NAME_LENGTH)
                     {
-                        for(int i=myStringLength;i<20 ;i++)
+                        for(int i=myStringLength;i<COBRINOConstants.UNIT_NAME_LENGTH ;i++)
                         {
                             myString[i]=0x20;
                         }
@@ -389,7 +389,7 @@ namespace DN9340Managed
         // </summary>
         public void LoadMemory(short Index)
         {
-            if(Index>0 && Index <=64)	// 64 memories
+            if(Index>0 && Index <=COBRINOConstants.MAX_MEMORIES)	// 64 memories
             {
                 Monitor.Enter(m_UnitMemories);
                 if(null!=m_UnitMemories[Index-1] )
@@ -435,7 +435,7 @@ namespace DN9340Managed
                 Monitor.Enter(m_DataLock);
                 // Values outside 1 to 64, and values equal to the current number, are ignored
                 // without any error.
-                if(value!=m_Data.nActiveMemoryNumber && value >=1 && value <=64)
+                if(value!=m_Data.nActiveMemoryNumber && value >=1 && value <=COBRINOConstants.MAX_MEMORIES)
                 {
                     m_Data.nActiveMemoryNumber=value;
                 }
@@ -517,7 +517,7 @@ namespace DN9340Managed
         {
             string DN9340Memory="";
             byte[] myMemName = new byte[21];
-            if(Index>0 && Index<=64 && null!=m_UnitMemories[Index-1])
+            if(Index>0 && Index<=COBRINOConstants.MAX_MEMORIES && null!=m_UnitMemories[Index-1])
             {
                 //get back to correct file postion
                 long LargeOne=1;
@@ -697,11 +697,11 @@ namespace DN9340Managed
                 myBuffer = ascii.GetBytes(m_PassWord);
                 // A password longer than 8 characters is not copied, so bytes 0 to 7 are sent as
                 // zeros.
-                if(PassWordLength<=8 )
+                if(PassWordLength<=COBRINOConstants.PASSWORDLENGTH )
                 {
                     int myBufferSize=myBuffer.Length;
                     // Left justify password
-                    for(int i=0;i<8 ;i++)
+                    for(int i=0;i<COBRINOConstants.PASSWORDLENGTH ;i++)
                     {
                         if(i<myBufferSize)
                         {
@@ -997,7 +997,7 @@ namespace DN9340Managed
                     m_UnitName="";
                     StringBuilder myStringBuilder = new StringBuilder();
                     byte tempByte;
-                    for(int i=0;i<20;i++)
+                    for(int i=0;i<COBRINOConstants.UNIT_NAME_LENGTH;i++)
                     {
                         tempByte=myData[myPosition++];
                         if(0!=tempByte)
@@ -1019,7 +1019,7 @@ namespace DN9340Managed
                     m_PassWord="";
                     Monitor.Exit(m_PassWordLock);
                     myStringBuilder = new StringBuilder();
-                    for(int i=0;i<8;i++)
+                    for(int i=0;i<COBRINOConstants.PASSWORDLENGTH;i++)
                     {
                         tempByte=myData[myPosition++];
                         if(0!=tempByte)
@@ -1069,7 +1069,7 @@ namespace DN9340Managed
                     // The file holds 64 memories in slot order. Each one is loaded into the active
                     // memory and then copied into its slot, so the active memory ends up holding
                     // slot 64 until the reload below.
-                    for(int i=0;i<64;i++)
+                    for(int i=0;i<COBRINOConstants.MAX_MEMORIES;i++)
                     {
                         if(null!=m_ActiveMemory)
                         {
@@ -1099,7 +1099,7 @@ namespace DN9340Managed
                     // Read the port name directly out
                     String myPortName="";
                     myStringBuilder = new StringBuilder();
-                    for(int i=0;i<12;i++)
+                    for(int i=0;i<COBRINOConstants.PORTNAMELENGTH;i++)
                     {
                         tempByte=myData[myPosition++];
                         if(0!=tempByte)
@@ -1222,7 +1222,7 @@ namespace DN9340Managed
                     {
                         // DN9340 data did not contain locking information or master unit information
                         // Version 1
-                        MyBuffer = new byte[8];
+                        MyBuffer = new byte[COBRINOConstants.UNIT_VERSION_1_m_Data];
                         pstm.Read( MyBuffer, MyBuffer.Length, myIntPtr);
                         m_Data.LoadVersion1(ref Index,MyBuffer);
                     }
@@ -1230,7 +1230,7 @@ namespace DN9340Managed
                     {
                         // DN9340  added locks and master unit info
                         // Version 2
-                        MyBuffer = new byte[12];
+                        MyBuffer = new byte[COBRINOConstants.UNIT_VERSION_2_m_Data];
                         pstm.Read( MyBuffer, MyBuffer.Length, myIntPtr);
                         m_Data.LoadVersion2(ref Index,MyBuffer);
                     }
@@ -1245,7 +1245,7 @@ namespace DN9340Managed
                     Monitor.Exit(m_DataLock);
 
                     IPersistStream myMemory = (IPersistStream)m_ActiveMemory;
-                    for(int i=0;i<64;i++)
+                    for(int i=0;i<COBRINOConstants.MAX_MEMORIES;i++)
                     {
                         if(null!=m_ActiveMemory)
                         {
@@ -1326,7 +1326,7 @@ namespace DN9340Managed
                 byte[] myDN9340Name = new byte[21];
                 int myDN9340NameLength=this.m_UnitName.Length;
                 int i;
-                for(i=0;i<20;i++)
+                for(i=0;i<COBRINOConstants.UNIT_NAME_LENGTH;i++)
                 {
                     if(i<myDN9340NameLength)
                     {
@@ -1347,7 +1347,7 @@ namespace DN9340Managed
                 byte[] myPassword = new byte[9];
                 int myPasswordLength=this.m_PassWord.Length;
                 int z;
-                for(z=0;z<8;z++)
+                for(z=0;z<COBRINOConstants.PASSWORDLENGTH;z++)
                 {
                     if(z<myPasswordLength)
                     {
@@ -1384,7 +1384,7 @@ namespace DN9340Managed
                 // Each stored slot is loaded into the active memory and then written to the file,
                 // so the file holds all 64 memories in slot order. A null slot writes the active
                 // memory's current contents in its place, which keeps the file at 64 entries.
-                for(i=0;i<64;i++)
+                for(i=0;i<COBRINOConstants.MAX_MEMORIES;i++)
                 {
                     if(null!=m_UnitMemories[i] )
                     {
@@ -1414,7 +1414,7 @@ namespace DN9340Managed
                 // allow port name to be 12 bytes long + null terminator
                 string myPortName = m_PortConfig.AssignedPort;
                 int myPortNameLength=myPortName.Length;
-                for(int y=0;y<12;y++)
+                for(int y=0;y<COBRINOConstants.PORTNAMELENGTH;y++)
                 {
                     if(y<myPortNameLength)
                     {
