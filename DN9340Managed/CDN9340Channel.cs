@@ -56,20 +56,20 @@ namespace DN9340Managed
             m_hWaitReplyEventRemovePara = new AutoResetEvent(false);
             m_Data = new ChannelData(8);
 
-            m_pFilterEQ = new CDN9340FilterEQ[4];
-            for (short Index = 0; Index < 4; Index++)
+            m_pFilterEQ = new CDN9340FilterEQ[COBRINORanges.MAX_FILTERS];
+            for (short Index = 0; Index < COBRINORanges.MAX_FILTERS; Index++)
             {
                 m_pFilterEQ[Index] = new CDN9340FilterEQ();
                 m_pFilterEQ[Index].Number = (short)(Index + 1);
             }
-            m_pParametricEQ = new CDN9340ParametricEQ[12];
-            for (short Index = 0; Index < 12; Index++)
+            m_pParametricEQ = new CDN9340ParametricEQ[COBRINORanges.MAX_PARAMETRICS];
+            for (short Index = 0; Index < COBRINORanges.MAX_PARAMETRICS; Index++)
             {
                 m_pParametricEQ[Index] = new CDN9340ParametricEQ(m_MsgObj);
                 m_pParametricEQ[Index].Number = (short)(Index + 1);
             }
-            m_pDynamicEQ = new CDN9340DynamicEQ[2];
-            for (short Index = 0; Index < 2; Index++)
+            m_pDynamicEQ = new CDN9340DynamicEQ[COBRINORanges.MAX_DYNAMICS];
+            for (short Index = 0; Index < COBRINORanges.MAX_DYNAMICS; Index++)
             {
                 m_pDynamicEQ[Index] = new CDN9340DynamicEQ(m_MsgObj);
                 m_pDynamicEQ[Index].Number = (short)(Index + 1);
@@ -93,8 +93,8 @@ namespace DN9340Managed
         /// </summary>
         public void Init()
         {
-            m_LongName = "default";
-            m_ShortName = "DEF";
+            m_LongName = COBRINOConstants.DEFAULT_LONG_NAME;
+            m_ShortName = COBRINOConstants.DEFAULT_SHORT_NAME;
 
             m_Data.m_Gain = 0.0f;
             m_Data.m_Delay = 0.0f;
@@ -162,7 +162,7 @@ namespace DN9340Managed
         {
             if (m_pFilterEQ != null)
             {
-                for (int Index = 0; Index < 4; Index++)
+                for (int Index = 0; Index < COBRINORanges.MAX_FILTERS; Index++)
                 {
                     if (m_pFilterEQ[Index] != null)
                     {
@@ -175,7 +175,7 @@ namespace DN9340Managed
             }
             if (m_pParametricEQ != null)
             {
-                for (int Index = 0; Index < 12; Index++)
+                for (int Index = 0; Index < COBRINORanges.MAX_PARAMETRICS; Index++)
                 {
                     if (m_pParametricEQ[Index] != null)
                     {
@@ -188,7 +188,7 @@ namespace DN9340Managed
             }
             if (m_pDynamicEQ != null)
             {
-                for (int Index = 0; Index < 2; Index++)
+                for (int Index = 0; Index < COBRINORanges.MAX_DYNAMICS; Index++)
                 {
                     if (m_pDynamicEQ[Index] != null)
                     {
@@ -227,7 +227,7 @@ namespace DN9340Managed
         public void Clone(CDN9340Channel pTarget)
         {
             short Index = 0;
-            for (Index = 1; Index <= 2; Index++)
+            for (Index = 1; Index <= COBRINORanges.MAX_DYNAMICS; Index++)
             {
                 CDN9340DynamicEQ pDynamicEQ = pTarget.get_DynamicEQ(Index);
                 if (m_pDynamicEQ[Index - 1] != null && pDynamicEQ != null)
@@ -235,7 +235,7 @@ namespace DN9340Managed
 
             }
 
-            for (Index = 1; Index <= 4; Index++)
+            for (Index = 1; Index <= COBRINORanges.MAX_FILTERS; Index++)
             {
                 CDN9340FilterEQ pFilterEQ = pTarget.get_FilterEQ(Index);
                 // For filters, a null target slot is still passed to Clone.
@@ -248,7 +248,7 @@ namespace DN9340Managed
                 m_pGraphicEQ.Clone(pTarget.GraphicEQ);
             }
 
-            for (Index = 1; Index <= 12; Index++)
+            for (Index = 1; Index <= COBRINORanges.MAX_PARAMETRICS; Index++)
             {
                 CDN9340ParametricEQ pParametricEQ = pTarget.get_ParametricEQ(Index);
                 if (pParametricEQ != null && m_pParametricEQ[Index - 1] != null)
@@ -315,7 +315,7 @@ namespace DN9340Managed
         public CDN9340DynamicEQ get_DynamicEQ(short Index)
         {
             CDN9340DynamicEQ pEQ = null;
-            if ((Index >= 1) && (Index <= 2))
+            if ((Index >= 1) && (Index <= COBRINORanges.MAX_DYNAMICS))
             {
                 if (m_pDynamicEQ[Index - 1] != null)
                 {
@@ -330,7 +330,7 @@ namespace DN9340Managed
         public CDN9340FilterEQ get_FilterEQ(short Index)
         {
             CDN9340FilterEQ pFilterEQ = null;
-            if ((Index >= 1) && (Index <= 4))
+            if ((Index >= 1) && (Index <= COBRINORanges.MAX_FILTERS))
             {
                 if (m_pFilterEQ[Index - 1] != null)
                 {
@@ -358,7 +358,7 @@ namespace DN9340Managed
         public CDN9340ParametricEQ get_ParametricEQ(short Index)
         {
             CDN9340ParametricEQ pEQ = null;
-            if ((Index >= 1) && (Index <= 12))
+            if ((Index >= 1) && (Index <= COBRINORanges.MAX_PARAMETRICS))
             {
                 if (m_pParametricEQ[Index - 1] != null)
                 {
@@ -386,7 +386,7 @@ namespace DN9340Managed
                 {
                     // Names longer than 20 characters or equal to the current name are dropped
                     // without a message. SetNames waits for the acknowledgement here.
-                    if ((szTemp != m_LongName) && (nLen <= 20))
+                    if ((szTemp != m_LongName) && (nLen <= COBRINOConstants.CHANNEL_LONGNAME_LENGTH))
                     {
                         //Copy the buffer			
                         m_LongName = szTemp;
@@ -450,7 +450,7 @@ namespace DN9340Managed
                 byte[] b = ae.GetBytes(tbuf);
                 Buffer.BlockCopy(b, 0, aDummyLongName, 1, Math.Min(b.Length, 20));
 
-                if (nLongLen < 20)
+                if (nLongLen < COBRINOConstants.CHANNEL_LONGNAME_LENGTH)
                 {
                     for (i = nLongLen + 10; i < 23; i++)
                         aDummyLongName[i] = 32;
@@ -462,7 +462,7 @@ namespace DN9340Managed
 
                 byte[] b2 = ae.GetBytes(m_ShortName);
                 Buffer.BlockCopy(b2, 0, aDummyLongName, 22, nShortLen);
-                if (nShortLen < 3)
+                if (nShortLen < COBRINOConstants.CHANNEL_SHORTNAME_LENGTH)
                 {
                     for (i = 22 + nShortLen; i < 25; i++)
                         aDummyLongName[i] = 32;
@@ -504,7 +504,7 @@ namespace DN9340Managed
                 if (value != m_Data.m_Gain)
                 {
                     // Values outside -40.1 to +12 are ignored, but the dirty flag is still set.
-                    if ((value >= -40.1f) && (value <= 12f))
+                    if ((value >= COBRINORanges.CHANNEL_GAIN_SI_MIN) && (value <= COBRINORanges.CHANNEL_GAIN_SI_MAX))
                     {
                         m_Data.m_Gain = value;
                         // While muted, only the stored gain changes. The hardware keeps code 0
@@ -556,7 +556,7 @@ namespace DN9340Managed
                 if (value != m_Data.m_Delay)
                 {
                     // Values outside 0 to 1000 are ignored.
-                    if ((value >= 0f) && (value <= 1000f))
+                    if ((value >= COBRINORanges.CHANNEL_DELAY_SI_MIN) && (value <= COBRINORanges.CHANNEL_DELAY_SI_MAX))
                     {
                         m_Data.m_Delay = value;
                         // Delay is coded as 48 steps per unit. For example, 10 gives 480 and 0.5
@@ -741,7 +741,7 @@ namespace DN9340Managed
                 // This condition is true for every short, so any value is accepted. The number is
                 // then pushed to every sub-EQ, and each filter is also pointed back at this
                 // channel.
-                if ((value >= 1) || (value <= 2))
+                if ((value >= COBRINORanges.CHANNEL_NUMBER_MIN) || (value <= COBRINORanges.CHANNEL_NUMBER_MAX))
                 {
                     this.m_Number = value;
 
@@ -749,21 +749,21 @@ namespace DN9340Managed
                     {
                         this.m_pGraphicEQ.Number = value;
                     }
-                    for (Index = 0; Index < 12; Index++)
+                    for (Index = 0; Index < COBRINORanges.MAX_PARAMETRICS; Index++)
                     {
                         if (m_pParametricEQ[Index] != null)
                         {
                             this.m_pParametricEQ[Index].ChannelNumber = value;
                         }
                     }
-                    for (Index = 0; Index < 2; Index++)
+                    for (Index = 0; Index < COBRINORanges.MAX_DYNAMICS; Index++)
                     {
                         if (m_pDynamicEQ[Index] != null)
                         {
                             this.m_pDynamicEQ[Index].ChannelNumber = value;
                         }
                     }
-                    for (Index = 0; Index < 4; Index++)
+                    for (Index = 0; Index < COBRINORanges.MAX_FILTERS; Index++)
                     {
                         if (m_pFilterEQ[Index] != null)
                         {
@@ -896,7 +896,7 @@ namespace DN9340Managed
             {
                 // Zero is rejected here, so ParametricsUsed can only be set to 1-12. Removal is
                 // the way to reach zero.
-                if ((value > 0) && (value <= 12))
+                if ((value > 0) && (value <= COBRINORanges.MAX_PARAMETRICS))
                 {
                     Monitor.Enter(m_DataLock);
                     m_Data.m_NumberParametricsUsed = value;
@@ -913,7 +913,7 @@ namespace DN9340Managed
         {
             bool retVal = true;
             Monitor.Enter(m_DataLock);
-            if (m_Data.m_NumberParametricsUsed < 12)
+            if (m_Data.m_NumberParametricsUsed < COBRINORanges.MAX_PARAMETRICS)
             {
                 byte[] aData = new byte[2];
                 aData[0] = (byte)(m_Number - 1);
@@ -1026,7 +1026,7 @@ namespace DN9340Managed
                     int nLongLen = m_LongName.Length;
                     // Short names of more than 3 characters are ignored. Non-empty names are
                     // upper-cased before comparison, so "abc" after "ABC" sends nothing.
-                    if (nLen <= 3)
+                    if (nLen <= COBRINOConstants.CHANNEL_SHORTNAME_LENGTH)
                     {
                         if (nLen != 0)
                         {
@@ -1067,7 +1067,7 @@ namespace DN9340Managed
                 if (value != m_Data.m_NumberFiltersUsed)
                 {
                     // Counts outside 0 to 4 are ignored, but the dirty flag is still set.
-                    if ((value >= 0) && (value <= 4))
+                    if ((value >= COBRINORanges.MIN_FILTERS) && (value <= COBRINORanges.MAX_FILTERS))
                     {
                         m_Data.m_NumberFiltersUsed = value;
                         SetFilterMsg();
@@ -1096,7 +1096,7 @@ namespace DN9340Managed
             aDummyVerify[1] = sBypass;
             aDummyVerify[2] = (byte)noOfFilters;
             int j = 3;
-            for (int i = 1; i <= 4; i++)
+            for (int i = 1; i <= COBRINORanges.MAX_FILTERS; i++)
             {
                 // An empty filter slot sends the values of a default FilterData.
                 FilterData pData = new FilterData();
@@ -1138,7 +1138,7 @@ namespace DN9340Managed
         public bool AddFilterEQ()
         {
             bool retVal = false;
-            if (m_Data.m_NumberFiltersUsed < 4)
+            if (m_Data.m_NumberFiltersUsed < COBRINORanges.MAX_FILTERS)
             {
                 Monitor.Enter(m_DataLock);
                 m_Data.m_NumberFiltersUsed++;
@@ -1268,7 +1268,7 @@ namespace DN9340Managed
                 }
                 m_LongName = str.ToString().TrimEnd(' ');
 
-                byte[] tempCharArray = new byte[3];
+                byte[] tempCharArray = new byte[COBRINOConstants.CHANNEL_SHORTNAME_LENGTH];
                 for (int Index = 0; Index < tempCharArray.Length; Index++)
                 {
                     tempCharArray[Index] = pbtMessage[Index + 22];
@@ -1347,7 +1347,7 @@ namespace DN9340Managed
                 // 0-31 for graphic, where 0 means none selected. Out-of-range values are ignored
                 // without error.
                 if ((value != m_ActiveDynamicNumber) &&
-                    (value >= 0) && (value <= 2))
+                    (value >= COBRINORanges.MIN_DYNAMICS) && (value <= COBRINORanges.MAX_DYNAMICS))
                 {
                     this.m_ActiveDynamicNumber = value;
                 }
@@ -1362,7 +1362,7 @@ namespace DN9340Managed
             set
             {
                 if ((value != m_ActiveParametricNumber) &&
-                    (value >= 0) && (value <= 12))
+                    (value >= COBRINORanges.MIN_PARAMETRICS) && (value <= COBRINORanges.MAX_PARAMETRICS))
                 {
                     this.m_ActiveParametricNumber = value;
                 }
@@ -1377,7 +1377,7 @@ namespace DN9340Managed
             set
             {
                 if ((value != m_ActiveFilterNumber) &&
-                    (value >= 0) && (value <= 4))
+                    (value >= COBRINORanges.MIN_FILTERS) && (value <= COBRINORanges.MAX_FILTERS))
                 {
                     this.m_ActiveFilterNumber = value;
                 }
@@ -1406,7 +1406,7 @@ namespace DN9340Managed
             {
                 m_ActiveParametricNumber = 0;
             }
-            m_ActiveGraphicNumber = 31;
+            m_ActiveGraphicNumber = COBRINORanges.MAX_GRAPHICS;
         }
 
         public short ActiveGraphicNumber
@@ -1418,7 +1418,7 @@ namespace DN9340Managed
             set
             {
                 if ((value != m_ActiveGraphicNumber) &&
-                    (value >= 0) && (value <= 31))
+                    (value >= COBRINORanges.MIN_GRAPHICS) && (value <= COBRINORanges.MAX_GRAPHICS))
                 {
                     this.m_ActiveGraphicNumber = value;
                 }
@@ -1557,7 +1557,7 @@ namespace DN9340Managed
 
             // When there is no graphic EQ object, a default 31-band GraphicData is encoded in its
             // place.
-            GraphicData GrpEQData = new GraphicData(31);
+            GraphicData GrpEQData = new GraphicData(COBRINORanges.MAX_GRAPHICS);
             if (m_pGraphicEQ != null)
             {
                 this.m_pGraphicEQ.GetData(ref GrpEQData);
@@ -1569,7 +1569,7 @@ namespace DN9340Managed
             }
             aMessage[33] = sTmp;
 
-            for (int Index = 0; Index < 31; Index++)
+            for (int Index = 0; Index < COBRINORanges.MAX_GRAPHICS; Index++)
             {
                 // Band level is offset by +12 and scaled by 10. For example, -12 gives 0, 0 gives
                 // 120 and +12 gives 240.
@@ -1580,7 +1580,7 @@ namespace DN9340Managed
             sTmp = 0;
             // The active flag is inverted on the wire: an active band sends 0 and an inactive band
             // sends 1.
-            for (int Index = 0; Index < 31; Index++)
+            for (int Index = 0; Index < COBRINORanges.MAX_GRAPHICS; Index++)
             {
                 if (GrpEQData.m_Active[Index] == true)
                 {
@@ -1607,7 +1607,7 @@ namespace DN9340Managed
             ParametricData cData;
             // Each parametric takes 4 bytes (frequency, level, Q, out), so 12 × 4 bytes from 101
             // ends at 148. An empty slot leaves its 4 bytes at zero.
-            for (short Index = 0; Index < 12; Index++)
+            for (short Index = 0; Index < COBRINORanges.MAX_PARAMETRICS; Index++)
             {
                 cData = new ParametricData();
                 CDN9340ParametricEQ pParametricEQ = null;
@@ -1642,7 +1642,7 @@ namespace DN9340Managed
             DynamicData fData;
             // Each dynamic EQ takes a 12-byte block (153-164 and 165-176). Thresholds are two
             // bytes each, high byte first, with the low threshold before the high one.
-            for (short Index = 0; Index < 2; Index++)
+            for (short Index = 0; Index < COBRINORanges.MAX_DYNAMICS; Index++)
             {
                 CDN9340DynamicEQ pDynamicEQ = null;
                 fData = new DynamicData();
@@ -1714,7 +1714,7 @@ namespace DN9340Managed
             short k = 0;
             // Each filter takes 6 bytes (type, bypass, four filter values), so 4 × 6 bytes from
             // 179 ends at 202.
-            for (short Index = 0; Index < 4; Index++)
+            for (short Index = 0; Index < COBRINORanges.MAX_FILTERS; Index++)
             {
                 CDN9340FilterEQ pFilterEQ = null;
                 FilterData hData = new FilterData();
@@ -1814,7 +1814,7 @@ namespace DN9340Managed
                 else
                 {
                     int i = 0;
-                    byte[] aByte = new byte[52];
+                    byte[] aByte = new byte[COBRINOConstants.CHANNEL_VERSION_0_m_Data];
                     pstm.Read(aByte, aByte.Length, cbRead);
                     m_Data.Load(ref i, aByte);
                 }
@@ -1828,7 +1828,7 @@ namespace DN9340Managed
                 byte bval;
                 // Zero bytes are skipped rather than treated as the end of the name; trailing
                 // space padding from Save is trimmed.
-                for (int i = 0; i < 20; i++)
+                for (int i = 0; i < COBRINOConstants.CHANNEL_LONGNAME_LENGTH; i++)
                 {
                     bval = byArray[j++];
                     if (bval != 0)
@@ -1839,7 +1839,7 @@ namespace DN9340Managed
                 string temporaryLongName = md.ToString().TrimEnd(' ');
                 // The long name is taken only once per channel and never when it is "default".
                 // Later loads keep the first loaded name.
-                if (temporaryLongName != "default" && !m_LongNameInit)
+                if (temporaryLongName != COBRINOConstants.DEFAULT_LONG_NAME && !m_LongNameInit)
                 {
                     m_LongName = temporaryLongName;
                     m_LongNameInit = true;
@@ -1859,7 +1859,7 @@ namespace DN9340Managed
                 md = new System.Text.StringBuilder();
 
                 //Remove last Hex '00' byte
-                for (int i = 0; i < 3; i++)
+                for (int i = 0; i < COBRINOConstants.CHANNEL_SHORTNAME_LENGTH; i++)
                 {
                     bval = byArray[j++];
                     if (bval != 0)
@@ -1870,7 +1870,7 @@ namespace DN9340Managed
                 string temporaryShortName = md.ToString().TrimEnd(' ');
                 // This compares the untrimmed text with "DEF", while the trimmed text is what gets
                 // stored.
-                if ((md.ToString() != "DEF") && !(m_ShortNameInit))
+                if ((md.ToString() != COBRINOConstants.DEFAULT_SHORT_NAME) && !(m_ShortNameInit))
                 {
                     m_ShortName = temporaryShortName;
                     m_ShortNameInit = true;
@@ -1901,7 +1901,7 @@ namespace DN9340Managed
 
                 IPersistStream ipePersist;
                 short n;
-                for (n = 0; n < 4; n++)
+                for (n = 0; n < COBRINORanges.MAX_FILTERS; n++)
                 {
                     if (m_pFilterEQ[n] != null)
                     {
@@ -1910,7 +1910,7 @@ namespace DN9340Managed
                     }
                 }
 
-                for (n = 0; n < 12; n++)
+                for (n = 0; n < COBRINORanges.MAX_PARAMETRICS; n++)
                 {
                     if (m_pParametricEQ[n] != null)
                     {
@@ -1919,7 +1919,7 @@ namespace DN9340Managed
                     }
                 }
 
-                for (n = 0; n < 2; n++)
+                for (n = 0; n < COBRINORanges.MAX_DYNAMICS; n++)
                 {
                     if (m_pDynamicEQ[n] != null)
                     {
@@ -1966,14 +1966,14 @@ namespace DN9340Managed
                 if (Buffer[0] == 1)
                 {
                     int i = 0;
-                    byte[] aByte = new byte[56];
+                    byte[] aByte = new byte[COBRINOConstants.CHANNEL_VERSION_1_m_Data];
                     pstm.Read(aByte, aByte.Length, cbRead);
                     m_Data.LoadVersion1(ref i, aByte);
                 }
                 else
                 {
                     int i = 0;
-                    byte[] aByte = new byte[52];
+                    byte[] aByte = new byte[COBRINOConstants.CHANNEL_VERSION_0_m_Data];
                     pstm.Read(aByte, aByte.Length, cbRead);
                     m_Data.LoadVersion0(ref i, aByte);
                 }
@@ -2055,7 +2055,7 @@ namespace DN9340Managed
                     }
                 }
 
-                for (short l = 0; l < 4; l++)
+                for (short l = 0; l < COBRINORanges.MAX_FILTERS; l++)
                 {
                     if (m_pFilterEQ[l] != null)
                     {
@@ -2063,7 +2063,7 @@ namespace DN9340Managed
                     }
                 }
 
-                for (int l = 0; l < 12; l++)
+                for (int l = 0; l < COBRINORanges.MAX_PARAMETRICS; l++)
                 {
                     if (m_pParametricEQ[l] != null)
                     {
@@ -2071,7 +2071,7 @@ namespace DN9340Managed
                     }
                 }
 
-                for (int j = 0; j < 2; j++)
+                for (int j = 0; j < COBRINORanges.MAX_DYNAMICS; j++)
                 {
                     if (m_pDynamicEQ[j] != null)
                     {
@@ -2129,7 +2129,7 @@ namespace DN9340Managed
 
                 // The long name is written as exactly 20 bytes, space-padded, plus a trailing
                 // zero. Characters are cast straight to bytes, and a longer name is cut at 20.
-                for (int i1 = 0; i1 < 20; i1++)
+                for (int i1 = 0; i1 < COBRINOConstants.CHANNEL_LONGNAME_LENGTH; i1++)
                 {
                     if (i1 < nLen)
                     {
@@ -2146,7 +2146,7 @@ namespace DN9340Managed
                 byArray = new byte[4];
                 nLen = m_ShortName.Length;
                 // The short name is written as 3 bytes, space-padded, plus a trailing zero.
-                for (int i2 = 0; i2 < 3; i2++)
+                for (int i2 = 0; i2 < COBRINOConstants.CHANNEL_SHORTNAME_LENGTH; i2++)
                 {
                     if (i2 < nLen)
                     {
@@ -2161,7 +2161,7 @@ namespace DN9340Managed
                 pstm.Write(byArray, byArray.Length, cbRead);
 
                 IPersistStream ipePersist = null;
-                for (short l = 0; l < 4; l++)
+                for (short l = 0; l < COBRINORanges.MAX_FILTERS; l++)
                 {
                     if (m_pFilterEQ[l] != null)
                     {
@@ -2170,7 +2170,7 @@ namespace DN9340Managed
                     }
                 }
 
-                for (int n = 0; n < 12; n++)
+                for (int n = 0; n < COBRINORanges.MAX_PARAMETRICS; n++)
                 {
                     if (m_pParametricEQ[n] != null)
                     {
@@ -2179,7 +2179,7 @@ namespace DN9340Managed
                     }
                 }
 
-                for (int k = 0; k < 2; k++)
+                for (int k = 0; k < COBRINORanges.MAX_DYNAMICS; k++)
                 {
                     if (m_pDynamicEQ[k] != null)
                     {
