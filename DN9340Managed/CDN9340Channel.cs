@@ -2000,19 +2000,19 @@ namespace DN9340Managed
                 byte bVal = 0;
                 m_LongName = "";
                 pstm.Read(aByte3, aByte3.Length, cbRead);
-                short i2 = 0;
+                short NullsFound = 0;
 
                 //If How many times does the long name terminated?
-                while (2 != i2)
+                while (2 != NullsFound)
                 {
                     if (bVal == aByte3[0])
                     {
-                        i2++;
+                        NullsFound++;
                     }
                     else
                     {
                         m_LongName = m_LongName + Convert.ToChar(aByte3[0]);
-                        i2 = 0;
+                        NullsFound = 0;
                     }
                     pstm.Read(aByte3, aByte3.Length, cbRead);
                 }
@@ -2028,21 +2028,21 @@ namespace DN9340Managed
                 aByte3 = new byte[1];
                 m_ShortName = "";
                 pstm.Read(aByte3, aByte3.Length, cbRead);
-                i2 = 0;
-                while (2 != i2)
+                NullsFound = 0;
+                while (2 != NullsFound)
                 {
                     if (bVal == aByte3[0])
                     {
-                        i2++;
+                        NullsFound++;
                     }
                     else if (aByte3[0] < 32)
                     {
-                        i2 = 0;
+                        NullsFound = 0;
                     }
                     else
                     {
                         m_ShortName = m_ShortName + Convert.ToChar(aByte3[0]);
-                        i2 = 0;
+                        NullsFound = 0;
                     }
                     pstm.Read(aByte3, aByte3.Length, cbRead);
                 }
