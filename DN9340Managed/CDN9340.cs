@@ -77,13 +77,13 @@ namespace DN9340Managed
             {
                 // Every slot is seeded with a copy of the default active memory, so each of the 64
                 // slots can be loaded before any real data is stored in it.
-                IPersistStream myMemory = (IPersistStream)m_ActiveMemory;
+                IPersistStream myMemory = m_ActiveMemory;
                 for(int i=0;i<COBRINOConstants.MAX_MEMORIES;i++)
                 {
                     m_UnitMemories[i]= new CKT_UCOMISTREAMImpl();
                     if(null!=m_UnitMemories[i])
                     {
-                        myMemory.Save((UCOMIStream)m_UnitMemories[i],0);
+                        myMemory.Save(m_UnitMemories[i],0);
                     }
                 }
             }
@@ -397,13 +397,13 @@ namespace DN9340Managed
                     if(null!=m_ActiveMemory)
                     {
                         long LargeZero=0;
-                        IPersistStream myMemory = (IPersistStream)m_ActiveMemory;
+                        IPersistStream myMemory = m_ActiveMemory;
                         // Save active memory
                         m_UnitMemories[m_Data.nActiveMemoryNumber-1].MS_Seek(LargeZero,System.IO.SeekOrigin.Begin);
-                        myMemory.Save((UCOMIStream)m_UnitMemories[m_Data.nActiveMemoryNumber-1],1);
+                        myMemory.Save(m_UnitMemories[m_Data.nActiveMemoryNumber-1],1);
                         // Load next memory
                         m_UnitMemories[Index-1].MS_Seek(LargeZero,System.IO.SeekOrigin.Begin);
-                        myMemory.Load((UCOMIStream)m_UnitMemories[Index-1]);
+                        myMemory.Load(m_UnitMemories[Index-1]);
                     }
                 }
                 // The active number is updated even when the target slot is null, but only for an
@@ -575,10 +575,10 @@ namespace DN9340Managed
                 if(null!=m_ActiveMemory)
                 {
                     long LargeZero=0;
-                    IPersistStream myMemory = (IPersistStream)m_ActiveMemory;
+                    IPersistStream myMemory = m_ActiveMemory;
                     // Save active memory
                     m_UnitMemories[m_Data.nActiveMemoryNumber-1].MS_Seek(LargeZero,System.IO.SeekOrigin.Begin);
-                    myMemory.Save((UCOMIStream)m_UnitMemories[m_Data.nActiveMemoryNumber-1],1);
+                    myMemory.Save(m_UnitMemories[m_Data.nActiveMemoryNumber-1],1);
                 }
             }
             Monitor.Exit(m_UnitMemories);
@@ -1065,7 +1065,7 @@ namespace DN9340Managed
                     Monitor.Exit(m_DataLock);
 
 
-                    IPersistStream myMemory = (IPersistStream)m_ActiveMemory;
+                    IPersistStream myMemory = m_ActiveMemory;
                     // The file holds 64 memories in slot order. Each one is loaded into the active
                     // memory and then copied into its slot, so the active memory ends up holding
                     // slot 64 until the reload below.
@@ -1073,19 +1073,19 @@ namespace DN9340Managed
                     {
                         if(null!=m_ActiveMemory)
                         {
-                            myMemory.Load((UCOMIStream)pstm);
+                            myMemory.Load(pstm);
                         }
                         if(null!=m_UnitMemories[i] && null!=pstm)
                         {
                             m_UnitMemories[i].MS_Seek(0,System.IO.SeekOrigin.Begin);
-                            myMemory.Save((UCOMIStream)m_UnitMemories[i],0);
+                            myMemory.Save(m_UnitMemories[i],0);
                         }
                     }
                     Monitor.Enter(m_DataLock);
                     // Recalls the memory whose number was read from the file, so the active memory
                     // matches nActiveMemoryNumber.
                     m_UnitMemories[m_Data.nActiveMemoryNumber-1].MS_Seek(0,System.IO.SeekOrigin.Begin);
-                    myMemory.Load((UCOMIStream)m_UnitMemories[m_Data.nActiveMemoryNumber-1]);
+                    myMemory.Load(m_UnitMemories[m_Data.nActiveMemoryNumber-1]);
                     Monitor.Exit(m_DataLock);
 
                     #region load assigned port
@@ -1244,7 +1244,7 @@ namespace DN9340Managed
                     m_PortConfig.UnitAddress=m_Data.m_Address;
                     Monitor.Exit(m_DataLock);
 
-                    IPersistStream myMemory = (IPersistStream)m_ActiveMemory;
+                    IPersistStream myMemory = m_ActiveMemory;
                     for(int i=0;i<COBRINOConstants.MAX_MEMORIES;i++)
                     {
                         if(null!=m_ActiveMemory)
@@ -1256,12 +1256,12 @@ namespace DN9340Managed
                         if(null!=m_UnitMemories[i] && null!=pstm)
                         {
                             m_UnitMemories[i].MS_Seek(0,System.IO.SeekOrigin.Begin);
-                            myMemory.Save((UCOMIStream)m_UnitMemories[i],0);
+                            myMemory.Save(m_UnitMemories[i],0);
                         }
                     }
                     Monitor.Enter(m_DataLock);
                     m_UnitMemories[m_Data.nActiveMemoryNumber-1].MS_Seek(0,System.IO.SeekOrigin.Begin);
-                    myMemory.Load((UCOMIStream)m_UnitMemories[m_Data.nActiveMemoryNumber-1]);
+                    myMemory.Load(m_UnitMemories[m_Data.nActiveMemoryNumber-1]);
                     Monitor.Exit(m_DataLock);
                 }
             }
@@ -1373,12 +1373,12 @@ namespace DN9340Managed
                 pstm.Write( MyBuffer, MyBuffer.Length, myIntPtr);
 
 
-                IPersistStream myMemory = (IPersistStream)m_ActiveMemory;
+                IPersistStream myMemory = m_ActiveMemory;
                 Monitor.Enter(m_DataLock);
                 // The active memory is saved back to its own slot first, so that unsaved edits to
                 // it are included in the file.
                 m_UnitMemories[m_Data.nActiveMemoryNumber-1].MS_Seek(0,System.IO.SeekOrigin.Begin);
-                myMemory.Save((UCOMIStream)m_UnitMemories[m_Data.nActiveMemoryNumber-1],0);
+                myMemory.Save(m_UnitMemories[m_Data.nActiveMemoryNumber-1],0);
                 Monitor.Exit(m_DataLock);
 
                 // Each stored slot is loaded into the active memory and then written to the file,
@@ -1390,9 +1390,9 @@ namespace DN9340Managed
                     {
                         ((CDN9340Memory)myMemory).SavingToFile=true;
                         m_UnitMemories[i].MS_Seek(0,System.IO.SeekOrigin.Begin);
-                        myMemory.Load((UCOMIStream)m_UnitMemories[i]);
+                        myMemory.Load(m_UnitMemories[i]);
                     }
-                    myMemory.Save((UCOMIStream)pstm,0);
+                    myMemory.Save(pstm,0);
                     ((CDN9340Memory)myMemory).SavingToFile=false;
                 }
                 // Reloads the active slot so the active memory shows the recalled memory again
@@ -1400,7 +1400,7 @@ namespace DN9340Managed
                 Monitor.Enter(m_DataLock);
                 ((CDN9340Memory)myMemory).SavingToFile=true;
                 m_UnitMemories[m_Data.nActiveMemoryNumber-1].MS_Seek(0,System.IO.SeekOrigin.Begin);
-                myMemory.Load((UCOMIStream)m_UnitMemories[m_Data.nActiveMemoryNumber-1]);
+                myMemory.Load(m_UnitMemories[m_Data.nActiveMemoryNumber-1]);
                 ((CDN9340Memory)myMemory).SavingToFile=false;
                 Monitor.Exit(m_DataLock);
                 m_ActiveMemory=(CDN9340Memory)myMemory;

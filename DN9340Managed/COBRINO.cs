@@ -280,7 +280,7 @@ namespace DN9340Managed
             ValueArray = BitConverter.GetBytes(m_MasterUnit);
             ValueArray.CopyTo(DataStream, Index);
             Index += Marshal.SizeOf(m_MasterUnit);
-            DataStream[Index++] = (Byte)m_LockFlags;
+            DataStream[Index++] = m_LockFlags;
             ValueArray = null;
         }
     }
