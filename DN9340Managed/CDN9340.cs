@@ -257,8 +257,7 @@ namespace DN9340Managed
         {
             get
             {
-                string myString=m_UnitName;
-                return myString;
+                return m_UnitName;
             }
             set
             {
@@ -537,8 +536,7 @@ namespace DN9340Managed
                         myStringBuilder.Append((Char)tempByte);
                     }
                 }
-                String myString = myStringBuilder.ToString();
-                DN9340Memory = myString.TrimEnd(' ');
+                DN9340Memory = myStringBuilder.ToString().TrimEnd(' ');
 
             }
             return DN9340Memory;
@@ -1005,8 +1003,7 @@ namespace DN9340Managed
                             myStringBuilder.Append((Char)tempByte);
                         }
                     }
-                    String myString = myStringBuilder.ToString();
-                    m_UnitName = myString.TrimEnd(' ');
+                    m_UnitName = myStringBuilder.ToString().TrimEnd(' ');
                     Monitor.Exit(m_UnitNameLock);
                     // overwrite unit name in variouse places
                     this.m_PortConfig.UnitName=myStringBuilder.ToString().TrimEnd(' ');
@@ -1029,8 +1026,7 @@ namespace DN9340Managed
                     }
 
                     Monitor.Enter(m_PassWordLock);
-                    String testString = myStringBuilder.ToString();
-                    m_PassWord = testString.TrimEnd(' ');
+                    m_PassWord = myStringBuilder.ToString().TrimEnd(' ');
                     Monitor.Exit(m_PassWordLock);
                     int myIndex=0;
                     byte[] myPasswordData;
@@ -1107,8 +1103,7 @@ namespace DN9340Managed
                             myStringBuilder.Append((Char)tempByte);
                         }
                     }
-                    string maybeAPortName = myStringBuilder.ToString();
-                    myPortName = maybeAPortName.TrimEnd(' ');
+                    myPortName = myStringBuilder.ToString().TrimEnd(' ');
                     m_PortConfig.AssignedPort= myPortName;
 
                     if (null != OnPortNameChange)
