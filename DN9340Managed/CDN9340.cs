@@ -514,7 +514,7 @@ namespace DN9340Managed
         // </exception>
         public string GetMemoryName(short Index)
         {
-            string DN9340Memory="";
+            string MemoryName="";
             byte[] myMemName = new byte[21];
             if(Index>0 && Index<=COBRINOConstants.MAX_MEMORIES && null!=m_UnitMemories[Index-1])
             {
@@ -536,10 +536,10 @@ namespace DN9340Managed
                         myStringBuilder.Append((Char)tempByte);
                     }
                 }
-                DN9340Memory = myStringBuilder.ToString().TrimEnd(' ');
+                MemoryName = myStringBuilder.ToString().TrimEnd(' ');
 
             }
-            return DN9340Memory;
+            return MemoryName;
 
         }
 
