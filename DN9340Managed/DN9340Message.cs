@@ -25,7 +25,7 @@ namespace DN9340Managed
         GetConsoleSelection,
         GetRapideActiveChannel,
         /// <summary>
-        /// Jumps to 31, so codes 29 and 30 are unused.
+        /// Jumps to 31, so code 30 is unused.
         /// </summary>
         GetRapideState = 31,
         GetInputGain,
@@ -95,7 +95,7 @@ namespace DN9340Managed
         SetConsoleSelection,
         SetRapideActiveChannel,
         /// <summary>
-        /// Jumps to 159, so codes 155 to 158 are unused.
+        /// Jumps to 159, so code 158 is unused.
         /// </summary>
         SetMotorFader = 159,
         SetChannelGain,
