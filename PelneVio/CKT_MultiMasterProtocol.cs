@@ -25,11 +25,11 @@ namespace PelneVio {
 
         // invoke the event
         [MethodImpl(MethodImplOptions.Synchronized)]
-        protected void raise_OnMultiMasterMsgReceived ( short i1, short i2, byte [] i3 ) {
+        protected void raise_OnMultiMasterMsgReceived ( short UnitAddress, short FunctionCode, byte [] Data ) {
             // The null check skips raising when no handler is attached. The lock keeps a
             // concurrent unsubscribe from changing the delegate between the check and the call.
             if ( OnMultiMasterMsgReceived != null )
-                OnMultiMasterMsgReceived ( i1, i2, i3 );
+                OnMultiMasterMsgReceived ( UnitAddress, FunctionCode, Data );
         }
 
         // ==============================================================
@@ -43,9 +43,9 @@ namespace PelneVio {
 
         // invoke the event
         [MethodImpl(MethodImplOptions.Synchronized)]
-        protected void raise_OnMultiMasterMsgError ( short i1, short i2 ) {
+        protected void raise_OnMultiMasterMsgError ( short UnitAddress, short FunctionCode ) {
             if ( OnMultiMasterMsgError != null )
-                OnMultiMasterMsgError ( i1, i2 );
+                OnMultiMasterMsgError ( UnitAddress, FunctionCode );
         }
 
         #endregion

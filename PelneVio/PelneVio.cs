@@ -12,28 +12,28 @@ namespace PelneVio
 {
 	public partial class CPelneVio : CPelneVioBase, IDisposable
 	{
-		public delegate void DetectDelegate(short UnitAddress, short FunctionCode, byte[] __unnamed002);
+		public delegate void DetectDelegate(short UnitAddress, short FunctionCode, byte[] Data);
 
 		public event DetectDelegate OnDetectReceived
 		{
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			add
 			{
-				dh = (DetectDelegate)System.Delegate.Combine(dh, value);
+				m_OnDetectReceived = (DetectDelegate)System.Delegate.Combine(m_OnDetectReceived, value);
 			}
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			remove
 			{
-				dh = (DetectDelegate)System.Delegate.Remove(dh, value);
+				m_OnDetectReceived = (DetectDelegate)System.Delegate.Remove(m_OnDetectReceived, value);
 			}
 		}
 
 		[MethodImpl(MethodImplOptions.Synchronized)]
-		protected void raise_OnDetectReceived(short i1, short i2, byte[] i3)
+		protected void raise_OnDetectReceived(short UnitAddress, short FunctionCode, byte[] Data)
 		{
-			if (dh != null)
+			if (m_OnDetectReceived != null)
 			{
-				dh(i1, i2, i3);
+				m_OnDetectReceived(UnitAddress, FunctionCode, Data);
 			}
 		}
 
@@ -44,21 +44,21 @@ namespace PelneVio
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			add
 			{
-				di = (DuplicateRemovedDelegate)System.Delegate.Combine(di, value);
+				m_OnDuplicateRemoved = (DuplicateRemovedDelegate)System.Delegate.Combine(m_OnDuplicateRemoved, value);
 			}
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			remove
 			{
-				di = (DuplicateRemovedDelegate)System.Delegate.Remove(di, value);
+				m_OnDuplicateRemoved = (DuplicateRemovedDelegate)System.Delegate.Remove(m_OnDuplicateRemoved, value);
 			}
 		}
 
 		[MethodImpl(MethodImplOptions.Synchronized)]
-		protected void raise_OnDuplicateRemoved(short i1)
+		protected void raise_OnDuplicateRemoved(short FunctionCode)
 		{
-			if (di != null)
+			if (m_OnDuplicateRemoved != null)
 			{
-				di(i1);
+				m_OnDuplicateRemoved(FunctionCode);
 			}
 		}
 	}
@@ -68,8 +68,8 @@ namespace PelneVio
 {
 	public partial class CPelneVio : CPelneVioBase, IDisposable
 	{
-		private DetectDelegate dh;
-		private DuplicateRemovedDelegate di;
+		private DetectDelegate m_OnDetectReceived;
+		private DuplicateRemovedDelegate m_OnDuplicateRemoved;
 		protected Thread m_hMsgStackServiceThread;
 		protected ArrayList m_MsgStack;
 		protected AutoResetEvent[] m_EventHandles;
@@ -91,8 +91,8 @@ namespace PelneVio
 
 		public CPelneVio()
 		{
-			dh = null;
-			di = null;
+			m_OnDetectReceived = null;
+			m_OnDuplicateRemoved = null;
 			SetSync(false);
 			m_RefCount = 0;
 
@@ -639,7 +639,7 @@ namespace PelneVio
 							NotifySender(pHeaderBlock);
 						}
 
-						if(null != dh)
+						if(null != m_OnDetectReceived)
 						{
 							this.raise_OnDetectReceived((short)pKTTk.pHeaderBlock.wDestAddress, (short)pKTTk.pHeaderBlock.wFunctionCode, pHeaderBlock.pData);
 						}
