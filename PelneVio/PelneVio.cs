@@ -610,21 +610,21 @@ namespace PelneVio
 			bool bRet = false;
 			try
 			{
-				KT_StackFrame pKTTk;
+				KT_StackFrame pHeadFrame;
 				Monitor.Enter(m_MsgStack);
 				Debug.Assert(null != m_MsgStack);
 				if(m_MsgStack.Count > 0)
 				{
-					pKTTk = (KT_StackFrame)m_MsgStack[0];
+					pHeadFrame = (KT_StackFrame)m_MsgStack[0];
 					// Only the head of the queue can be matched, so replies must arrive in the
 					// order the messages were queued. A reply that does not match the head leaves
 					// the queue unchanged and is acknowledged.
-					if(pKTTk.CompareReply(pHeaderBlock))
+					if(pHeadFrame.CompareReply(pHeaderBlock))
 					{
-						pHeaderBlock.wMsgTimeout = pKTTk.pHeaderBlock.wMsgTimeout;
-						if(pKTTk.bAckRequired)
+						pHeaderBlock.wMsgTimeout = pHeadFrame.pHeaderBlock.wMsgTimeout;
+						if(pHeadFrame.bAckRequired)
 						{
-							*bpAckRequired = pKTTk.bAckRequired;
+							*bpAckRequired = pHeadFrame.bAckRequired;
 						}
 
 						// A reply whose source address is 33 goes to the handler registered for
@@ -641,7 +641,7 @@ namespace PelneVio
 
 						if(null != m_OnDetectReceived)
 						{
-							this.raise_OnDetectReceived((short)pKTTk.pHeaderBlock.wDestAddress, (short)pKTTk.pHeaderBlock.wFunctionCode, pHeaderBlock.pData);
+							this.raise_OnDetectReceived((short)pHeadFrame.pHeaderBlock.wDestAddress, (short)pHeadFrame.pHeaderBlock.wFunctionCode, pHeaderBlock.pData);
 						}
 
 						// The handlers above run with the queue lock held, so the count is checked
@@ -654,8 +654,8 @@ namespace PelneVio
 						// Only the millisecond component of the clock is stored, so it wraps every
 						// second.
 						DateTime now = DateTime.Now;
-						pKTTk.iRxTime = now.Millisecond;
-						pKTTk = null;
+						pHeadFrame.iRxTime = now.Millisecond;
+						pHeadFrame = null;
 						bRet = true;
 					}
 					else
