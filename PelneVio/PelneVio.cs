@@ -145,8 +145,7 @@ namespace PelneVio
 
 			m_MsgStack = new ArrayList();
 			// This is a fixed 980-byte buffer for message assembly.
-			byte[] tempMessageBuffer = new byte[980];
-			m_MessageBuffer = tempMessageBuffer;
+			m_MessageBuffer = new byte[980];
 
 			// There is one callback slot for each unit address from 1 to 32.
 			m_MessageCallbacks = new IKT_ManagedProtocol[32];
@@ -353,7 +352,7 @@ namespace PelneVio
 			// The getter still returns the object the caller passed in.
 			if (pDevice is EthernetCommsAddIn.CKT_Socket)
 			{
-				m_Port = (IKT_ManagedCommsDevice)(pDevice.Clone());
+				m_Port = pDevice.Clone();
 			}
 			else
 			{
@@ -435,7 +434,7 @@ namespace PelneVio
 			{
 				// A CRC of zero, such as the one returned for a short buffer, matches a received
 				// zero.
-				ushort usCRC = CRCCalc(pbMessage, (ushort)wMsgSize);
+				ushort usCRC = CRCCalc(pbMessage, wMsgSize);
 
 				if(usReceivedCRC != usCRC)
 				{
@@ -493,7 +492,7 @@ namespace PelneVio
 				{
 					// The handler is invoked asynchronously with the slot index as state, so this
 					// thread does not wait for the handler to finish.
-					IAsyncResult ar = ((CKT_MessagingObjectBase)m_MessageCallbacks[Header.wSourceAddress-1]).m_MessageReceived.BeginInvoke(
+					((CKT_MessagingObjectBase)m_MessageCallbacks[Header.wSourceAddress-1]).m_MessageReceived.BeginInvoke(
 						(short)(Header.wSourceAddress), 
 						(short)(Header.wFunctionCode), 
 						Header.pData,
@@ -516,7 +515,7 @@ namespace PelneVio
 
 				if (null != m_MessageCallbacks[Header.wDestAddress-1])
 				{
-					IAsyncResult ret = ((CKT_MessagingObjectBase)m_MessageCallbacks[Header.wDestAddress-1]).m_MessageReceived.BeginInvoke(
+					((CKT_MessagingObjectBase)m_MessageCallbacks[Header.wDestAddress-1]).m_MessageReceived.BeginInvoke(
 						(short)(Header.wDestAddress), 
 						(short)(Header.wFunctionCode),
 						Header.pData,

@@ -365,7 +365,7 @@ namespace PelneVio
 			{
 				if (null != m_MessageCallbacks[Header.wDestAddress-1])
 				{
-					IAsyncResult ar = ((CKT_MessagingObjectBase)m_MessageCallbacks[Header.wDestAddress-1]).m_MessageError.BeginInvoke(
+					((CKT_MessagingObjectBase)m_MessageCallbacks[Header.wDestAddress-1]).m_MessageError.BeginInvoke(
 						(short)(Header.wFunctionCode),
 						new AsyncCallback(this.ReceiveMessageEndCallback),
 						new CallBackState(Header.wDestAddress-1)
