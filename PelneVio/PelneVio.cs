@@ -698,7 +698,7 @@ namespace PelneVio
 					    // A pending frame is replaced only if it has not been sent yet and needs
 					    // no acknowledgement. The new frame keeps the old frame's queue position,
 					    // so resending a duplicate does not push it to the back.
-					    bMatch = ret == tmpFrame.CompareDuplicate(pHeaderBlock);
+					    bMatch = tmpFrame.CompareDuplicate(pHeaderBlock);
 					    if(bMatch && (false == tmpFrame.bSent) && (false == tmpFrame.bAckRequired)) //Do not check stuff that has already been sent.
 					    {
 						    RemoveMessageFromNotificationStack((uint)i);
@@ -710,7 +710,7 @@ namespace PelneVio
 					    }
 				    }
 
-				    if(ret == bNewEntry)
+				    if(true == bNewEntry)
 				    {
 					    AddHelper(-1, pKT_StackFrame, pHeaderBlock, bAckRequired, bRetryOnFail);
 				    }
