@@ -65,7 +65,7 @@ namespace EthernetCommsAddIn
       {
         // The device type is unregistered before it is disposed, so the manager never holds a
         // disposed device type.
-        m_CommsManager.RemoveCommsDeviceType( (IKT_CommsDeviceType2)m_EthernetDevice );
+        m_CommsManager.RemoveCommsDeviceType( m_EthernetDevice );
         m_CommsManager = null;
       }
 
@@ -106,7 +106,7 @@ namespace EthernetCommsAddIn
           // alongside it.
           if ( m_EthernetDevice != null )
           {
-            m_CommsManager.RemoveCommsDeviceType( (IKT_CommsDeviceType2)m_EthernetDevice );
+            m_CommsManager.RemoveCommsDeviceType( m_EthernetDevice );
             m_EthernetDevice.Dispose();
             m_EthernetDevice = null;
           }
@@ -114,7 +114,7 @@ namespace EthernetCommsAddIn
           m_EthernetDevice = new CKT_EthernetDeviceType();
           // The device type gets the manager before it is registered with that manager.
           m_EthernetDevice.CommsManager = (IKT_CommsManager)m_CommsManager;
-          m_CommsManager.AddCommsDeviceType( (IKT_CommsDeviceType2)m_EthernetDevice );
+          m_CommsManager.AddCommsDeviceType( m_EthernetDevice );
         }
         else
         {

@@ -660,7 +660,7 @@ namespace EthernetCommsAddIn
 		public	KTMidas.IKT_ManagedPortConfiguration		PortConfigurationSettings
 		{
 			get	{
-					return	(IKT_ManagedPortConfiguration)	m_PortConfig;
+					return	m_PortConfig;
 				}
 
 			set	{
