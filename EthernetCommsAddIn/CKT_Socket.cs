@@ -36,7 +36,7 @@ namespace EthernetCommsAddIn
             m_Socket.SetSocketOption( SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, 50 );
             m_Socket.SetSocketOption( SocketOptionLevel.Socket, SocketOptionName.SendTimeout, 30 );
 
-            m_Address = new byte[ 4 ];
+            m_Address = new byte[ ADDRESS_MAX ];
             // Holds one synchronous read for ReceiveMsg(Int16); reads longer than 500 bytes arrive
             // over later calls.
             m_Buffer = new byte[ 500 ];
@@ -118,7 +118,7 @@ namespace EthernetCommsAddIn
             // cannot be told apart from a real zero octet.
             if ( m_Address != null )
             {
-                if ( Index >= 1 && Index <= 4 )
+                if ( Index >= 1 && Index <= ADDRESS_MAX )
                 {
                     return ( m_Address[ Index - 1 ] );
                 }
@@ -137,7 +137,7 @@ namespace EthernetCommsAddIn
 
             if ( m_Address != null )
             {
-                if ( Index >= 1 && Index <= 4 )
+                if ( Index >= 1 && Index <= ADDRESS_MAX )
                 {
                     m_Address[ Index - 1 ] = Val;
                 }
