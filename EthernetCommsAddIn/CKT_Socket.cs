@@ -187,10 +187,10 @@ namespace EthernetCommsAddIn
                         Encoding AsciiEncoding = Encoding.ASCII;
                         byte[] output = AsciiEncoding.GetBytes( Msg );
 
-                        int num = m_Socket.Send( output, 0, output.Length, SocketFlags.None );
+                        int numbytes = m_Socket.Send( output, 0, output.Length, SocketFlags.None );
                         // Compares the bytes sent with the character count, which match because
                         // ASCII gives one byte per character.
-                        if ( num == Msg.Length )
+                        if ( numbytes == Msg.Length )
                         {
                             ret = true;
                         }
@@ -216,7 +216,7 @@ namespace EthernetCommsAddIn
         public bool SendMsg( byte[] Msg, int RecievedDataSize )
         {
             bool ret = false;
-            int num;
+            int numbytes;
 
             try
             {
@@ -229,8 +229,8 @@ namespace EthernetCommsAddIn
                 {
                     if ( m_Socket.Connected )
                     {
-                        num = m_Socket.Send( Msg, 0, Msg.Length, SocketFlags.None );
-                        if ( num == Msg.Length )
+                        numbytes = m_Socket.Send( Msg, 0, Msg.Length, SocketFlags.None );
+                        if ( numbytes == Msg.Length )
                         {
                             ret = true;
                         }
