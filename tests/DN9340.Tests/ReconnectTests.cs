@@ -9,7 +9,7 @@ using Xunit;
 
 namespace DN9340.Tests
 {
-    // Jobs 3 and 6: the link to a unit whose server went away and came back.
+    // The link to a unit whose server went away and came back.
     public class ReconnectTests
     {
         [Fact]
