@@ -89,9 +89,9 @@ namespace DN9340_UI.SystemMemories
                     sComment = "Success";
                     Cursor.Current = Cursors.WaitCursor;
 
-                    foreach (CKT_DGUnit TheChannel in theArray)
+                    foreach (CKT_DGUnit TheUnit in theArray)
                     {
-                        TheChannel.NavBar.TargetForm.BeginInvoke(TheChannel.NavBar.TargetForm.m_DelegateDeactivateMeLights, null);
+                        TheUnit.NavBar.TargetForm.BeginInvoke(TheUnit.NavBar.TargetForm.m_DelegateDeactivateMeLights, null);
 
                         // A cancel seen here leaves the rest of the units untouched for this pass.
                         if (!m_bContinueProcessing)
@@ -99,20 +99,20 @@ namespace DN9340_UI.SystemMemories
                             break;
                         }
 
-                        if (TheChannel.Ticked)
+                        if (TheUnit.Ticked)
                         {
                             // Shown while the unit is worked on; it is overwritten with the final
                             // result further down.
-                            TheChannel.Comment = "Processing";
+                            TheUnit.Comment = "Processing";
 
-                            if (TheChannel.NavBar.TargetUnit.Online == eDeviceStatus.Offline)
+                            if (TheUnit.NavBar.TargetUnit.Online == eDeviceStatus.Offline)
                             {
                                 // Go Online
-                                frmParent.BeginInvoke(frmParent.m_DelegateUpdateStatusBar, new object[] { "Setting " + TheChannel.NavBar.TargetUnit.UnitName + " Online"});
+                                frmParent.BeginInvoke(frmParent.m_DelegateUpdateStatusBar, new object[] { "Setting " + TheUnit.NavBar.TargetUnit.UnitName + " Online"});
                                 // EndInvoke makes this thread wait until the unit's form has
                                 // finished going online, so the status checks that follow see the
                                 // new state rather than the old one.
-                                TheChannel.NavBar.TargetForm.EndInvoke(TheChannel.NavBar.TargetForm.BeginInvoke(TheChannel.NavBar.TargetForm.m_SetOnline, new object[] { SyncOption }));
+                                TheUnit.NavBar.TargetForm.EndInvoke(TheUnit.NavBar.TargetForm.BeginInvoke(TheUnit.NavBar.TargetForm.m_SetOnline, new object[] { SyncOption }));
 
                                 Cursor.Current = Cursors.WaitCursor;
                                 frmParent.BeginInvoke(new MethodInvoker(frmParent.BringToFront));
@@ -120,15 +120,15 @@ namespace DN9340_UI.SystemMemories
 
                             // Online is read again after the attempt; a unit that is still offline
                             // is recorded as a failure and stays ticked for the next pass.
-                            if (TheChannel.NavBar.TargetUnit.Online == eDeviceStatus.Offline)
+                            if (TheUnit.NavBar.TargetUnit.Online == eDeviceStatus.Offline)
                             {
                                 sComment = "Failed to go Online";
                             }
-                            else if (eDeviceStatus.Unavailable == TheChannel.NavBar.TargetUnit.Online)
+                            else if (eDeviceStatus.Unavailable == TheUnit.NavBar.TargetUnit.Online)
                             {
                                 sComment = "Failed Unit Unavailable";
                             }
-                            else if (eDeviceStatus.Online == TheChannel.NavBar.TargetUnit.Online)
+                            else if (eDeviceStatus.Online == TheUnit.NavBar.TargetUnit.Online)
                             {
                                 try
                                 {
@@ -137,23 +137,23 @@ namespace DN9340_UI.SystemMemories
 
                                     if (SelectedIndex <= 31)                                // This is the range of memories to store to
                                     {
-                                        frmParent.BeginInvoke(frmParent.m_DelegateUpdateStatusBar, new object[] { "Unit " + TheChannel.NavBar.TargetUnit.UnitName + " Recalling User Memory" });
+                                        frmParent.BeginInvoke(frmParent.m_DelegateUpdateStatusBar, new object[] { "Unit " + TheUnit.NavBar.TargetUnit.UnitName + " Recalling User Memory" });
                                         // Main memories 0-31 are sent to the unit as 1-32, so
                                         // index 0 recalls unit memory 1 and index 31 recalls unit
                                         // memory 32.
-                                        bResult = TheChannel.NavBar.TargetUnit.Memory.ReadFromMemory(DN9340_MemoryType.User, (short)(SelectedIndex + 1));
+                                        bResult = TheUnit.NavBar.TargetUnit.Memory.ReadFromMemory(DN9340_MemoryType.User, (short)(SelectedIndex + 1));
                                     }
-                                    else if (TheChannel.NavBar.TargetUnit.Memory.NumberOfPresets >= (short)(SelectedIndex - 31))       // first Preset memory
+                                    else if (TheUnit.NavBar.TargetUnit.Memory.NumberOfPresets >= (short)(SelectedIndex - 31))       // first Preset memory
                                     {
                                         bIndexOK = true;
-                                        frmParent.BeginInvoke(frmParent.m_DelegateUpdateStatusBar, new object[] { "Unit " + TheChannel.NavBar.TargetUnit.UnitName + " Recalling Preset Memory" });
+                                        frmParent.BeginInvoke(frmParent.m_DelegateUpdateStatusBar, new object[] { "Unit " + TheUnit.NavBar.TargetUnit.UnitName + " Recalling Preset Memory" });
                                         // Same offset as the range check above, so index 32 reads
                                         // preset 1.
-                                        bResult = TheChannel.NavBar.TargetUnit.Memory.ReadFromMemory(DN9340_MemoryType.Preset, (short)(SelectedIndex - 31));
+                                        bResult = TheUnit.NavBar.TargetUnit.Memory.ReadFromMemory(DN9340_MemoryType.Preset, (short)(SelectedIndex - 31));
                                     }
                                     else
                                     {
-                                        // A preset the unit does not have leaves the channel
+                                        // A preset the unit does not have leaves the unit
                                         // ticked, so it is tried again on every pass even though
                                         // the answer cannot change.
                                         bResult = false;
@@ -163,11 +163,11 @@ namespace DN9340_UI.SystemMemories
 
                                     if (bResult)
                                     {
-                                        frmParent.BeginInvoke(frmParent.m_DelegateUpdateStatusBar, new object[] { "Unit " + TheChannel.NavBar.TargetUnit.UnitName + " Updating Memory" });
+                                        frmParent.BeginInvoke(frmParent.m_DelegateUpdateStatusBar, new object[] { "Unit " + TheUnit.NavBar.TargetUnit.UnitName + " Updating Memory" });
                                         // Values are only fetched after a successful recall; a
                                         // failed recall skips this and is reported as a failed
                                         // transfer.
-                                        bResult = TheChannel.NavBar.TargetUnit.Memory.GetAllValues();
+                                        bResult = TheUnit.NavBar.TargetUnit.Memory.GetAllValues();
                                     }
 
                                     // Clearing Ticked is what marks a unit as done; the retry
@@ -175,16 +175,16 @@ namespace DN9340_UI.SystemMemories
                                     if (bResult && m_bContinueProcessing)
                                     {
                                         sComment = "Success";
-                                        TheChannel.NavBar.TargetForm.BeginInvoke(TheChannel.NavBar.TargetForm.m_DelegateSetChannelA, null);
-                                        TheChannel.Ticked = false;
+                                        TheUnit.NavBar.TargetForm.BeginInvoke(TheUnit.NavBar.TargetForm.m_DelegateSetChannelA, null);
+                                        TheUnit.Ticked = false;
                                     }
                                     else if (bResult && !m_bContinueProcessing)
                                     {
-                                        // The data did reach the unit, but the channel stays
+                                        // The data did reach the unit, but the unit stays
                                         // ticked so a cancelled run still lists it as outstanding.
                                         sComment = "Cancelled";
-                                        TheChannel.NavBar.TargetForm.BeginInvoke(TheChannel.NavBar.TargetForm.m_DelegateSetChannelA, null);
-                                        TheChannel.Ticked = true;
+                                        TheUnit.NavBar.TargetForm.BeginInvoke(TheUnit.NavBar.TargetForm.m_DelegateSetChannelA, null);
+                                        TheUnit.Ticked = true;
                                     }
                                     else if (!bIndexOK)
                                     {
@@ -195,31 +195,31 @@ namespace DN9340_UI.SystemMemories
                                         sComment = "Failed to transfer data";
                                     }
 
-                                    TheChannel.NavBar.TargetForm.BeginInvoke(TheChannel.NavBar.TargetForm.m_DelegateDeactivateMeLights, null);
+                                    TheUnit.NavBar.TargetForm.BeginInvoke(TheUnit.NavBar.TargetForm.m_DelegateDeactivateMeLights, null);
                                 }
                                 catch (Exception)
                                 {
                                     // Any exception from the unit calls lands here and leaves the
-                                    // channel ticked, so it is retried on the next pass.
+                                    // unit ticked, so it is retried on the next pass.
                                     if (KT_SynchroniseOption.ID_GETALL == SyncOption)
                                     {
                                         sComment = "Get All Values Failed";
-                                        frmParent.BeginInvoke(frmParent.m_DelegateUpdateStatusBar, new object[] { "Unit " + TheChannel.NavBar.TargetUnit.UnitName + " Get All Values Failed" });
+                                        frmParent.BeginInvoke(frmParent.m_DelegateUpdateStatusBar, new object[] { "Unit " + TheUnit.NavBar.TargetUnit.UnitName + " Get All Values Failed" });
                                     }
                                     else // RMBSTORE
                                     {
                                         sComment = "Set All Values Failed";
-                                        frmParent.BeginInvoke(frmParent.m_DelegateUpdateStatusBar, new object[] { "Unit " + TheChannel.NavBar.TargetUnit.UnitName + " Set All Values Failed" });
+                                        frmParent.BeginInvoke(frmParent.m_DelegateUpdateStatusBar, new object[] { "Unit " + TheUnit.NavBar.TargetUnit.UnitName + " Set All Values Failed" });
                                     }
                                 }
                             }
                             else
                             {
-                                frmParent.BeginInvoke(frmParent.m_DelegateUpdateStatusBar, new object[] { "Unit " + TheChannel.NavBar.TargetUnit.UnitName + " Unavailable" });
+                                frmParent.BeginInvoke(frmParent.m_DelegateUpdateStatusBar, new object[] { "Unit " + TheUnit.NavBar.TargetUnit.UnitName + " Unavailable" });
                                 sComment = "Unit Unavailable.";
                             }
 
-                            TheChannel.Comment = sComment;
+                            TheUnit.Comment = sComment;
                             frmParent.BeginInvoke(frmParent.m_DelegateUpdateRSProgress);
                             Cursor.Current = Cursors.WaitCursor;
                         }
@@ -231,7 +231,7 @@ namespace DN9340_UI.SystemMemories
                             return;
                         }
 
-                        TheChannel.NavBar.TargetForm.BeginInvoke(TheChannel.NavBar.TargetForm.m_DelegateDeactivateMeLights, null);
+                        TheUnit.NavBar.TargetForm.BeginInvoke(TheUnit.NavBar.TargetForm.m_DelegateDeactivateMeLights, null);
                     }
 
                     // Only ticked units are counted; these are the ones that failed or were
@@ -241,9 +241,9 @@ namespace DN9340_UI.SystemMemories
                         k = 0;
                         if (theArray.Count != 0)
                         {
-                            foreach (CKT_DGUnit TheChannel in theArray)
+                            foreach (CKT_DGUnit TheUnit in theArray)
                             {
-                                if (TheChannel.Ticked)
+                                if (TheUnit.Ticked)
                                 {
                                     k++;
                                 }
@@ -345,51 +345,51 @@ namespace DN9340_UI.SystemMemories
                     sComment = "Success";
                     Cursor.Current = Cursors.WaitCursor;
 
-                    foreach (CKT_DGUnit TheChannel in theArray)
+                    foreach (CKT_DGUnit TheUnit in theArray)
                     {
-                        TheChannel.NavBar.TargetForm.BeginInvoke(TheChannel.NavBar.TargetForm.m_DelegateDeactivateMeLights, null);
+                        TheUnit.NavBar.TargetForm.BeginInvoke(TheUnit.NavBar.TargetForm.m_DelegateDeactivateMeLights, null);
 
                         if (!m_bContinueProcessing)
                         {
                             break;
                         }
 
-                        if (TheChannel.Ticked)
+                        if (TheUnit.Ticked)
                         {
-                            TheChannel.Comment = "Processing";
+                            TheUnit.Comment = "Processing";
 
-                            if (TheChannel.NavBar.TargetUnit.Online == eDeviceStatus.Offline)
+                            if (TheUnit.NavBar.TargetUnit.Online == eDeviceStatus.Offline)
                             {
                                 // Go Online
-                                frmParent.BeginInvoke(frmParent.m_DelegateUpdateStatusBar, new object[] { "Setting " + TheChannel.NavBar.TargetUnit.UnitName + " Online" });
-                                TheChannel.NavBar.TargetForm.EndInvoke(TheChannel.NavBar.TargetForm.BeginInvoke(TheChannel.NavBar.TargetForm.m_SetOnline, new object[] { SyncOption }));
+                                frmParent.BeginInvoke(frmParent.m_DelegateUpdateStatusBar, new object[] { "Setting " + TheUnit.NavBar.TargetUnit.UnitName + " Online" });
+                                TheUnit.NavBar.TargetForm.EndInvoke(TheUnit.NavBar.TargetForm.BeginInvoke(TheUnit.NavBar.TargetForm.m_SetOnline, new object[] { SyncOption }));
 
                                 Cursor.Current = Cursors.WaitCursor;
                                 frmParent.BeginInvoke(new MethodInvoker(frmParent.BringToFront));
                             }
 
-                            if (TheChannel.NavBar.TargetUnit.Online == eDeviceStatus.Offline)
+                            if (TheUnit.NavBar.TargetUnit.Online == eDeviceStatus.Offline)
                             {
                                 sComment = "Failed to go Online";
                             }
-                            else if (eDeviceStatus.Unavailable == TheChannel.NavBar.TargetUnit.Online)
+                            else if (eDeviceStatus.Unavailable == TheUnit.NavBar.TargetUnit.Online)
                             {
                                 sComment = "Failed Unit Unavailable";
                             }
-                            else if (eDeviceStatus.Online == TheChannel.NavBar.TargetUnit.Online)
+                            else if (eDeviceStatus.Online == TheUnit.NavBar.TargetUnit.Online)
                             {
                                 try
                                 {
                                     bResult = false;
                                     // Values are sent to the unit first. The store to memory is
                                     // only done if that send succeeded.
-                                    bResult = TheChannel.NavBar.TargetUnit.Memory.SetAllValues();
+                                    bResult = TheUnit.NavBar.TargetUnit.Memory.SetAllValues();
                                     if (bResult)
                                     {
                                         // The same one-based numbering as the recall: index 0 is
                                         // stored to unit memory 1. Only main memories are stored,
                                         // never presets.
-                                        bResult = TheChannel.NavBar.TargetUnit.Memory.WriteToMemory(DN9340_MemoryType.User, (short)(SelectedIndex + 1));
+                                        bResult = TheUnit.NavBar.TargetUnit.Memory.WriteToMemory(DN9340_MemoryType.User, (short)(SelectedIndex + 1));
                                     }
                                     else
                                     {
@@ -403,21 +403,21 @@ namespace DN9340_UI.SystemMemories
                                         sComment = "Success";
                                         // A unit that stored successfully is unticked and is
                                         // skipped on any retry pass.
-                                        TheChannel.Ticked = false;
+                                        TheUnit.Ticked = false;
                                     }
                                     else if (bResult && !m_bContinueProcessing)
                                     {
                                         sComment = "Cancelled";
                                         // The store did complete, but the unit stays ticked so it
                                         // is shown as outstanding after a cancel.
-                                        TheChannel.Ticked = true;
+                                        TheUnit.Ticked = true;
                                     }
                                     else
                                     {
                                         sComment = "Failed to transfer data to the unit";
                                     }
 
-                                    TheChannel.NavBar.TargetForm.BeginInvoke(TheChannel.NavBar.TargetForm.m_DelegateSetChannelA, null);
+                                    TheUnit.NavBar.TargetForm.BeginInvoke(TheUnit.NavBar.TargetForm.m_DelegateSetChannelA, null);
                                 }
                                 catch (Exception)
                                 {
@@ -425,22 +425,22 @@ namespace DN9340_UI.SystemMemories
                                     if (KT_SynchroniseOption.ID_GETALL == SyncOption)
                                     {
                                         sComment = "Get All Values Failed";
-                                        frmParent.BeginInvoke(frmParent.m_DelegateUpdateStatusBar, new object[] { "Unit " + TheChannel.NavBar.TargetUnit.UnitName + " Get All Values Failed" });
+                                        frmParent.BeginInvoke(frmParent.m_DelegateUpdateStatusBar, new object[] { "Unit " + TheUnit.NavBar.TargetUnit.UnitName + " Get All Values Failed" });
                                     }
                                     else // RMBSTORE
                                     {
                                         sComment = "Set All Values Failed";
-                                        frmParent.BeginInvoke(frmParent.m_DelegateUpdateStatusBar, new object[] { "Unit " + TheChannel.NavBar.TargetUnit.UnitName + " Set All Values Failed" });
+                                        frmParent.BeginInvoke(frmParent.m_DelegateUpdateStatusBar, new object[] { "Unit " + TheUnit.NavBar.TargetUnit.UnitName + " Set All Values Failed" });
                                     }
                                 }
                             }
                             else
                             {
-                                frmParent.BeginInvoke(frmParent.m_DelegateUpdateStatusBar, new object[] { "Unit " + TheChannel.NavBar.TargetUnit.UnitName + " Unavailable" });
+                                frmParent.BeginInvoke(frmParent.m_DelegateUpdateStatusBar, new object[] { "Unit " + TheUnit.NavBar.TargetUnit.UnitName + " Unavailable" });
                                 sComment = "Unit Unavailable.";
                             }
 
-                            TheChannel.Comment = sComment;
+                            TheUnit.Comment = sComment;
                             frmParent.BeginInvoke(frmParent.m_DelegateUpdateRSProgress);
                             Cursor.Current = Cursors.WaitCursor;
                         }
@@ -451,7 +451,7 @@ namespace DN9340_UI.SystemMemories
                             m_EventStopped.Set();
                             return;
                         }
-                        TheChannel.NavBar.TargetForm.BeginInvoke(TheChannel.NavBar.TargetForm.m_DelegateDeactivateMeLights, null);
+                        TheUnit.NavBar.TargetForm.BeginInvoke(TheUnit.NavBar.TargetForm.m_DelegateDeactivateMeLights, null);
                     }
 
                     // Counts the units still ticked after this pass; a count of zero ends the
@@ -461,9 +461,9 @@ namespace DN9340_UI.SystemMemories
                         k = 0;
                         if (theArray.Count != 0)
                         {
-                            foreach (CKT_DGUnit TheChannel in theArray)
+                            foreach (CKT_DGUnit TheUnit in theArray)
                             {
-                                if (TheChannel.Ticked)
+                                if (TheUnit.Ticked)
                                 {
                                     k++;
                                 }
