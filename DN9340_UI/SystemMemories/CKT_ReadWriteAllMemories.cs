@@ -142,7 +142,7 @@ namespace DN9340_UI.SystemMemories
                             {
                                 // This stays true only while every step succeeds. Each memory loop
                                 // stops at the first false.
-                                bool flag = true;
+                                bool bSuccess = true;
                                 try
                                 {
                                     // stop the metering first
@@ -167,12 +167,12 @@ namespace DN9340_UI.SystemMemories
                                     // the working memory, then stored, giving one progress step
                                     // per memory.
                                     for(short j=1; 
-                                        j<=32 && flag && m_bContinueProcessing; j++)
+                                        j<=32 && bSuccess && m_bContinueProcessing; j++)
                                     {
                                         // load the memory we want to work on 
                                         TheUnit.NavBar.TargetUnit.LoadMemory(j);
                                         //Update the the working memory from the unit to make sure our preset memories update correctly
-                                        flag = TheUnit.NavBar.TargetUnit.Memory.SetAllValues();
+                                        bSuccess = TheUnit.NavBar.TargetUnit.Memory.SetAllValues();
 
                                         // This zero-pads to two digits, so 7 gives "U07" and 12
                                         // gives "U12". The suffix names the last memory tried, for
@@ -193,16 +193,16 @@ namespace DN9340_UI.SystemMemories
                                         frmParent.BeginInvoke(updateUsersetting,Params);
                                         // This store is skipped if pushing the values failed, so
                                         // the failure keeps its memory number.
-                                        if(flag)
+                                        if(bSuccess)
                                             // then write the memory to the unit
-                                            flag = TheUnit.NavBar.TargetUnit.Memory.WriteToMemory(DN9340_MemoryType.User,j);
+                                            bSuccess = TheUnit.NavBar.TargetUnit.Memory.WriteToMemory(DN9340_MemoryType.User,j);
                                         // update the progress bar on the R/W all memories dialog
                                         frmParent.BeginInvoke(frmParent.m_DelegateUpdateRWMemoryProgress);
                                     }
                                     try
                                     {
                                         //ERASE the Flash
-                                        if(flag && m_bContinueProcessing)
+                                        if(bSuccess && m_bContinueProcessing)
                                         {
                                             TheUnit.NavBar.TargetUnit.EraseFlash(0);
                                             channel = " Erasing Preset Flash 1"; 
@@ -227,22 +227,22 @@ namespace DN9340_UI.SystemMemories
                                         Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + channel;
                                         DelegateUpdateStatusBar updatestatusbar2 = frmParent.m_DelegateUpdateStatusBar;
                                         frmParent.BeginInvoke(updatestatusbar2,Params);
-                                        flag = false;
+                                        bSuccess = false;
                                         bPresetsLocked = true;
                                         // This marks the unit so later passes skip it. It also
                                         // stays ticked, so it still counts as a failure for the
                                         // retry count.
                                         TheUnit.PresetsLocked = true;
                                     }
-                                    if(flag && m_bContinueProcessing)
+                                    if(bSuccess && m_bContinueProcessing)
                                     {
                                         // Preset memory j is loaded from slot j+32: slots 1..32
                                         // are user memories and 33..64 are presets. For example,
                                         // P05 is loaded from slot 37.
-                                        for(short j=1; j<=32 && flag && m_bContinueProcessing; j++)
+                                        for(short j=1; j<=32 && bSuccess && m_bContinueProcessing; j++)
                                         {
                                             TheUnit.NavBar.TargetUnit.LoadMemory((short)(j + 32));
-                                            flag = TheUnit.NavBar.TargetUnit.Memory.SetAllValues();
+                                            bSuccess = TheUnit.NavBar.TargetUnit.Memory.SetAllValues();
                                             if(10>j)
                                             {
                                                 channel = " Writing Preset Mem: P0"+j.ToString();
@@ -258,8 +258,8 @@ namespace DN9340_UI.SystemMemories
                                             DelegateUpdateStatusBar updatestatusbar3 = frmParent.m_DelegateUpdateStatusBar;
                                             frmParent.BeginInvoke(updatestatusbar3,Params);
 
-                                            if(flag)
-                                                flag = TheUnit.NavBar.TargetUnit.Memory.WriteToMemory(DN9340_MemoryType.Preset,j);
+                                            if(bSuccess)
+                                                bSuccess = TheUnit.NavBar.TargetUnit.Memory.WriteToMemory(DN9340_MemoryType.Preset,j);
 
                                             frmParent.BeginInvoke(frmParent.m_DelegateUpdateRWMemoryProgress);
                                         }
@@ -268,19 +268,19 @@ namespace DN9340_UI.SystemMemories
                                     // transfer, whatever happened.
                                     TheUnit.NavBar.TargetUnit.LoadMemory((short)1);
                                     // update the Unit's A/B preset to the current preset, and then read that one into memory to keep a/b in sync
-                                    flag &= TheUnit.NavBar.TargetUnit.Memory.ReadFromMemory( DN9340_MemoryType.User, 1);
+                                    bSuccess &= TheUnit.NavBar.TargetUnit.Memory.ReadFromMemory( DN9340_MemoryType.User, 1);
 
                                     bSetChannelA = false;
                                     TheUnit.NavBar.TargetForm.BeginInvoke(TheUnit.NavBar.TargetForm.m_DelegateSetChannelA);
 
                                     // Change the comment, update the bars - All this was successful!
-                                    if(flag && m_bContinueProcessing)
+                                    if(bSuccess && m_bContinueProcessing)
                                     {
                                         sReportMessage = "Success";
                                         // clear the check box.
                                         TheUnit.Ticked = false;
                                     }
-                                    else if (flag && !m_bContinueProcessing)
+                                    else if (bSuccess && !m_bContinueProcessing)
                                     {
                                         sReportMessage = "Cancelled";
                                         // check the box
@@ -495,14 +495,14 @@ namespace DN9340_UI.SystemMemories
                                 }
                                 else if (eDeviceStatus.Online == TheUnit.NavBar.TargetUnit.Online)
                                 {
-                                    bool flag = true;
+                                    bool bSuccess = true;
 
                                     // stop metering and set the channel A preset to 1
                                     TheUnit.NavBar.TargetUnit.Metering = false;
                                     try
                                     {
                                         // The active channel is forced to 1 before reading. A
-                                        // failure here leaves flag false, so both memory loops are
+                                        // failure here leaves bSuccess false, so both memory loops are
                                         // skipped.
                                         if(1 != TheUnit.NavBar.TargetUnit.Memory.ActiveChannelNumber)
                                         {
@@ -513,7 +513,7 @@ namespace DN9340_UI.SystemMemories
                                     }
                                     catch(Exception e2)
                                     {
-                                        flag = false;
+                                        bSuccess = false;
                                     }
                                     object[] Params;
                                     string dummy = " Reading User Mem: U01"; 
@@ -539,7 +539,7 @@ namespace DN9340_UI.SystemMemories
                                     }
                                     catch(Exception e3)
                                     {
-                                        flag = false;
+                                        bSuccess = false;
                                     }
 
                                     try
@@ -548,7 +548,7 @@ namespace DN9340_UI.SystemMemories
                                         // User memories 1..32 are read one at a time. The loop
                                         // stops at the first failure or at a cancel.
                                         for(short j=1; 
-                                            j<=32 && flag && m_bContinueProcessing; j++)
+                                            j<=32 && bSuccess && m_bContinueProcessing; j++)
                                         {
                                             sErrorMessage="";
                                             if(10>j)
@@ -572,23 +572,23 @@ namespace DN9340_UI.SystemMemories
                                             }
                                             catch(Exception e4)
                                             {
-                                                flag = false;
+                                                bSuccess = false;
                                             }
 
-                                            if(flag && j<=32)
+                                            if(bSuccess && j<=32)
                                             {
                                                 try
                                                 {
                                                     // Read that memory from the Unit
-                                                    flag = TheUnit.NavBar.TargetUnit.Memory.ReadFromMemory(DN9340_MemoryType.User,j);
+                                                    bSuccess = TheUnit.NavBar.TargetUnit.Memory.ReadFromMemory(DN9340_MemoryType.User,j);
                                                 }
                                                 catch(Exception e5)
                                                 {
-                                                    flag = false;
+                                                    bSuccess = false;
                                                 }
                                             }
 
-                                            if(flag)
+                                            if(bSuccess)
                                             {	
                                                 try
                                                 {
@@ -596,11 +596,11 @@ namespace DN9340_UI.SystemMemories
                                                     //for playing back
                                                     Thread.Sleep(500);
                                                     sErrorMessage=" on Working Memory";
-                                                    flag = TheUnit.NavBar.TargetUnit.Memory.GetAllValues();
+                                                    bSuccess = TheUnit.NavBar.TargetUnit.Memory.GetAllValues();
                                                 }
                                                 catch(Exception e6)
                                                 {
-                                                    flag = false;
+                                                    bSuccess = false;
                                                 }
                                             }
 
@@ -611,13 +611,13 @@ namespace DN9340_UI.SystemMemories
                                     }
                                     catch(Exception e7)
                                     {
-                                        flag = false;
+                                        bSuccess = false;
                                     }
                                     try
                                     {
                                         // Only as many presets as the unit reports are read, each
                                         // from slot j+32.
-                                        for(short j=1; j <= nCurrentPresetCount && flag && m_bContinueProcessing; j++)
+                                        for(short j=1; j <= nCurrentPresetCount && bSuccess && m_bContinueProcessing; j++)
                                         {
                                             short presetnumber = (short)(j+32);
                                             if(10>j)
@@ -634,39 +634,39 @@ namespace DN9340_UI.SystemMemories
 
                                             int c_PresetsInUser = TheUnit.NavBar.TargetUnit.Memory.NumberOfPresets;
 
-                                            // Presets beyond 32 are loaded but not read, and flag
+                                            // Presets beyond 32 are loaded but not read, and bSuccess
                                             // keeps its earlier value for them.
                                             if(j<=32)
-                                                flag = TheUnit.NavBar.TargetUnit.Memory.ReadFromMemory(DN9340_MemoryType.Preset,j);
+                                                bSuccess = TheUnit.NavBar.TargetUnit.Memory.ReadFromMemory(DN9340_MemoryType.Preset,j);
                                             // Do the same process as for software memories on the progress bar and the status bar
                                             Params = new object[1];
 
                                             Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + dummy;
                                             DelegateUpdateStatusBar updatestatusbar = frmParent.m_DelegateUpdateStatusBar;
                                             frmParent.BeginInvoke(updatestatusbar,Params);
-                                            if (flag)
+                                            if (bSuccess)
                                             {
                                                 Thread.Sleep(500);
                                                 sErrorMessage=" on Working Memory";
-                                                flag = TheUnit.NavBar.TargetUnit.Memory.GetAllValues();
+                                                bSuccess = TheUnit.NavBar.TargetUnit.Memory.GetAllValues();
                                             }
                                             frmParent.BeginInvoke(frmParent.m_DelegateUpdateRWMemoryProgress);
                                         }
                                     }
                                     catch(Exception e8)
                                     {
-                                        flag = false;
+                                        bSuccess = false;
                                     }
 
                                     // Change the comment, update the bars - All this was successful!
-                                    if(flag && m_bContinueProcessing)
+                                    if(bSuccess && m_bContinueProcessing)
                                     {
                                         sReportMessage = "Success";
                                         // clear the check box.
                                         TheUnit.Ticked = false;
                                         sErrorMessage="";
                                     }
-                                    else if(flag && !m_bContinueProcessing)
+                                    else if(bSuccess && !m_bContinueProcessing)
                                     {
                                         sReportMessage = "Cancelled";
                                         // check the box
@@ -684,10 +684,10 @@ namespace DN9340_UI.SystemMemories
                                     // Memory 1 is reloaded and channel A is refreshed only when
                                     // everything succeeded. After a failure the working memory is
                                     // left on the last memory attempted.
-                                    if(flag)
+                                    if(bSuccess)
                                     {
                                         TheUnit.NavBar.TargetUnit.LoadMemory((short)1);
-                                        flag = TheUnit.NavBar.TargetUnit.Memory.ReadFromMemory(DN9340_MemoryType.User,1);
+                                        bSuccess = TheUnit.NavBar.TargetUnit.Memory.ReadFromMemory(DN9340_MemoryType.User,1);
                                         TheUnit.NavBar.TargetForm.BeginInvoke(TheUnit.NavBar.TargetForm.m_DelegateSetChannelA);
                                     }
 
