@@ -90,7 +90,7 @@ namespace DN9340_UI.SystemMemories
                         {
                             bool bSetChannelA=false;
                             bool bPresetsLocked = false;
-							string channel;
+							string sStatusMessage;
                             TheUnit.Comment = "Processing";
                             // This refreshes the grid so "Processing" appears before the slow
                             // device work starts.
@@ -157,9 +157,9 @@ namespace DN9340_UI.SystemMemories
                                     bSetChannelA = true;
 
                                     //Busy with user 
-                                    channel = " Writing User Mem: U01"; 
+                                    sStatusMessage = " Writing User Mem: U01"; 
                                     Params = new object[1];
-                                    Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + channel;
+                                    Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + sStatusMessage;
                                     DelegateUpdateStatusBar updatestatusbar = frmParent.m_DelegateUpdateStatusBar;
                                     frmParent.BeginInvoke(updatestatusbar,Params);
 
@@ -179,16 +179,16 @@ namespace DN9340_UI.SystemMemories
                                         // the failure text.
                                         if(10>j)
                                         {
-                                            channel = " Writing User Mem: U0"+j.ToString();
+                                            sStatusMessage = " Writing User Mem: U0"+j.ToString();
                                             sErrorMessage =" on U0"+ j.ToString();
                                         }
                                         else
                                         {
-                                            channel = " Writing User Mem: U" + j.ToString();
+                                            sStatusMessage = " Writing User Mem: U" + j.ToString();
                                             sErrorMessage =" on U"+ j.ToString();
                                         }
                                         Params = new object[1];
-                                        Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + channel;
+                                        Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + sStatusMessage;
                                         DelegateUpdateStatusBar updateUsersetting = frmParent.m_DelegateUpdateStatusBar;
                                         frmParent.BeginInvoke(updateUsersetting,Params);
                                         // This store is skipped if pushing the values failed, so
@@ -205,26 +205,26 @@ namespace DN9340_UI.SystemMemories
                                         if(bSuccess && m_bContinueProcessing)
                                         {
                                             TheUnit.NavBar.TargetUnit.EraseFlash(0);
-                                            channel = " Erasing Preset Flash 1"; 
+                                            sStatusMessage = " Erasing Preset Flash 1"; 
                                             Params = new object[1];
-                                            Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + channel;
+                                            Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + sStatusMessage;
                                             DelegateUpdateStatusBar updatestatusbar1 = frmParent.m_DelegateUpdateStatusBar;
                                             frmParent.BeginInvoke(updatestatusbar1,Params);
 
                                             TheUnit.NavBar.TargetUnit.EraseFlash(1);
-                                            channel = " Erasing Preset Flash 2"; 
+                                            sStatusMessage = " Erasing Preset Flash 2"; 
                                             Params = new object[1];
-                                            Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + channel;
+                                            Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + sStatusMessage;
                                             DelegateUpdateStatusBar updatestatusbar2 = frmParent.m_DelegateUpdateStatusBar;
                                             frmParent.BeginInvoke(updatestatusbar2,Params);
                                         }
                                     }
                                     catch
                                     {
-                                        channel = "Erase Flash error.Please check that the Presets are not Locked!"; 
+                                        sStatusMessage = "Erase Flash error.Please check that the Presets are not Locked!"; 
                                         sReportMessage = "Presets are locked";
                                         Params = new object[1];
-                                        Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + channel;
+                                        Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + sStatusMessage;
                                         DelegateUpdateStatusBar updatestatusbar2 = frmParent.m_DelegateUpdateStatusBar;
                                         frmParent.BeginInvoke(updatestatusbar2,Params);
                                         bSuccess = false;
@@ -245,16 +245,16 @@ namespace DN9340_UI.SystemMemories
                                             bSuccess = TheUnit.NavBar.TargetUnit.Memory.SetAllValues();
                                             if(10>j)
                                             {
-                                                channel = " Writing Preset Mem: P0"+j.ToString();
+                                                sStatusMessage = " Writing Preset Mem: P0"+j.ToString();
                                                 sErrorMessage =" on P0"+ j.ToString();
                                             }
                                             else
                                             {
-                                                channel = " Writing Preset Mem: P" + j.ToString();
+                                                sStatusMessage = " Writing Preset Mem: P" + j.ToString();
                                                 sErrorMessage =" on P"+ j.ToString();
                                             }
                                             Params = new object[1];
-                                            Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + channel;
+                                            Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + sStatusMessage;
                                             DelegateUpdateStatusBar updatestatusbar3 = frmParent.m_DelegateUpdateStatusBar;
                                             frmParent.BeginInvoke(updatestatusbar3,Params);
 
@@ -385,9 +385,9 @@ namespace DN9340_UI.SystemMemories
                                 for (int x = 0; x < 30; x++)
                                 {
                                     // This counts down from 30 to 1, one update per second.
-                                    string dummy = "Waiting to retry failures.  Retry in "+(30-x).ToString() +" seconds";
+                                    string sStatusMessage = "Waiting to retry failures.  Retry in "+(30-x).ToString() +" seconds";
                                     Params = new object[1];
-                                    Params[0] = dummy;
+                                    Params[0] = sStatusMessage;
                                     updatestatusbar = frmParent.m_DelegateUpdateStatusBar;
                                     frmParent.BeginInvoke(updatestatusbar,Params);
 
@@ -516,7 +516,7 @@ namespace DN9340_UI.SystemMemories
                                         bSuccess = false;
                                     }
                                     object[] Params;
-                                    string dummy = " Reading User Mem: U01"; 
+                                    string sStatusMessage = " Reading User Mem: U01"; 
                                     // This defaults to 32 if the unit's preset count cannot be
                                     // read.
                                     int nCurrentPresetCount = 32;
@@ -533,7 +533,7 @@ namespace DN9340_UI.SystemMemories
                                         frmParent.BeginInvoke(resetprogressbar,Params);
 
                                         Params = new object[1];
-                                        Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + dummy;
+                                        Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + sStatusMessage;
                                         DelegateUpdateStatusBar updatestatusbar = frmParent.m_DelegateUpdateStatusBar;
                                         frmParent.BeginInvoke(updatestatusbar,Params);
                                     }
@@ -553,16 +553,16 @@ namespace DN9340_UI.SystemMemories
                                             sErrorMessage="";
                                             if(10>j)
                                             {
-                                                dummy = " Reading User Mem: U0"+j.ToString();
+                                                sStatusMessage = " Reading User Mem: U0"+j.ToString();
                                                 sErrorMessage =" on U0"+ j.ToString();
                                             }
                                             else
                                             {
-                                                dummy = " Reading User Mem: U" + j.ToString();
+                                                sStatusMessage = " Reading User Mem: U" + j.ToString();
                                                 sErrorMessage =" on U"+ j.ToString();
                                             }
                                             Params = new object[1];
-                                            Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + dummy;
+                                            Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + sStatusMessage;
                                             DelegateUpdateStatusBar updatestatusbar = frmParent.m_DelegateUpdateStatusBar;
                                             frmParent.BeginInvoke(updatestatusbar,Params);
                                             try
@@ -622,12 +622,12 @@ namespace DN9340_UI.SystemMemories
                                             short presetnumber = (short)(j+32);
                                             if(10>j)
                                             {
-                                                dummy = " Reading Preset Mem: P0"+j.ToString();
+                                                sStatusMessage = " Reading Preset Mem: P0"+j.ToString();
                                                 sErrorMessage =" on P0"+ j.ToString();
                                             }
                                             else
                                             {
-                                                dummy = " Reading Preset Mem: P" + j.ToString();
+                                                sStatusMessage = " Reading Preset Mem: P" + j.ToString();
                                                 sErrorMessage =" on P"+ j.ToString();
                                             }
                                             TheUnit.NavBar.TargetUnit.LoadMemory(presetnumber);
@@ -641,7 +641,7 @@ namespace DN9340_UI.SystemMemories
                                             // Do the same process as for software memories on the progress bar and the status bar
                                             Params = new object[1];
 
-                                            Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + dummy;
+                                            Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + sStatusMessage;
                                             DelegateUpdateStatusBar updatestatusbar = frmParent.m_DelegateUpdateStatusBar;
                                             frmParent.BeginInvoke(updatestatusbar,Params);
                                             if (bSuccess)
@@ -741,9 +741,9 @@ namespace DN9340_UI.SystemMemories
                                 // Rest 30 seconds between retrys
                                 for (int x = 0; x < 30; x++)
                                 {
-                                    string dummy = "Waiting to retry failures.  Retry in "+(30-x).ToString() +" seconds";
+                                    string sStatusMessage = "Waiting to retry failures.  Retry in "+(30-x).ToString() +" seconds";
                                     Params = new object[1];
-                                    Params[0] = dummy;
+                                    Params[0] = sStatusMessage;
                                     updatestatusbar = frmParent.m_DelegateUpdateStatusBar;
                                     frmParent.BeginInvoke(updatestatusbar,Params);
 
