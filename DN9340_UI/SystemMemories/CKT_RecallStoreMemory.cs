@@ -80,7 +80,7 @@ namespace DN9340_UI.SystemMemories
                 string sComment;
                 bool bResult;
                 int k;
-                int kMax = 0;
+                int iSecond = 0;
 
                 // One attempt is one pass over every ticked unit. Units that succeed are unticked,
                 // so later passes only touch the failures.
@@ -265,9 +265,9 @@ namespace DN9340_UI.SystemMemories
                             // A 30 second countdown made of one second sleeps. ContinueProcessing
                             // is checked after each sleep, so a cancel takes effect within about a
                             // second.
-                            for (kMax = 0; kMax < 30; kMax++)
+                            for (iSecond = 0; iSecond < 30; iSecond++)
                             {
-                                string text = "Waiting to retry failures.  Retry in " + (30 - kMax).ToString() + " seconds";
+                                string text = "Waiting to retry failures.  Retry in " + (30 - iSecond).ToString() + " seconds";
                                 frmParent.BeginInvoke(frmParent.m_DelegateUpdateStatusBar, new object[] { text });
                                 System.Threading.Thread.Sleep(1000);
                                 if (!m_bContinueProcessing)
@@ -338,7 +338,7 @@ namespace DN9340_UI.SystemMemories
                 string sComment;
                 bool bResult;
                 int k;
-                int kMax = 0;
+                int iSecond = 0;
 
                 for (int i = 0; i < MAX_ATTEMPTS; i++)
                 {
@@ -480,9 +480,9 @@ namespace DN9340_UI.SystemMemories
                             frmParent.BeginInvoke(frmParent.m_DelegateAddBarsToSRProgressBar, new object[] { k });
                             // Same 30 second countdown as in RecallMemory. It gives up early when
                             // ContinueProcessing is cleared.
-                            for (kMax = 0; kMax < 30; kMax++)
+                            for (iSecond = 0; iSecond < 30; iSecond++)
                             {
-                                string text = "Waiting to retry failures.  Retry in " + (30 - kMax).ToString() + " seconds";
+                                string text = "Waiting to retry failures.  Retry in " + (30 - iSecond).ToString() + " seconds";
                                 frmParent.BeginInvoke(frmParent.m_DelegateUpdateStatusBar, new object[] { text });
                                 System.Threading.Thread.Sleep(1000);
                                 if (!m_bContinueProcessing)
