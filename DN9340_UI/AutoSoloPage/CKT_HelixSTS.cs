@@ -520,7 +520,7 @@ namespace DN9340_UI.AutoSoloPage
 		public void UpdateCommsSettings(Byte[] Address, Int64 Port)
 		{
 			// Cleared first so the listener loop stops reading while the socket is reopened. It is
-			// set again only if Open leaves status 0.
+			// set again only if Open leaves the status PORT_OPEN.
 			m_bValidSocket = false;
 			try
 			{
@@ -532,7 +532,7 @@ namespace DN9340_UI.AutoSoloPage
 					m_InternalSocket.Port = Port;
 					m_InternalSocket.Open();
 					Thread.Sleep(200);
-					if (m_InternalSocket.Status == 0)
+					if (m_InternalSocket.Status == enPortStatus.PORT_OPEN)
 						m_bValidSocket = true;
 				}
 			}

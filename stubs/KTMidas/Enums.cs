@@ -10,7 +10,6 @@ namespace KTMidas
         SevereError = 3
     }
 
-    // Status == 0 means the port is open (CKT_HelixSTS tests it so).
     public enum enPortStatus
     {
         PORT_OPEN = 0,
