@@ -623,7 +623,7 @@ private void Graphic_OnAutoGainActiveChanged(Int16 Address, Int16 ChannelIndex, 
 		}
 		byte[] cmd = new byte[2];
 		cmd[0] = (byte)ChannelIndex;
-		cmd[1] = (byte)AG;
+		cmd[1] = AG;
         _rapidemsg.SendMessage(Address, DN9340Message.RapideGEQAutoGainEnChange, ChannelIndex, -1, cmd, false, true);
 	}
 }
@@ -835,7 +835,7 @@ private void Graphic_OnByPassChanged(Int16 UnitAddress, Int16 ChannelIndex, Bool
 	}
 	byte[] Cmd = new byte[2];
 	Cmd[0] = (byte)ChannelIndex;
-	Cmd[1] = (byte)ByPass;
+	Cmd[1] = ByPass;
 	if(_rapidemsg != null)
 	{
         this._rapidemsg.SendMessage(UnitAddress, DN9340Message.RapideBypassChange, ChannelIndex, -1, Cmd, false, true);
@@ -1078,7 +1078,7 @@ private void Channel_OnLinkedChanged(Int16 Address, Int16 ChannelID, Boolean Lin
 		}
 		byte[] cmd = new byte[2];
 		cmd[0] = (byte)(ChannelID - 1);
-		cmd[1] = (byte)Linkit;
+		cmd[1] = Linkit;
 		_rapidemsg.SendMessage(Address, DN9340Message.RapideChannelLink, (short)(ChannelID - 1), -1, cmd, false, true);
 		// Unlinking always makes channel A the active one on the remote.
 		if(LinkState == false)
