@@ -81,7 +81,7 @@ namespace DN9340_UI.Rapide
 			m_PollTimer = new CKT_Timer();
 			if(m_PollTimer != null)
 			{
-				// While the link is not UNAVAILIBLE, a unit-address request is sent to the remote
+				// While the link status is not NotAvailable, a unit-address request is sent to the remote
 				// every 3 seconds.
 				m_PollTimer.Interval = 3000;
 				m_PollTimer.Elapsed += new CKT_Timer.TimerDelagate(m_PollTimer_Elapsed);
@@ -540,7 +540,7 @@ public eDeviceStatus Online
 	set
 	{
 
-			// Any explicit change of state clears the pending reconnect marker set by a BUSY
+			// Any explicit change of state clears the pending reconnect marker set by an Unavailable
 			// status.
 			m_WasUnavailable = false;
 			if(this._rapidemsg != null)
@@ -866,8 +866,8 @@ public void SetActiveChannel(short Address, short ChannelID)
 }
 
 /// <summary>
-/// This clears the remote-change markers on every registered graphic, but only while the link is
-/// not UNAVAILIBLE.
+/// This clears the remote-change markers on every registered graphic, but only while the link
+/// status is not NotAvailable.
 /// </summary>
 private void m_ResetTimer_Elapsed()
 {
@@ -1022,11 +1022,11 @@ private void _rapidemsg_OnDeviceStatusChanged(eDeviceStatus State)
 	{
 		this.btnOnline.BackColor = System.Drawing.Color.LimeGreen;
 		this._pc.UnitOffLine = false;
-		// After a BUSY period the device is cycled offline then online. This forces the Online
+		// After an Unavailable period the device is cycled offline then online. This forces the Online
 		// setter to resync every channel.
 		if(m_WasUnavailable == true)
 		{
-			// While the flag is set, the UNAVAILIBLE status raised by the cycle does not turn the
+			// While the flag is set, the NotAvailable status raised by the cycle does not turn the
 			// button red or mark the unit offline.
 			m_bResyncing = true;
 				this.Online = eDeviceStatus.NotAvailable;
@@ -1041,7 +1041,7 @@ private void _rapidemsg_OnDeviceStatusChanged(eDeviceStatus State)
 	{
 		this.btnOnline.BackColor = System.Drawing.Color.Yellow;
 		this._pc.UnitOffLine = false;
-		// BUSY still counts as online, but it marks that a resync is needed once the device is
+		// Unavailable still counts as online, but it marks that a resync is needed once the device is
 		// available again.
 		this.m_WasUnavailable = true;
 	}
@@ -1134,7 +1134,7 @@ private void btnOnline_Click(object sender, System.EventArgs e)
 
 	/// <summary>
 	/// This pushes the stored data for every registered channel to the remote. It does nothing
-	/// unless the status is AVAILIBLE.
+	/// unless the status is Online.
 	/// </summary>
 	public void Resync()
 	{
