@@ -588,7 +588,7 @@ namespace DN9340_UI.AutoSoloPage
                 // with the current layout.
                 if (iClassVersion > m_ClassVersion)
                 {
-                    KTMidas.CKT_ErrorObject.AddError(0,1, "Invalid Class Version.  Download a more recent version of software please.", "AutoSoloPage.ReadXML", "DN9340 UI");
+                    KTMidas.CKT_ErrorObject.AddError(0,(ushort)KT_ErrorCode.INVALID_APPFILE, "Invalid Class Version.  Download a more recent version of software please.", "AutoSoloPage.ReadXML", "DN9340 UI");
                     bRetVal = false;
                 }
                 else

@@ -329,7 +329,7 @@ namespace DN9340_UI.AutoSoloPage
 					
 						if (Ver > m_ClassVersion)
 						{
-							CKT_ErrorObject.AddError(0, 1, "Invalid Class Version.  Download a more recent version of software please.", "AutoSoloPage.ReadXML", "DN9340 UI");
+							CKT_ErrorObject.AddError(0, (ushort)KT_ErrorCode.INVALID_APPFILE, "Invalid Class Version.  Download a more recent version of software please.", "AutoSoloPage.ReadXML", "DN9340 UI");
 							bRetVal=false;
 						}
 
