@@ -160,10 +160,10 @@ namespace DN9340_UI.AutoSoloPage
 						// retry after 200 ms covers a slow start; a second failure is ignored.
 						try
 						{
-							Byte[] pSocketID = ((CKT_Socket)value.CommsDevice).Address;
+							Byte[] pAddress = ((CKT_Socket)value.CommsDevice).Address;
 							Int64 Port = ((CKT_Socket)value.CommsDevice).Port;
 
-							m_STSListener.UpdateCommsSettings(pSocketID, Port);
+							m_STSListener.UpdateCommsSettings(pAddress, Port);
 							
 						}
 						catch(Exception )
@@ -171,9 +171,9 @@ namespace DN9340_UI.AutoSoloPage
 							Thread.Sleep(200);
 							try
 							{
-								Byte[] pSocketID = ((CKT_Socket)value.CommsDevice).Address;
+								Byte[] pAddress = ((CKT_Socket)value.CommsDevice).Address;
 								Int64 Port = ((CKT_Socket)value.CommsDevice).Port;
-								m_STSListener.UpdateCommsSettings(pSocketID, Port);
+								m_STSListener.UpdateCommsSettings(pAddress, Port);
 							}
 							catch(Exception )
 							{
