@@ -13,12 +13,12 @@ namespace DN9340_UI.GlobalGraphic
 	/// </summary>
 	public class CKT_GlobalGraphic : System.Windows.Forms.Form
 	{
-		private static readonly string[] m_BandNames = new string[31]
+		private static readonly string[] m_BandNames = new string[COBRINORanges.MAX_GRAPHICS]
 			{"20","25","31","40","50","63","80","100","125","160","200","250","315","400","500","630",
 			 "800","1K","1K2","1K6","2K","2K5","3K1","4K","5K","6K3","8K","10K","12K","16K","20K"};
 
 		private ArrayList m_Graphics = new ArrayList();
-		private TrackBar[] m_Bands = new TrackBar[31];
+		private TrackBar[] m_Bands = new TrackBar[COBRINORanges.MAX_GRAPHICS];
 		private System.Windows.Forms.Button m_btClose;
 		private System.Windows.Forms.StatusBar m_StatusBar;
 		private bool m_Initialising = false;
@@ -31,7 +31,7 @@ namespace DN9340_UI.GlobalGraphic
 		private void InitializeComponent()
 		{
 			this.SuspendLayout();
-			for(int i = 0; i < 31; i++)
+			for(int i = 0; i < COBRINORanges.MAX_GRAPHICS; i++)
 			{
 				Label lblBand = new Label();
 				lblBand.Location = new Point(8 + i * 26, 8);
@@ -100,7 +100,7 @@ namespace DN9340_UI.GlobalGraphic
 		public void Initialise()
 		{
 			m_Initialising = true;
-			for(short i = 1; i <= 31; i++)
+			for(short i = 1; i <= COBRINORanges.MAX_GRAPHICS; i++)
 			{
 				float Level = 0.0F;
 				if(m_Graphics.Count > 0)
