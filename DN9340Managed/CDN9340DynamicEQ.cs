@@ -165,8 +165,8 @@ namespace DN9340Managed
 			// Level is sent as tenths of a dB offset by 12, so -12..+12 dB maps to 0..240; the
 			// 0.05 rounds to the nearest tenth before truncation. Example: 3.0 dB gives (15.05 *
 			// 10) = 150.
-			byte cType1 = (byte)((((double)(m_Data.m_LoLevel + 12.05)) * 10.0));
-			byte cType2 = (byte)((((double)(m_Data.m_HiLevel + 12.05)) * 10.0));
+			byte cType1 = (byte)((m_Data.m_LoLevel + 12.05) * 10.0);
+			byte cType2 = (byte)((m_Data.m_HiLevel + 12.05) * 10.0);
 			byte[] pData = { (byte)(m_ChannelNumber - 1), (byte)(m_Number - 1), cType1, cType2 };
 			if (m_MsgObj != null)
 				m_MsgObj.SendMessage(DN9340Message.SetDynamicLevel, (Int16)(m_ChannelNumber - 1), (Int16)(m_Number - 1), pData, true, true);
@@ -213,8 +213,8 @@ namespace DN9340Managed
 		{
 			// Thresholds go out as a 16-bit value split high byte first, because -20..+21 dB in
 			// tenths (0..410) does not fit one byte. Example: -20 gives 0, 21 gives 410.
-			short tempv1 = (short)((((double)(m_Data.m_LoThreshold + 20.05)) * 10.0));
-			short tempv2 = (short)((((double)(m_Data.m_HiThreshold + 20.05)) * 10.0));
+			short tempv1 = (short)((m_Data.m_LoThreshold + 20.05) * 10.0);
+			short tempv2 = (short)((m_Data.m_HiThreshold + 20.05) * 10.0);
 			byte[] pData = { (byte)(m_ChannelNumber - 1), (byte)(m_Number - 1), CKT_Byte.HIBYTE(tempv1), CKT_Byte.LOBYTE(tempv1), CKT_Byte.HIBYTE(tempv2), CKT_Byte.LOBYTE( tempv2 )};
 			if (m_MsgObj !=null)
 				m_MsgObj.SendMessage(DN9340Message.SetDynamicThreshold, (Int16)(m_ChannelNumber - 1), (Int16)(m_Number - 1), pData, true, true);
@@ -361,7 +361,7 @@ namespace DN9340Managed
 						// 20 gives 196; the 0.005 slack rounds up values that sit just under a
 						// tenth.
 						byte cQ = (byte)(((m_Data.m_Q - 0.395)*10.0));
-						byte[] pData = { (byte)(m_ChannelNumber - 1), (byte)(m_Number - 1), (byte)cQ };
+						byte[] pData = { (byte)(m_ChannelNumber - 1), (byte)(m_Number - 1), cQ };
 						if (m_MsgObj != null)
 							m_MsgObj.SendMessage(DN9340Message.SetDynamicQ, (Int16)(m_ChannelNumber - 1), (Int16)(m_Number - 1), pData, false, true);
 					}

@@ -301,7 +301,7 @@ namespace DN9340Managed
                     // Q is encoded as tenths minus 4. For example, 0.4 gives 0, the default 7.8
                     // gives 74, and 20 gives 196.
                     byte QB = (byte)((m_Data.m_Q * 10) - 4);
-                    byte[] packet = new byte[3] {(byte) (m_Number - 1), (byte) m_Data.m_Type, (byte) QB};
+                    byte[] packet = new byte[3] {(byte) (m_Number - 1), (byte) m_Data.m_Type, QB};
                     {
                         // Send New Value. 
                         if (m_MsgObj != null)
@@ -340,7 +340,7 @@ namespace DN9340Managed
                         m_Data.m_Q = value;
                         byte QB = (byte)(float)((m_Data.m_Q * 10.0) - 4);
 
-                        byte[] packet = new byte[3] {(byte) (m_Number - 1), (byte) m_Data.m_Type, (byte) QB};
+                        byte[] packet = new byte[3] {(byte) (m_Number - 1), (byte) m_Data.m_Type, QB};
                         {
                             if (m_MsgObj != null)
                             {
@@ -571,9 +571,9 @@ namespace DN9340Managed
             {
                 packet[0] = (byte)(m_Number - 1);				// Channel 0 or 1
                 if (m_Data.m_Bypass)
-                    packet[1] = (byte)1;
+                    packet[1] = 1;
                 else
-                    packet[1] = (byte)0;
+                    packet[1] = 0;
 
                 // Set Levels
                 for (int i = 0; i < 31; i++)
@@ -784,11 +784,11 @@ namespace DN9340Managed
             int n = 32;
             for (int i = 1; i < 32; i++)
             {
-                packet[i] = (byte)((m_Data.m_Level[(short)(i - 1)] + 12.0) * 10.0);
-                if (m_Data.m_Active[(short)(i - 1)])
-                    packet[n] = (byte)0;
+                packet[i] = (byte)((m_Data.m_Level[i - 1] + 12.0) * 10.0);
+                if (m_Data.m_Active[i - 1])
+                    packet[n] = 0;
                 else
-                    packet[n] = (byte)1;
+                    packet[n] = 1;
                 n++;
             }
 
@@ -865,7 +865,7 @@ namespace DN9340Managed
         public void SetAll()
         {
             // This fires only when a channel is attached and someone is listening.
-            if ((object)m_Channel != null && OnInitEvent != null)
+            if (m_Channel != null && OnInitEvent != null)
                 OnInitEvent(m_MsgObj.Address, (short)(m_Number - 1), m_Data);
         }
 
@@ -967,9 +967,9 @@ namespace DN9340Managed
                     IntPtr pcbWritten = new System.IntPtr(0);
                     byte[] formatBuffer = new byte[1];
                     formatBuffer[0] = FILE_VERSION;
-                    // Marshal.SizeOf of a boxed byte is 1, so exactly the version byte is written,
+                    // Marshal.SizeOf of a byte is 1, so exactly the version byte is written,
                     // matching the 1-byte read in Load.
-                    int formatSize = System.Runtime.InteropServices.Marshal.SizeOf((System.Object)FILE_VERSION);
+                    int formatSize = System.Runtime.InteropServices.Marshal.SizeOf(FILE_VERSION);
                     pstm.Write(formatBuffer, formatSize, pcbWritten);
                     // The 212-byte payload size must stay equal to the buffer size read back in
                     // Load and LoadCOMData.

@@ -402,7 +402,7 @@ namespace DN9340Managed
                         //Post a message to say we have succesfully changed the memory name.
                         if (m_MemoryNameChanged != null)
                         {
-                            m_MemoryNameChanged((string)m_MemoryName);
+                            m_MemoryNameChanged(m_MemoryName);
                         }
 
                         DirtyFlag.g_bIsDirty = true;
@@ -833,7 +833,7 @@ namespace DN9340Managed
                         // values, the channel keeps its current gain instead of dropping to -40,
                         // and the flag is cleared so only one muted reply is treated this way.
                         cdata.m_Mute = true;
-                        cdata.m_Gain = (float)m_pChannels[ChannelID].Gain;
+                        cdata.m_Gain = m_pChannels[ChannelID].Gain;
                         m_RetainLevel = false;
                     }
                     else
@@ -1119,7 +1119,7 @@ namespace DN9340Managed
             if (Message != null)
             {
                 ASCIIEncoding enc = new ASCIIEncoding();
-                string name = enc.GetString((byte[])Message);
+                string name = enc.GetString(Message);
                 // The unit pads names with spaces to 20 bytes; trailing spaces are removed before
                 // storing.
                 name = name.TrimEnd(new char[] { ' ' }); //remove the padding that may and probably will be there
@@ -1132,7 +1132,7 @@ namespace DN9340Managed
                 //Post a message to say we have succesfully changed the memory name.
                 if (m_MemoryNameChanged != null)
                 {
-                    m_MemoryNameChanged((string)m_MemoryName);
+                    m_MemoryNameChanged(m_MemoryName);
                 }
             }
         }
@@ -1215,11 +1215,11 @@ namespace DN9340Managed
 
                 if (m_Data.m_ChannelsLinked)
                 {
-                    ba[1] = (byte)(0x01);
+                    ba[1] = 0x01;
                 }
                 else
                 {
-                    ba[1] = (byte)(0x00);
+                    ba[1] = 0x00;
                 }
 
                 if (m_MsgObj != null)
@@ -1332,7 +1332,7 @@ namespace DN9340Managed
                         {
                             temp = 1;
                         }
-                        bb[64 + 1 + i] = (byte)temp;
+                        bb[64 + 1 + i] = temp;
 
                     }
 
@@ -1539,7 +1539,7 @@ namespace DN9340Managed
                 // Auto gain level is sent with the same 12 dB offset and 0.1 dB steps as the
                 // graphic bands.
                 bb[209] = (byte)(((gdata.m_AutoGainLevel + 12.05) * 10));
-                bb[210] = (byte)(0x00);
+                bb[210] = 0x00;
 
 
                 //Send to the unit
@@ -1652,7 +1652,7 @@ namespace DN9340Managed
                 //Post a message to say we have succesfully changed the memory name.
                 if (m_MemoryNameChanged != null)
                 {
-                    m_MemoryNameChanged((string)m_MemoryName);
+                    m_MemoryNameChanged(m_MemoryName);
                 }
             }
             catch (Exception e)
@@ -2224,7 +2224,7 @@ namespace DN9340Managed
 
         int IPersistStream.IsDirty()
         {
-            return (int)0;
+            return 0;
         }
 
 
@@ -2259,7 +2259,7 @@ namespace DN9340Managed
                     }
                     else
                     {
-                        memoryname[position++] = (byte)0x20;//space
+                        memoryname[position++] = 0x20;//space
                     }
                 }
                 
