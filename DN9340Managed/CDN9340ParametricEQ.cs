@@ -488,9 +488,8 @@ namespace DN9340Managed
 
 		int KTMidas.IPersistStream.IsDirty()
 		{
-			int tmp = 0;
 			// This always reports clean, whatever DirtyFlag holds.
-			return tmp;
+			return 0;
 		}
 
 		/// <summary>
