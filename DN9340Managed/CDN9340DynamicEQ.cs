@@ -165,9 +165,9 @@ namespace DN9340Managed
 			// Level is sent as tenths of a dB offset by 12, so -12..+12 dB maps to 0..240; the
 			// 0.05 rounds to the nearest tenth before truncation. Example: 3.0 dB gives (15.05 *
 			// 10) = 150.
-			byte cType1 = (byte)((m_Data.m_LoLevel + 12.05) * 10.0);
-			byte cType2 = (byte)((m_Data.m_HiLevel + 12.05) * 10.0);
-			byte[] pData = { (byte)(m_ChannelNumber - 1), (byte)(m_Number - 1), cType1, cType2 };
+			byte cLoLevel = (byte)((m_Data.m_LoLevel + 12.05) * 10.0);
+			byte cHiLevel = (byte)((m_Data.m_HiLevel + 12.05) * 10.0);
+			byte[] pData = { (byte)(m_ChannelNumber - 1), (byte)(m_Number - 1), cLoLevel, cHiLevel };
 			if (m_MsgObj != null)
 				m_MsgObj.SendMessage(DN9340Message.SetDynamicLevel, (Int16)(m_ChannelNumber - 1), (Int16)(m_Number - 1), pData, true, true);
 			DirtyFlag.g_bIsDirty = true;
@@ -213,9 +213,9 @@ namespace DN9340Managed
 		{
 			// Thresholds go out as a 16-bit value split high byte first, because -20..+21 dB in
 			// tenths (0..410) does not fit one byte. Example: -20 gives 0, 21 gives 410.
-			short tempv1 = (short)((m_Data.m_LoThreshold + 20.05) * 10.0);
-			short tempv2 = (short)((m_Data.m_HiThreshold + 20.05) * 10.0);
-			byte[] pData = { (byte)(m_ChannelNumber - 1), (byte)(m_Number - 1), CKT_Byte.HIBYTE(tempv1), CKT_Byte.LOBYTE(tempv1), CKT_Byte.HIBYTE(tempv2), CKT_Byte.LOBYTE( tempv2 )};
+			short sLoThreshold = (short)((m_Data.m_LoThreshold + 20.05) * 10.0);
+			short sHiThreshold = (short)((m_Data.m_HiThreshold + 20.05) * 10.0);
+			byte[] pData = { (byte)(m_ChannelNumber - 1), (byte)(m_Number - 1), CKT_Byte.HIBYTE(sLoThreshold), CKT_Byte.LOBYTE(sLoThreshold), CKT_Byte.HIBYTE(sHiThreshold), CKT_Byte.LOBYTE( sHiThreshold )};
 			if (m_MsgObj !=null)
 				m_MsgObj.SendMessage(DN9340Message.SetDynamicThreshold, (Int16)(m_ChannelNumber - 1), (Int16)(m_Number - 1), pData, true, true);
 			DirtyFlag.g_bIsDirty = true;
@@ -455,18 +455,18 @@ namespace DN9340Managed
 			{
 				try
 				{
-					IntPtr nRead = new IntPtr(0);
+					IntPtr nWritten = new IntPtr(0);
 
 					byte[] bByteVersion = new byte[1];
 					bByteVersion[0] = FILE_VERSION;
 					// Marshal.SizeOf of a byte is 1, so this writes exactly the one version byte.
 					int nVersionSize = Marshal.SizeOf(FILE_VERSION);
-					pstm.Write(bByteVersion, nVersionSize, nRead);
+					pstm.Write(bByteVersion, nVersionSize, nWritten);
 
 					byte[] pByteData = new Byte[Marshal.SizeOf(m_Data)];
 					int nIndex = 0;
 					m_Data.Save(ref nIndex, pByteData);
-					pstm.Write(pByteData, pByteData.Length, nRead);
+					pstm.Write(pByteData, pByteData.Length, nWritten);
 				}
 				catch (Exception e)
 				{

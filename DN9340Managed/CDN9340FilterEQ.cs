@@ -390,17 +390,17 @@ namespace DN9340Managed
 			{
 				try
 				{
-					IntPtr nRead = new IntPtr(0);
+					IntPtr nWritten = new IntPtr(0);
 
 					byte[] bByteVersion = new byte[1];
 					bByteVersion[0] = FILE_VERSION;
 					int nVersionSize = Marshal.SizeOf(FILE_VERSION);
-					pstm.Write(bByteVersion, nVersionSize, nRead);
+					pstm.Write(bByteVersion, nVersionSize, nWritten);
 
 					byte[] pByteData = new Byte[Marshal.SizeOf(m_Data)];
 					int nIndex = 0;
 					m_Data.Save(ref nIndex, pByteData);
-					pstm.Write(pByteData, pByteData.Length, nRead);
+					pstm.Write(pByteData, pByteData.Length, nWritten);
 				}
 				catch (Exception e)
 				{

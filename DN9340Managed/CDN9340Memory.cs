@@ -1846,7 +1846,7 @@ namespace DN9340Managed
             {
                 // The unit is only referenced, not owned; the old reference is cleared under its
                 // own lock, and both channels receive the new unit even when it is null.
-                CDN9340 pTempChan = value;
+                CDN9340 pNewUnit = value;
                 //This object does not own the specified unit, so just set the point to it.
                 if (m_pUnit != null)
                 {
@@ -1865,7 +1865,7 @@ namespace DN9340Managed
                 {
                     if (m_pChannels[i] != null)
                     {
-                        m_pChannels[i].Unit = pTempChan;
+                        m_pChannels[i].Unit = pNewUnit;
                     }
                 }
             }

@@ -503,7 +503,7 @@ namespace DN9340Managed
 			{
 			    try
 			    {
-					IntPtr Read = new System.IntPtr(0);
+					IntPtr Written = new System.IntPtr(0);
 
 					// file version
 					byte[] fileVersion = new byte[1];
@@ -511,13 +511,13 @@ namespace DN9340Managed
 					// Marshal.SizeOf of a byte is 1, so exactly one version byte comes before the
 					// data, matching the single byte that Load skips.
 					int sizeofVersion = Marshal.SizeOf(FILE_VERSION);
-					pstm.Write(fileVersion, sizeofVersion, Read);
+					pstm.Write(fileVersion, sizeofVersion, Written);
 
 					//Save the parametric data.
 					byte[] data = new byte[Marshal.SizeOf(m_Data)];
 					int index = 0;
 					m_Data.Save(ref index,data);
-					pstm.Write(data, data.Length, Read);
+					pstm.Write(data, data.Length, Written);
 				}
 			    catch (Exception ex)
 			    {
