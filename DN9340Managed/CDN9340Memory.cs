@@ -2236,9 +2236,9 @@ namespace DN9340Managed
                 byte[] pb = new byte[1];
 
                 //File Version;
-                pb[0] = 0x02;
+                pb[0] = FILE_VERSION;
                 // Writes one byte, the version read back by Load.
-                int size = Marshal.SizeOf((byte)0x02);
+                int size = Marshal.SizeOf(FILE_VERSION);
                 pstm.Write(pb, size, m_BytesWritten);
 
                 Monitor.Enter(m_MemoryNameLock);
