@@ -427,7 +427,7 @@ namespace DN9340Managed
 
 					// The older COM format stores this block as a fixed 40 bytes, which is not
 					// tied to the size of the struct.
-					byte[] pByteData = new Byte[40];
+					byte[] pByteData = new Byte[COBRINOConstants.DYNAMIC_m_Data];
 					pstm.Read(pByteData, pByteData.Length, nRead);
 					m_Data.LoadCOMData(ref nIndex, pByteData);
 				}

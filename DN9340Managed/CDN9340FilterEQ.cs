@@ -366,7 +366,7 @@ namespace DN9340Managed
 					int nIndex = 0;
 
 					// The older COM format stores this block as a fixed 20 bytes.
-					byte[] pByteData = new Byte[20];
+					byte[] pByteData = new Byte[COBRINOConstants.FILTER_m_Data];
 					pstm.Read(pByteData, pByteData.Length, nRead);
 					m_Data.LoadCOMData(ref nIndex, pByteData);
 				}

@@ -913,7 +913,7 @@ namespace DN9340Managed
                     byte[] formatReadBytes = new byte[1];
                     pstm.Read(formatReadBytes, formatReadBytes.Length, readBytes);
                     int itfOfs = 0;
-                    byte[] itfPacketBuffer = new byte[212];
+                    byte[] itfPacketBuffer = new byte[COBRINOConstants.GRAPHIC_m_Data];
 
                     pstm.Read(itfPacketBuffer, itfPacketBuffer.Length, readBytes);
                     m_Data.Load(ref itfOfs, itfPacketBuffer);
@@ -937,7 +937,7 @@ namespace DN9340Managed
                     byte[] formatReadBytes = new byte[1];
                     pstm.Read(formatReadBytes, formatReadBytes.Length, readBytes);
                     int itfOfs = 0;
-                    byte[] itfPacketBuffer = new byte[212];
+                    byte[] itfPacketBuffer = new byte[COBRINOConstants.GRAPHIC_m_Data];
 
                     pstm.Read(itfPacketBuffer, itfPacketBuffer.Length, readBytes);
                     m_Data.LoadCOMData(ref itfOfs, itfPacketBuffer);
@@ -973,7 +973,7 @@ namespace DN9340Managed
                     pstm.Write(formatBuffer, formatSize, pcbWritten);
                     // The 212-byte payload size must stay equal to the buffer size read back in
                     // Load and LoadCOMData.
-                    byte[] itfPacketBuffer = new byte[212];
+                    byte[] itfPacketBuffer = new byte[COBRINOConstants.GRAPHIC_m_Data];
                     int itfOfs = 0;
                     m_Data.Save(ref itfOfs, itfPacketBuffer);
 

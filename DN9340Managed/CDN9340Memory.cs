@@ -2168,7 +2168,7 @@ namespace DN9340Managed
                     byte[] memData = null;
 
                     // The version 1 memory data block is a fixed six bytes.
-                    memData = new byte[6];
+                    memData = new byte[COBRINOConstants.MEMORY_m_Data];
 
                     pstm.Read(memData, memData.Length, m_BytesRead);
 

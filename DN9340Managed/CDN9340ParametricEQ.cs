@@ -471,7 +471,7 @@ namespace DN9340Managed
 					int index=0;
 					// This reads a fixed 16 bytes, not Marshal.SizeOf(m_Data) as Load does, so the
 					// stream layout it reads can differ in size from the one Save writes.
-					byte[] data = new byte[16];
+					byte[] data = new byte[COBRINOConstants.PARAMETRIC_m_Data];
 
 					/*Marshal.SizeOf doesn't download the correct amount of data because false alignment problems
 					creep in - just hard-code the amount of data downloaded (16) instead*/
