@@ -314,7 +314,7 @@ namespace DN9340Managed
                     m_MsgObj.SendMessage(DN9340Message.MsgNumPresets, true, true);
                     // If no reply arrives within 1000 ms, or the adapter is offline, the last
                     // stored count is returned.
-                    this.WaitForAck(m_hWaitReplyEventNumPresets, 1000);
+                    this.WaitForAck(m_hWaitReplyEventNumPresets, COBRINOConstants.MSG_ACK_LONG_TIMEOUT);
                 }
 
                 Monitor.Enter(m_PresetsLock);
@@ -516,7 +516,7 @@ namespace DN9340Managed
                 
                 m_hWaitReplyEventWriteMem.Reset();
                 m_MsgObj.SendMessage(FuncCode, b, true, true);
-                retVal = WaitForAck(m_hWaitReplyEventWriteMem, 3500);
+                retVal = WaitForAck(m_hWaitReplyEventWriteMem, COBRINOConstants.MSG_ACK_SUPER_TIMEOUT);
             }
 
             return retVal;
@@ -545,7 +545,7 @@ namespace DN9340Managed
 
                     // Without a messaging object this waits on an event that is never requested;
                     // WaitForAck then dereferences the null messaging object.
-                    retVal = WaitForAck(m_hWaitReplyEventReadMem, 3500);
+                    retVal = WaitForAck(m_hWaitReplyEventReadMem, COBRINOConstants.MSG_ACK_SUPER_TIMEOUT);
                 }
                 else
                 {
@@ -562,7 +562,7 @@ namespace DN9340Managed
                 {
                     m_hWaitReplyEventReadMem.Reset();
                     m_MsgObj.SendMessage(DN9340Message.MsgReadUserMemory, b, true, true);
-                    retVal = WaitForAck(m_hWaitReplyEventReadMem, 3500);
+                    retVal = WaitForAck(m_hWaitReplyEventReadMem, COBRINOConstants.MSG_ACK_SUPER_TIMEOUT);
                 }
             }
             
@@ -589,7 +589,7 @@ namespace DN9340Managed
 
                 m_hWaitReplyEventGetChanLink.Reset();
                 m_MsgObj.SendMessage(DN9340Message.GetChannelLink, true, true);
-                retVal = this.WaitForAck(m_hWaitReplyEventGetChanLink, 3500);
+                retVal = this.WaitForAck(m_hWaitReplyEventGetChanLink, COBRINOConstants.MSG_ACK_SUPER_TIMEOUT);
             }
 
             if (retVal)
@@ -691,7 +691,7 @@ namespace DN9340Managed
                         {
                             m_hWaitReplyEventGetChan.Reset();
                             m_MsgObj.SendMessage(DN9340Message.GetChannel, (Int16)i, b, true, true);
-                            retVal = this.WaitForAck(m_hWaitReplyEventGetChan, 3500);
+                            retVal = this.WaitForAck(m_hWaitReplyEventGetChan, COBRINOConstants.MSG_ACK_SUPER_TIMEOUT);
 
                             if (retVal == false)
                             {
@@ -719,7 +719,7 @@ namespace DN9340Managed
                 {
                     m_hWaitReplyEventGetMemName.Reset();
                     m_MsgObj.SendMessage(DN9340Message.GetMemoryNameMsg, true, true);
-                    retVal = this.WaitForAck(m_hWaitReplyEventGetMemName, 3500);
+                    retVal = this.WaitForAck(m_hWaitReplyEventGetMemName, COBRINOConstants.MSG_ACK_SUPER_TIMEOUT);
                 }
             }
 
@@ -734,7 +734,7 @@ namespace DN9340Managed
                 {
                     m_hWaitReplyEventGetMemName.Reset();
                     m_MsgObj.SendMessage(DN9340Message.GetMemoryNameMsg, true, true);
-                    retVal = this.WaitForAck(m_hWaitReplyEventGetMemName, 3500);
+                    retVal = this.WaitForAck(m_hWaitReplyEventGetMemName, COBRINOConstants.MSG_ACK_SUPER_TIMEOUT);
                 }
                 else
                 {
@@ -768,7 +768,7 @@ namespace DN9340Managed
                 {
                     m_hWaitReplyEventSetActiveChan.Reset();
                     m_MsgObj.SendMessage(DN9340Message.SetActiveChannel, b, true, true);
-                    retVal = this.WaitForAck(m_hWaitReplyEventSetActiveChan, 3500);
+                    retVal = this.WaitForAck(m_hWaitReplyEventSetActiveChan, COBRINOConstants.MSG_ACK_SUPER_TIMEOUT);
                 }
 
                 if (m_pUnit != null)
@@ -1226,7 +1226,7 @@ namespace DN9340Managed
                 {
                     this.m_hWaitReplyEventSetChanLink.Reset();
                     m_MsgObj.SendMessage(DN9340Message.SetChannelLink, ba, true, true);
-                    retVal &= this.WaitForAck(m_hWaitReplyEventSetChanLink, 1000);
+                    retVal &= this.WaitForAck(m_hWaitReplyEventSetChanLink, COBRINOConstants.MSG_ACK_LONG_TIMEOUT);
                 }
             }
             catch (Exception e)
@@ -1549,7 +1549,7 @@ namespace DN9340Managed
                     {
                         this.m_hWaitReplyEventSetChan.Reset();
                         m_MsgObj.SendMessage(DN9340Message.SetChannel, bb, true, true);
-                        retVal &= this.WaitForAck(m_hWaitReplyEventSetChan, 2000);
+                        retVal &= this.WaitForAck(m_hWaitReplyEventSetChan, COBRINOConstants.MSG_ACK_SPECIAL_TIMEOUT);
 
                     }
                 }
@@ -1647,7 +1647,7 @@ namespace DN9340Managed
                 {
                     this.m_hWaitReplyEventSetMemName.Reset();
                     m_MsgObj.SendMessage(DN9340Message.SetMemoryName, b, true, true);
-                    this.WaitForAck(m_hWaitReplyEventSetMemName, 1000);
+                    this.WaitForAck(m_hWaitReplyEventSetMemName, COBRINOConstants.MSG_ACK_LONG_TIMEOUT);
                 }
                 //Post a message to say we have succesfully changed the memory name.
                 if (m_MemoryNameChanged != null)
@@ -1697,7 +1697,7 @@ namespace DN9340Managed
                     m_MsgObj.SendMessage(DN9340Message.SetUnitName, b, true, true);
                     // Each acknowledged send clears retVal when it fails, so the value returned
                     // is false if any of them failed; the memory name ack result is not kept.
-                    retVal &= this.WaitForAck(m_hWaitReplyEventSetUnitName, 1000);
+                    retVal &= this.WaitForAck(m_hWaitReplyEventSetUnitName, COBRINOConstants.MSG_ACK_LONG_TIMEOUT);
                 }
             }
             catch (Exception e)
