@@ -1665,7 +1665,7 @@ namespace DN9340Managed
             try
             {
                 int UnitNameArrayLength = 0;
-                byte[] b = new byte[20];
+                byte[] b = new byte[COBRINOConstants.UNIT_NAME_LENGTH];
                 string UnitName = "";
 
                 if (m_pUnit != null)
@@ -1683,7 +1683,7 @@ namespace DN9340Managed
                 System.Buffer.BlockCopy(bSource, 0, b, 0, Math.Min(UnitNameArrayLength, b.Length));
 
                 //if we have less than 20 characters in our name we need to pad it with spaces.
-                if (UnitNameArrayLength < 20)
+                if (UnitNameArrayLength < COBRINOConstants.UNIT_NAME_LENGTH)
                 {
                     for (int i = UnitNameArrayLength; i < b.Length; i++)
                     {
