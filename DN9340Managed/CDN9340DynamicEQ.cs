@@ -110,7 +110,7 @@ namespace DN9340Managed
 				// Out-of-range and unchanged values are dropped silently; nothing is sent and the
 				// dirty flag stays as it was.
 				if ((value != m_Data.m_Frequency) && 
-					((value >= 20.0) && (value <= 20000.0)) )
+					((value >= COBRINORanges.DYNAMIC_EQ_FREQ_SIMIN) && (value <= COBRINORanges.DYNAMIC_EQ_FREQ_SIMAX)) )
 				{
 					m_Data.m_Frequency = value;
 					byte tempData = (byte)CKT_Frequency.ConvertFrequencyToValue(m_Data.m_Frequency);
@@ -133,7 +133,7 @@ namespace DN9340Managed
 			set
 			{
 				if ((value != m_Data.m_HiLevel) &&
-					((value >= -12.0) && (value <= 12.0)))
+					((value >= COBRINORanges.DYNAMIC_EQ_LEVEL_SIMIN) && (value <= COBRINORanges.DYNAMIC_EQ_LEVEL_SIMAX)))
 				{
 					m_Data.m_HiLevel = value;
 					SetLevel();
@@ -151,7 +151,7 @@ namespace DN9340Managed
 			set
 			{
 				if ((value != m_Data.m_LoLevel) &&
-					((value >= -12.0) && (value <= 12.0)))
+					((value >= COBRINORanges.DYNAMIC_EQ_LEVEL_SIMIN) && (value <= COBRINORanges.DYNAMIC_EQ_LEVEL_SIMAX)))
 				{
 					m_Data.m_LoLevel = value;
 					SetLevel();
@@ -182,7 +182,7 @@ namespace DN9340Managed
 			set
 			{
 				if ((value != m_Data.m_HiThreshold) &&
-					((value >= -20.0) && (value <= 21.0)))
+					((value >= COBRINORanges.DYNAMIC_EQ_THRESHOLD_SIMIN) && (value <= COBRINORanges.DYNAMIC_EQ_THRESHOLD_SIMAX)))
 				{
 					m_Data.m_HiThreshold = value;
 					SetThreshold();
@@ -200,7 +200,7 @@ namespace DN9340Managed
 			set
 			{
 				if ((value != m_Data.m_LoThreshold) &&
-					((value >= -20.0) && (value <= 21.0)))
+					((value >= COBRINORanges.DYNAMIC_EQ_THRESHOLD_SIMIN) && (value <= COBRINORanges.DYNAMIC_EQ_THRESHOLD_SIMAX)))
 				{
 					m_Data.m_LoThreshold = value;
 					SetThreshold();
@@ -230,7 +230,7 @@ namespace DN9340Managed
 			set
 			{
 				if ((value != m_Data.m_Release) &&
-					((value >= 10) && (value <= 2000)))
+					((value >= COBRINORanges.DYNAMIC_EQ_RELEASE_SIMIN) && (value <= COBRINORanges.DYNAMIC_EQ_RELEASE_SIMAX)))
 				{
 					m_Data.m_Release = value;
 					SetAttackRelease();
@@ -268,7 +268,7 @@ namespace DN9340Managed
 			set
 			{
 				if ((value != m_Data.m_Attack) &&
-					(value > 0.0399999f) && (value <= 100.0))
+					(value > COBRINORanges.DYNAMIC_EQ_ATTACK_SIMIN) && (value <= COBRINORanges.DYNAMIC_EQ_ATTACK_SIMAX))
 				{
 					m_Data.m_Attack = value;
 					SetAttackRelease();
@@ -337,7 +337,7 @@ namespace DN9340Managed
 			}
 			set
 			{
-				if (value >= 1 && value <= 2)
+				if (value >= COBRINORanges.CHANNEL_NUMBER_MIN && value <= COBRINORanges.CHANNEL_NUMBER_MAX)
 				{
 					m_ChannelNumber = value;
 				}
@@ -354,7 +354,7 @@ namespace DN9340Managed
 			{
 				if (value != m_Data.m_Q)
 				{
-					if ((value >= 0.4) && (value <= 20.0))
+					if ((value >= COBRINORanges.DYNAMIC_EQ_Q_SIMIN) && (value <= COBRINORanges.DYNAMIC_EQ_Q_SIMAX))
 					{
 						m_Data.m_Q = value;
 						// Q from 0.4 to 20 is sent in tenths offset from 0.4, so 0.4 gives 0 and

@@ -156,7 +156,7 @@ namespace DN9340Managed
 			{
 				// An out-of-range value is ignored but still marks the data dirty and returns
 				// true; only an unchanged value returns false.
-				if (newVal >= 0 && newVal <= 210)
+				if (newVal >= COBRINORanges.FILTER_FREQ_MIN && newVal <= COBRINORanges.FILTER_FREQ_MAX)
 				{
 					m_Data.m_Filter1 = newVal;
 					SetFilterMsg();
@@ -177,7 +177,7 @@ namespace DN9340Managed
 			{
 				// Here an out-of-range value returns false and leaves the dirty flag alone, as do
 				// the setters for the third and fourth parameters.
-				if (newVal >= 0 && newVal <= 240)
+				if (newVal >= COBRINORanges.FILTER_DATA2_MIN && newVal <= COBRINORanges.FILTER_DATA2_MAX)
 				{
 					m_Data.m_Filter2 = newVal;
 					SetFilterMsg();

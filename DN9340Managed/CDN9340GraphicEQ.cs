@@ -205,7 +205,7 @@ namespace DN9340Managed
            
             if ((m_RapideChange & 1) == 0)
             {
-                if (Index >= 1 && Index <= 31 && newVal >= -12.0f && newVal <= 12.0f)
+                if (Index >= 1 && Index <= 31 && newVal >= COBRINORanges.GRAPHIC_EQ_LEVEL_SIMIN && newVal <= COBRINORanges.GRAPHIC_EQ_LEVEL_SIMAX)
                 {
                     m_Data.m_Level[Index - 1] = newVal;
                     if (!m_GroupMode)
@@ -335,7 +335,7 @@ namespace DN9340Managed
                 {
                     // Values outside 0.4..20 are ignored, which keeps the encoded byte within
                     // 0..196.
-                    if (value >= 0.4f && value <= 20.0f)
+                    if (value >= COBRINORanges.GRAPHIC_EQ_Q_SIMIN && value <= COBRINORanges.GRAPHIC_EQ_Q_SIMAX)
                     {
                         m_Data.m_Q = value;
                         byte QB = (byte)(float)((m_Data.m_Q * 10.0) - 4);
@@ -476,7 +476,7 @@ namespace DN9340Managed
             {
                 // Values other than 1 or 2 are ignored, since the unit has two channels encoded as
                 // 0 and 1.
-                if (value >= 1 && value <= 2)
+                if (value >= COBRINORanges.CHANNEL_NUMBER_MIN && value <= COBRINORanges.CHANNEL_NUMBER_MAX)
                 {
                     m_Number = value;
                 }

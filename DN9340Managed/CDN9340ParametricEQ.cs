@@ -236,7 +236,7 @@ namespace DN9340Managed
 			set 
 			{
 				//if newValue is different from the old one
-				if(value != m_Data.m_Level && value >= -12.0f && value <= 12.0f)
+				if(value != m_Data.m_Level && value >= COBRINORanges.PARAMETRIC_EQ_LEVEL_SIMIN && value <= COBRINORanges.PARAMETRIC_EQ_LEVEL_SIMAX)
 				{
 					// Update the object data
 					DirtyFlag.g_bIsDirty = true;
@@ -279,7 +279,7 @@ namespace DN9340Managed
 			}
 			set 
 			{
-				if(value != m_Data.m_Q && value >= 0.4f && value <= 20.0f)
+				if(value != m_Data.m_Q && value >= COBRINORanges.PARAMETRIC_EQ_Q_SIMIN && value <= COBRINORanges.PARAMETRIC_EQ_Q_SIMAX)
 				{
 					DirtyFlag.g_bIsDirty = true;
 
@@ -320,7 +320,7 @@ namespace DN9340Managed
 			}
 			set 
 			{
-				if(value != m_Data.m_Frequency && value >= 20.0f && value <= 20000.0f)
+				if(value != m_Data.m_Frequency && value >= COBRINORanges.PARAMETRIC_EQ_FREQ_SIMIN && value <= COBRINORanges.PARAMETRIC_EQ_FREQ_SIMAX)
 				{
 					DirtyFlag.g_bIsDirty = true;
 
@@ -393,7 +393,7 @@ namespace DN9340Managed
 			}
 			set 
 			{
-				if (value >= 1 && value <= 2)
+				if (value >= COBRINORanges.CHANNEL_NUMBER_MIN && value <= COBRINORanges.CHANNEL_NUMBER_MAX)
 				{
 					m_ChannelNumber = value;
 				}
