@@ -450,7 +450,7 @@ namespace DN9340Managed
         public void SetActiveChannelNumber(Int16 newVal)
         {
             // Only channels 1 and 2 are accepted; the unit receives them as 0 and 1.
-            if ((newVal >= 1) && (newVal <= 2))
+            if ((newVal >= COBRINORanges.CHANNEL_NUMBER_MIN) && (newVal <= COBRINORanges.CHANNEL_NUMBER_MAX))
             {
                 Monitor.Enter(m_DataLock);
                 m_Data.m_ActiveChannelNumber = newVal;
@@ -480,7 +480,7 @@ namespace DN9340Managed
             Monitor.Enter(m_pChannels);
             // Index is 1-based; out-of-range values give null. While linked, index 2 returns the
             // same object as index 1.
-            if ((Index >= 1) && (Index <= 2))
+            if ((Index >= COBRINORanges.CHANNEL_NUMBER_MIN) && (Index <= COBRINORanges.CHANNEL_NUMBER_MAX))
             {
                 if (m_pChannels[Index - 1] != null)
                 {
