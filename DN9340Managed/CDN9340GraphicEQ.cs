@@ -82,8 +82,8 @@ namespace DN9340Managed
         public CDN9340GraphicEQ(COBRINOMessagingObject MsgObj)
         {
             m_MsgObj = MsgObj;
-            m_Data = new GraphicData(31);
-            m_LevelDiff = new float[31];
+            m_Data = new GraphicData(COBRINORanges.MAX_GRAPHICS);
+            m_LevelDiff = new float[COBRINORanges.MAX_GRAPHICS];
             m_ResyncObj = new object();
             if (m_MsgObj != null)
                 m_MsgObj.OnUnitAddressChanged +=
@@ -131,7 +131,7 @@ namespace DN9340Managed
         /// </summary>
         private void InitLevels()
         {
-            for (int index = 0; index < 31; index++)
+            for (int index = 0; index < COBRINORanges.MAX_GRAPHICS; index++)
             {
                 m_Data.m_Active[index] = true;
                 m_Data.m_Level[index] = 0.0F;
@@ -174,7 +174,7 @@ namespace DN9340Managed
 
         public void ClearHistory()
         {
-            for (int i = 0; i < 31; i++)
+            for (int i = 0; i < COBRINORanges.MAX_GRAPHICS; i++)
             {
                 m_LevelDiff[i] = 0.0F;
             }
@@ -188,7 +188,7 @@ namespace DN9340Managed
         public float get_Level(short Index)
         {
             float Value = 0.0F;
-            if (Index >= 1 && Index <= 31)
+            if (Index >= 1 && Index <= COBRINORanges.MAX_GRAPHICS)
             {
                 Value = m_Data.m_Level[Index - 1];
             }
@@ -205,7 +205,7 @@ namespace DN9340Managed
            
             if ((m_RapideChange & 1) == 0)
             {
-                if (Index >= 1 && Index <= 31 && newVal >= COBRINORanges.GRAPHIC_EQ_LEVEL_SIMIN && newVal <= COBRINORanges.GRAPHIC_EQ_LEVEL_SIMAX)
+                if (Index >= 1 && Index <= COBRINORanges.MAX_GRAPHICS && newVal >= COBRINORanges.GRAPHIC_EQ_LEVEL_SIMIN && newVal <= COBRINORanges.GRAPHIC_EQ_LEVEL_SIMAX)
                 {
                     m_Data.m_Level[Index - 1] = newVal;
                     if (!m_GroupMode)
@@ -248,7 +248,7 @@ namespace DN9340Managed
         public bool get_Active(short Index)
         {
             bool state = false;
-            if (Index >= 1 && Index <= 31)
+            if (Index >= 1 && Index <= COBRINORanges.MAX_GRAPHICS)
             {
                 state = m_Data.m_Active[Index - 1];
             }
@@ -260,7 +260,7 @@ namespace DN9340Managed
         /// </summary>
         public void set_Active(short Index, bool newVal)
         {
-            if (Index >= 1 && Index <= 31)
+            if (Index >= 1 && Index <= COBRINORanges.MAX_GRAPHICS)
             {
                 m_Data.m_Active[Index - 1] = newVal;
                 if (!m_GroupMode)
@@ -486,11 +486,11 @@ namespace DN9340Managed
         // Sets all the eq parameters, including in/out, level, q & Display.
         public void Initialise(GraphicData RHS)
         {
-            for (int i = 0; i < 31; i++)
+            for (int i = 0; i < COBRINORanges.MAX_GRAPHICS; i++)
             {
                 m_Data.m_Level[i] = RHS.m_Level[i];
             }
-            for (int i = 0; i < 31; i++)
+            for (int i = 0; i < COBRINORanges.MAX_GRAPHICS; i++)
             {
                 m_Data.m_Active[i] = RHS.m_Active[i];
             }
@@ -525,7 +525,7 @@ namespace DN9340Managed
         {
             m_fPrevGainOffset = CalcAverageGain();
 
-            for (int i = 0; i < 31; i++)
+            for (int i = 0; i < COBRINORanges.MAX_GRAPHICS; i++)
             {
                 m_Data.m_Level[i] = RHS.m_Level[i];
             }
@@ -576,7 +576,7 @@ namespace DN9340Managed
                     packet[1] = 0;
 
                 // Set Levels
-                for (int i = 0; i < 31; i++)
+                for (int i = 0; i < COBRINORanges.MAX_GRAPHICS; i++)
                 {
                     packet[i + 2] = (byte)((m_Data.m_Level[i] + 12f) * 10);
                     if (m_Data.m_Active[i])
@@ -694,7 +694,7 @@ namespace DN9340Managed
 
             try
             {
-                for (int i = 0; i < 31; i++)
+                for (int i = 0; i < COBRINORanges.MAX_GRAPHICS; i++)
                 {
                     packet[i + 1] = (byte)((m_Data.m_Level[i] + 12f) * 10);
                     if (m_Data.m_Active[i])
@@ -734,7 +734,7 @@ namespace DN9340Managed
 
             try
             {
-                for (int i = 0; i < 31; i++)
+                for (int i = 0; i < COBRINORanges.MAX_GRAPHICS; i++)
                 {
                     packet[i + 1] = (byte)((m_Data.m_Level[i] + 12f) * 10);
                     if (m_Data.m_Active[i])
@@ -813,14 +813,14 @@ namespace DN9340Managed
         private float CalcAverageGain()
         {
             float runningSum = 0.0F;
-            for (short index = 0; index < 31; index++)
+            for (short index = 0; index < COBRINORanges.MAX_GRAPHICS; index++)
             {
                 if (m_Data.m_Active[index])
                 {
                     runningSum += m_Data.m_Level[index];
                 }
             }
-            runningSum /= 31.0F;
+            runningSum /= COBRINORanges.MAX_GRAPHICS;
             return runningSum;
         }
 

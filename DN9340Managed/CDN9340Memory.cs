@@ -810,7 +810,7 @@ namespace DN9340Managed
             if ((m_RequestedChannel == 0) || (m_RequestedChannel == 1))
             {
                 ChannelData cdata = new ChannelData(8);
-                GraphicData gdata = new GraphicData(31);
+                GraphicData gdata = new GraphicData(COBRINORanges.MAX_GRAPHICS);
 
                 // Index 208 is the last byte read, so shorter replies leave the channel untouched
                 // but still release the waiting request.
@@ -871,14 +871,14 @@ namespace DN9340Managed
                         gdata.m_Bypass = false;
                     }
 
-                    for (int i = 0; i < 31; i++)
+                    for (int i = 0; i < COBRINORanges.MAX_GRAPHICS; i++)
                     {
                         // Graphic band levels are 0.1 dB steps offset by 12 dB, e.g. 0 gives -12,
                         // 120 gives 0 and 240 gives +12.
                         gdata.m_Level[i] = (float)((Message[i + 33] / 10.0) - 12.0);
                     }
 
-                    for (int i = 0; i < 31; i++)
+                    for (int i = 0; i < COBRINORanges.MAX_GRAPHICS; i++)
                     {
                         // The flag is inverted on the wire: nonzero marks the band inactive.
                         if (Message[i + 64] != 0)
@@ -1295,7 +1295,7 @@ namespace DN9340Managed
 
 
                 //Graphic EQ
-                GraphicData gdata = new GraphicData(31);
+                GraphicData gdata = new GraphicData(COBRINORanges.MAX_GRAPHICS);
 
                 if (m_pChannels[ChannelIndex] != null)
                 {
@@ -1316,13 +1316,13 @@ namespace DN9340Managed
 
                     bb[33] = btemp;
 
-                    for (int i = 0; i < 31; i++)
+                    for (int i = 0; i < COBRINORanges.MAX_GRAPHICS; i++)
                     {
                         bb[34 + i] = (byte)((gdata.m_Level[i] + (12.0)) * 10);
                     }
 
                     byte temp = 0;
-                    for (int i = 0; i < 31; i++)
+                    for (int i = 0; i < COBRINORanges.MAX_GRAPHICS; i++)
                     {
                         if (gdata.m_Active[i])
                         {

@@ -39,13 +39,13 @@ namespace DN9340Managed
 		/// </summary>
 		public GraphicData( GraphicData RHS )
 		{	
-			m_Level = new float[31];
-			m_Active = new bool[31];
-			for(int i = 0; i < 31; i++)
+			m_Level = new float[COBRINORanges.MAX_GRAPHICS];
+			m_Active = new bool[COBRINORanges.MAX_GRAPHICS];
+			for(int i = 0; i < COBRINORanges.MAX_GRAPHICS; i++)
 			{
 				m_Level[i] = RHS.m_Level[i];
 			}
-			for(int i = 0; i < 31; i++)
+			for(int i = 0; i < COBRINORanges.MAX_GRAPHICS; i++)
 			{
 				m_Active[i] = RHS.m_Active[i];
 			}
@@ -66,12 +66,12 @@ namespace DN9340Managed
 		public void Load( ref int Index, byte[] DataStream )
 		{	
 			m_Bypass			= BitConverter.ToBoolean(DataStream, Index++);
-			for(int x = 0; x < 31; x++)
+			for(int x = 0; x < COBRINORanges.MAX_GRAPHICS; x++)
 			{
 				m_Level[x]		= BitConverter.ToSingle(DataStream, Index);
 				Index			+= 4;
 			}
-			for(int x = 0; x < 31; x++)
+			for(int x = 0; x < COBRINORanges.MAX_GRAPHICS; x++)
 			{
 				m_Active[x]		= BitConverter.ToBoolean(DataStream, Index++);
 			}
@@ -95,12 +95,12 @@ namespace DN9340Managed
 		{	
 			m_Bypass			= BitConverter.ToBoolean(DataStream, Index);
 			Index				+= 4;
-			for(int x = 0; x < 31; x++)
+			for(int x = 0; x < COBRINORanges.MAX_GRAPHICS; x++)
 			{
 				m_Level[x]		= BitConverter.ToSingle(DataStream, Index);
 				Index			+= 4;
 			}
-			for(int x = 0; x < 31; x++)
+			for(int x = 0; x < COBRINORanges.MAX_GRAPHICS; x++)
 			{
 				m_Active[x]		= BitConverter.ToBoolean(DataStream, Index);
 				Index			+= 2;
@@ -131,13 +131,13 @@ namespace DN9340Managed
 			TmpData				= BitConverter.GetBytes( m_Bypass );
 			TmpData.CopyTo( DataStream, Index );
 			Index				+= TmpData.Length;
-			for(int x = 0; x < 31; x++)
+			for(int x = 0; x < COBRINORanges.MAX_GRAPHICS; x++)
 			{
 				TmpData			= BitConverter.GetBytes( m_Level[x] );
 				TmpData.CopyTo( DataStream, Index );
 				Index			+= TmpData.Length;
 			}
-			for(int x = 0; x < 31; x++)
+			for(int x = 0; x < COBRINORanges.MAX_GRAPHICS; x++)
 			{
 				TmpData			= BitConverter.GetBytes( m_Active[x] );
 				TmpData.CopyTo( DataStream, Index );
