@@ -312,7 +312,7 @@ namespace DN9340Managed
 			}
 			set
 			{
-				if (value >= 1 && value <= 2)
+				if (value >= 1 && value <= COBRINORanges.MAX_DYNAMICS)
 				{
 					m_Number = value;
 				}

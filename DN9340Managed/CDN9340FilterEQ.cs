@@ -298,7 +298,7 @@ namespace DN9340Managed
 			{
 				// Filters are numbered 1 to 4 in each channel; any other value leaves the number
 				// unchanged.
-				if( value >= 1 && value <= 4)
+				if( value >= 1 && value <= COBRINORanges.MAX_FILTERS)
 					m_Number = value;
 			}
 		}

@@ -157,9 +157,9 @@ namespace DN9340Managed
             m_RetainLevel = false;
 
             // Each memory always holds two channel slots, numbered 1 and 2.
-            m_pChannels = new CDN9340Channel[2];
+            m_pChannels = new CDN9340Channel[COBRINORanges.MAX_CHANNELS];
 
-            for (int i = 0; i < 2; i++)
+            for (int i = 0; i < COBRINORanges.MAX_CHANNELS; i++)
             {
                 m_pChannels[i] = new CDN9340Channel(m_MsgObj);
                 if (m_pChannels[i] != null)
@@ -809,7 +809,7 @@ namespace DN9340Managed
 
             if ((m_RequestedChannel == 0) || (m_RequestedChannel == 1))
             {
-                ChannelData cdata = new ChannelData(8);
+                ChannelData cdata = new ChannelData(COBRINORanges.MARKER_FRQUENCY_MAX);
                 GraphicData gdata = new GraphicData(COBRINORanges.MAX_GRAPHICS);
 
                 // Index 208 is the last byte read, so shorter replies leave the channel untouched
@@ -927,7 +927,7 @@ namespace DN9340Managed
                     ParametricData PData;
 
                     //Parametric EQ
-                    for (short i = 1; i <= 12; i++)
+                    for (short i = 1; i <= COBRINORanges.MAX_PARAMETRICS; i++)
                     {
                         CDN9340ParametricEQ pParametricEQ = null;
 
@@ -960,7 +960,7 @@ namespace DN9340Managed
                     //Dynamic EQ
                     UInt16 IndexData = 0;
 
-                    for (short i = 1; i <= 2; i++)
+                    for (short i = 1; i <= COBRINORanges.MAX_DYNAMICS; i++)
                     {
                         CDN9340DynamicEQ pDynamicEQ = null;
 
@@ -1049,7 +1049,7 @@ namespace DN9340Managed
                     int Findex = 0;
                     // Four filters, six bytes each from offset 178: type, bypass flag, then four
                     // filter values.
-                    for (short i = 1; i <= 4; i++)
+                    for (short i = 1; i <= COBRINORanges.MAX_FILTERS; i++)
                     {
                         CDN9340FilterEQ pFilterEQ = null;
 
@@ -1200,7 +1200,7 @@ namespace DN9340Managed
         {
             bool retVal = true;
             String Text = "";
-            ChannelData cdata = new ChannelData(8);
+            ChannelData cdata = new ChannelData(COBRINORanges.MARKER_FRQUENCY_MAX);
             Monitor.Enter(m_DataLock);
             // m_DataLock is always taken before m_pChannels, matching the order in the stream Load and
             // Save methods.
@@ -1358,7 +1358,7 @@ namespace DN9340Managed
                 //Parametric EQ
                 int index = 0;
 
-                for (short i = 1; i <= 12; i++)
+                for (short i = 1; i <= COBRINORanges.MAX_PARAMETRICS; i++)
                 {
                     ParametricData PData = new ParametricData();
                     CDN9340ParametricEQ pParametricEQ = null;
@@ -1402,7 +1402,7 @@ namespace DN9340Managed
                 short IndexData;
                 IndexData = 0;
                 bb[152] = 0;
-                for (short i = 1; i <= 2; i++)
+                for (short i = 1; i <= COBRINORanges.MAX_DYNAMICS; i++)
                 {
                     CDN9340DynamicEQ pDynamicEQ = null;
                     DynamicData dData;
@@ -1497,7 +1497,7 @@ namespace DN9340Managed
                 int Findex;
                 FilterData fdata;
                 Findex = 0;
-                for (short i = 1; i <= 4; i++)
+                for (short i = 1; i <= COBRINORanges.MAX_FILTERS; i++)
                 {
                     CDN9340FilterEQ pFilterEQ = null;
                     fdata = default(FilterData);
@@ -1861,7 +1861,7 @@ namespace DN9340Managed
                     m_pUnit = value;
                 }
 
-                for (int i = 0; i < 2; i++)
+                for (int i = 0; i < COBRINORanges.MAX_CHANNELS; i++)
                 {
                     if (m_pChannels[i] != null)
                     {

@@ -366,7 +366,7 @@ namespace DN9340Managed
 			{
 				// Bands run from 1 to 12 and channels from 1 to 2. Values outside these ranges are
 				// ignored and the old number is kept.
-				if (value >= 1 && value <= 12)
+				if (value >= 1 && value <= COBRINORanges.MAX_PARAMETRICS)
 				{
 					m_Number = value;
 				}
