@@ -78,46 +78,46 @@ namespace DN9340_UI.SystemMemories
                     // because every processed branch overwrites it.
                     string sReportMessage ="Success";
 
-                    foreach (CKT_DGUnit TheUnit in theArray)
+                    foreach (CKT_DGUnit RalralixUnit in theArray)
                     {
                         COBRINOStaticFunctions.CursorWaiting();
                         // Deactivate The Lights
-                        TheUnit.NavBar.TargetForm.BeginInvoke(TheUnit.NavBar.TargetForm.m_DelegateDeactivateMeLights);
+                        RalralixUnit.NavBar.TargetForm.BeginInvoke(RalralixUnit.NavBar.TargetForm.m_DelegateDeactivateMeLights);
 
                         // Units that are unticked, have locked presets, or come after a cancel are
                         // skipped but still reach the stop-event check below.
-                        if(m_bContinueProcessing && !TheUnit.PresetsLocked && TheUnit.Ticked)
+                        if(m_bContinueProcessing && !RalralixUnit.PresetsLocked && RalralixUnit.Ticked)
                         {
                             bool bSetChannelA=false;
                             bool bPresetsLocked = false;
 							string sStatusMessage;
-                            TheUnit.Comment = "Processing";
+                            RalralixUnit.Comment = "Processing";
                             // This refreshes the grid so "Processing" appears before the slow
                             // device work starts.
                             frmParent.BeginInvoke(frmParent.m_DelegateRefreshRWForm);
 
                             // set the unit to ONLINE
-                            if(TheUnit.NavBar.TargetUnit.Online == eDeviceStatus.Offline)
+                            if(RalralixUnit.NavBar.TargetUnit.Online == eDeviceStatus.Offline)
                             {
                                 object[] Params = new object[1];
-                                Params[0] = "Setting " + TheUnit.NavBar.TargetUnit.UnitName + " Online";
+                                Params[0] = "Setting " + RalralixUnit.NavBar.TargetUnit.UnitName + " Online";
                                 DelegateUpdateStatusBar updatestatusbar = frmParent.m_DelegateUpdateStatusBar;
                                 frmParent.BeginInvoke(updatestatusbar,Params);
 
                                 // Set the unit online, using the Include DDMS flag passed to this function
                                 Params = new object[1];
                                 Params[0] = SyncOption;
-                                DelegateSetOnline SetUnitOnline = TheUnit.NavBar.TargetForm.m_SetOnline;
+                                DelegateSetOnline SetUnitOnline = RalralixUnit.NavBar.TargetForm.m_SetOnline;
                                 // EndInvoke blocks this worker until the UI thread has finished
                                 // the online attempt, so the status check below sees its result.
-                                TheUnit.NavBar.TargetForm.EndInvoke(TheUnit.NavBar.TargetForm.BeginInvoke(SetUnitOnline, Params));
+                                RalralixUnit.NavBar.TargetForm.EndInvoke(RalralixUnit.NavBar.TargetForm.BeginInvoke(SetUnitOnline, Params));
                                 // Going online can bring the unit's own form forward, so the
                                 // memories dialog is raised again.
                                 frmParent.BeginInvoke(new MethodInvoker(frmParent.BringToFront));
                                 COBRINOStaticFunctions.CursorWaiting();
                             }
                             // if the Unit is still not Online, then Fail the write software memories message, otherwise write the read memories
-                            if(TheUnit.NavBar.TargetUnit.Online == eDeviceStatus.Offline)
+                            if(RalralixUnit.NavBar.TargetUnit.Online == eDeviceStatus.Offline)
                             {
                                 sReportMessage = "Failed to go Online";
                                 object[] Params = new object[1];
@@ -129,7 +129,7 @@ namespace DN9340_UI.SystemMemories
                                 resetprogressbar = frmParent.m_DelegateResetRWMemoryProgressbar;
                                 frmParent.BeginInvoke(resetprogressbar,Params);
                             }
-                            else if(eDeviceStatus.Unavailable == TheUnit.NavBar.TargetUnit.Online)
+                            else if(eDeviceStatus.Unavailable == RalralixUnit.NavBar.TargetUnit.Online)
                             {
                                 sReportMessage = "Failed Unit Unavailable";
                                 Object[] Params = new object[1];
@@ -138,7 +138,7 @@ namespace DN9340_UI.SystemMemories
                                 resetprogressbar = frmParent.m_DelegateResetRWMemoryProgressbar;
                                 frmParent.BeginInvoke(resetprogressbar,Params);
                             }
-                            else if (eDeviceStatus.Online == TheUnit.NavBar.TargetUnit.Online)
+                            else if (eDeviceStatus.Online == RalralixUnit.NavBar.TargetUnit.Online)
                             {
                                 // This stays true only while every step succeeds. Each memory loop
                                 // stops at the first false.
@@ -146,7 +146,7 @@ namespace DN9340_UI.SystemMemories
                                 try
                                 {
                                     // stop the metering first
-                                    TheUnit.NavBar.TargetUnit.Metering = false;
+                                    RalralixUnit.NavBar.TargetUnit.Metering = false;
 
 
                                     object[] Params;
@@ -159,7 +159,7 @@ namespace DN9340_UI.SystemMemories
                                     //Busy with user 
                                     sStatusMessage = " Writing User Mem: U01"; 
                                     Params = new object[1];
-                                    Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + sStatusMessage;
+                                    Params[0] = "Unit " + RalralixUnit.NavBar.TargetUnit.UnitName + sStatusMessage;
                                     DelegateUpdateStatusBar updatestatusbar = frmParent.m_DelegateUpdateStatusBar;
                                     frmParent.BeginInvoke(updatestatusbar,Params);
 
@@ -170,9 +170,9 @@ namespace DN9340_UI.SystemMemories
                                         j<=32 && bSuccess && m_bContinueProcessing; j++)
                                     {
                                         // load the memory we want to work on 
-                                        TheUnit.NavBar.TargetUnit.LoadMemory(j);
+                                        RalralixUnit.NavBar.TargetUnit.LoadMemory(j);
                                         //Update the the working memory from the unit to make sure our preset memories update correctly
-                                        bSuccess = TheUnit.NavBar.TargetUnit.Memory.SetAllValues();
+                                        bSuccess = RalralixUnit.NavBar.TargetUnit.Memory.SetAllValues();
 
                                         // This zero-pads to two digits, so 7 gives "U07" and 12
                                         // gives "U12". The suffix names the last memory tried, for
@@ -188,14 +188,14 @@ namespace DN9340_UI.SystemMemories
                                             sErrorMessage =" on U"+ j.ToString();
                                         }
                                         Params = new object[1];
-                                        Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + sStatusMessage;
+                                        Params[0] = "Unit " + RalralixUnit.NavBar.TargetUnit.UnitName + sStatusMessage;
                                         DelegateUpdateStatusBar updateUsersetting = frmParent.m_DelegateUpdateStatusBar;
                                         frmParent.BeginInvoke(updateUsersetting,Params);
                                         // This store is skipped if pushing the values failed, so
                                         // the failure keeps its memory number.
                                         if(bSuccess)
                                             // then write the memory to the unit
-                                            bSuccess = TheUnit.NavBar.TargetUnit.Memory.WriteToMemory(DN9340_MemoryType.User,j);
+                                            bSuccess = RalralixUnit.NavBar.TargetUnit.Memory.WriteToMemory(DN9340_MemoryType.User,j);
                                         // update the progress bar on the R/W all memories dialog
                                         frmParent.BeginInvoke(frmParent.m_DelegateUpdateRWMemoryProgress);
                                     }
@@ -204,17 +204,17 @@ namespace DN9340_UI.SystemMemories
                                         //ERASE the Flash
                                         if(bSuccess && m_bContinueProcessing)
                                         {
-                                            TheUnit.NavBar.TargetUnit.EraseFlash(0);
+                                            RalralixUnit.NavBar.TargetUnit.EraseFlash(0);
                                             sStatusMessage = " Erasing Preset Flash 1"; 
                                             Params = new object[1];
-                                            Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + sStatusMessage;
+                                            Params[0] = "Unit " + RalralixUnit.NavBar.TargetUnit.UnitName + sStatusMessage;
                                             DelegateUpdateStatusBar updatestatusbar1 = frmParent.m_DelegateUpdateStatusBar;
                                             frmParent.BeginInvoke(updatestatusbar1,Params);
 
-                                            TheUnit.NavBar.TargetUnit.EraseFlash(1);
+                                            RalralixUnit.NavBar.TargetUnit.EraseFlash(1);
                                             sStatusMessage = " Erasing Preset Flash 2"; 
                                             Params = new object[1];
-                                            Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + sStatusMessage;
+                                            Params[0] = "Unit " + RalralixUnit.NavBar.TargetUnit.UnitName + sStatusMessage;
                                             DelegateUpdateStatusBar updatestatusbar2 = frmParent.m_DelegateUpdateStatusBar;
                                             frmParent.BeginInvoke(updatestatusbar2,Params);
                                         }
@@ -224,7 +224,7 @@ namespace DN9340_UI.SystemMemories
                                         sStatusMessage = "Erase Flash error.Please check that the Presets are not Locked!"; 
                                         sReportMessage = "Presets are locked";
                                         Params = new object[1];
-                                        Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + sStatusMessage;
+                                        Params[0] = "Unit " + RalralixUnit.NavBar.TargetUnit.UnitName + sStatusMessage;
                                         DelegateUpdateStatusBar updatestatusbar2 = frmParent.m_DelegateUpdateStatusBar;
                                         frmParent.BeginInvoke(updatestatusbar2,Params);
                                         bSuccess = false;
@@ -232,7 +232,7 @@ namespace DN9340_UI.SystemMemories
                                         // This marks the unit so later passes skip it. It also
                                         // stays ticked, so it still counts as a failure for the
                                         // retry count.
-                                        TheUnit.PresetsLocked = true;
+                                        RalralixUnit.PresetsLocked = true;
                                     }
                                     if(bSuccess && m_bContinueProcessing)
                                     {
@@ -241,8 +241,8 @@ namespace DN9340_UI.SystemMemories
                                         // P05 is loaded from slot 37.
                                         for(short j=1; j<=32 && bSuccess && m_bContinueProcessing; j++)
                                         {
-                                            TheUnit.NavBar.TargetUnit.LoadMemory((short)(j + 32));
-                                            bSuccess = TheUnit.NavBar.TargetUnit.Memory.SetAllValues();
+                                            RalralixUnit.NavBar.TargetUnit.LoadMemory((short)(j + 32));
+                                            bSuccess = RalralixUnit.NavBar.TargetUnit.Memory.SetAllValues();
                                             if(10>j)
                                             {
                                                 sStatusMessage = " Writing Preset Mem: P0"+j.ToString();
@@ -254,37 +254,37 @@ namespace DN9340_UI.SystemMemories
                                                 sErrorMessage =" on P"+ j.ToString();
                                             }
                                             Params = new object[1];
-                                            Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + sStatusMessage;
+                                            Params[0] = "Unit " + RalralixUnit.NavBar.TargetUnit.UnitName + sStatusMessage;
                                             DelegateUpdateStatusBar updatestatusbar3 = frmParent.m_DelegateUpdateStatusBar;
                                             frmParent.BeginInvoke(updatestatusbar3,Params);
 
                                             if(bSuccess)
-                                                bSuccess = TheUnit.NavBar.TargetUnit.Memory.WriteToMemory(DN9340_MemoryType.Preset,j);
+                                                bSuccess = RalralixUnit.NavBar.TargetUnit.Memory.WriteToMemory(DN9340_MemoryType.Preset,j);
 
                                             frmParent.BeginInvoke(frmParent.m_DelegateUpdateRWMemoryProgress);
                                         }
                                     }
                                     // Working memory is returned to user memory 1 after the
                                     // transfer, whatever happened.
-                                    TheUnit.NavBar.TargetUnit.LoadMemory((short)1);
+                                    RalralixUnit.NavBar.TargetUnit.LoadMemory((short)1);
                                     // update the Unit's A/B preset to the current preset, and then read that one into memory to keep a/b in sync
-                                    bSuccess &= TheUnit.NavBar.TargetUnit.Memory.ReadFromMemory( DN9340_MemoryType.User, 1);
+                                    bSuccess &= RalralixUnit.NavBar.TargetUnit.Memory.ReadFromMemory( DN9340_MemoryType.User, 1);
 
                                     bSetChannelA = false;
-                                    TheUnit.NavBar.TargetForm.BeginInvoke(TheUnit.NavBar.TargetForm.m_DelegateSetChannelA);
+                                    RalralixUnit.NavBar.TargetForm.BeginInvoke(RalralixUnit.NavBar.TargetForm.m_DelegateSetChannelA);
 
                                     // Change the comment, update the bars - All this was successful!
                                     if(bSuccess && m_bContinueProcessing)
                                     {
                                         sReportMessage = "Success";
                                         // clear the check box.
-                                        TheUnit.Ticked = false;
+                                        RalralixUnit.Ticked = false;
                                     }
                                     else if (bSuccess && !m_bContinueProcessing)
                                     {
                                         sReportMessage = "Cancelled";
                                         // check the box
-                                        TheUnit.Ticked = true;
+                                        RalralixUnit.Ticked = true;
                                         // A cancel is not a failure, so no memory suffix is added.
                                         sErrorMessage = "";
                                     }
@@ -312,17 +312,17 @@ namespace DN9340_UI.SystemMemories
                                     // restore the a/b to 1
                                     if(bSetChannelA)
                                     {
-                                        TheUnit.NavBar.TargetUnit.LoadMemory((short)1);
+                                        RalralixUnit.NavBar.TargetUnit.LoadMemory((short)1);
                                         bSetChannelA = false;
-                                        TheUnit.NavBar.TargetForm.BeginInvoke(TheUnit.NavBar.TargetForm.m_DelegateSetChannelA);
+                                        RalralixUnit.NavBar.TargetForm.BeginInvoke(RalralixUnit.NavBar.TargetForm.m_DelegateSetChannelA);
                                     }
                                     // start metering again
-                                    TheUnit.NavBar.TargetUnit.Metering = true;
+                                    RalralixUnit.NavBar.TargetUnit.Metering = true;
                                 }
                             }
                             // This is the outcome shown in the grid. A unit that was not online
                             // gets one of the failure texts set above.
-                            TheUnit.Comment = sReportMessage;
+                            RalralixUnit.Comment = sReportMessage;
                             // One unit step is added per processed unit, whatever the outcome.
                             frmParent.BeginInvoke(frmParent.m_DelegateUpdateRWUnitProgress);
                             // Update the progress bars for a single unit
@@ -343,7 +343,7 @@ namespace DN9340_UI.SystemMemories
                             return;
                         }
 
-                        TheUnit.NavBar.TargetForm.BeginInvoke(TheUnit.NavBar.TargetForm.m_DelegateDeactivateMeLights);
+                        RalralixUnit.NavBar.TargetForm.BeginInvoke(RalralixUnit.NavBar.TargetForm.m_DelegateDeactivateMeLights);
                     }
                     if(m_bContinueProcessing)
                     {
@@ -352,9 +352,9 @@ namespace DN9340_UI.SystemMemories
                         int cTicked = 0;
                         if(theArray.Count != 0)
                         {
-                            foreach (CKT_DGUnit TheUnit in theArray)
+                            foreach (CKT_DGUnit RalralixUnit in theArray)
                             {
-                                if(TheUnit.Ticked)
+                                if(RalralixUnit.Ticked)
                                     cTicked++;
                             }
                         }
@@ -443,39 +443,39 @@ namespace DN9340_UI.SystemMemories
 
                     // In this method the error suffix is reset per pass.
                     string sErrorMessage="";
-                    foreach (CKT_DGUnit TheUnit in theArray)
+                    foreach (CKT_DGUnit RalralixUnit in theArray)
                     {
                         COBRINOStaticFunctions.CursorWaiting();
                         // Deactivate The Lights
-                        TheUnit.NavBar.TargetForm.BeginInvoke(TheUnit.NavBar.TargetForm.m_DelegateDeactivateMeLights);
+                        RalralixUnit.NavBar.TargetForm.BeginInvoke(RalralixUnit.NavBar.TargetForm.m_DelegateDeactivateMeLights);
                         if(m_bContinueProcessing)
                         {
-                            if(TheUnit.Ticked)
+                            if(RalralixUnit.Ticked)
                             {
-                                TheUnit.Comment = "Processing";
+                                RalralixUnit.Comment = "Processing";
                                 // Invoke blocks until the grid shows "Processing", unlike the
                                 // write, which uses BeginInvoke.
                                 frmParent.Invoke(frmParent.m_DelegateRefreshRWForm);
 
                                 // set the unit to ONLINE
-                                if(eDeviceStatus.Offline == TheUnit.NavBar.TargetUnit.Online)
+                                if(eDeviceStatus.Offline == RalralixUnit.NavBar.TargetUnit.Online)
                                 {
                                     object[] Params = new object[1];
-                                    Params[0] = "Setting " + TheUnit.NavBar.TargetUnit.UnitName + " Online";
+                                    Params[0] = "Setting " + RalralixUnit.NavBar.TargetUnit.UnitName + " Online";
                                     DelegateUpdateStatusBar updatestatusbar = frmParent.m_DelegateUpdateStatusBar;
                                     frmParent.BeginInvoke(updatestatusbar,Params);
 
                                     Params = new object[1];
                                     Params[0] = SyncOption;
-                                    DelegateSetOnline SetUnitOnline = TheUnit.NavBar.TargetForm.m_SetOnline;
+                                    DelegateSetOnline SetUnitOnline = RalralixUnit.NavBar.TargetForm.m_SetOnline;
                                     // This blocks until the UI thread finishes the online attempt,
                                     // so the status check below sees the result.
-                                    TheUnit.NavBar.TargetForm.EndInvoke(TheUnit.NavBar.TargetForm.BeginInvoke(SetUnitOnline,Params));
+                                    RalralixUnit.NavBar.TargetForm.EndInvoke(RalralixUnit.NavBar.TargetForm.BeginInvoke(SetUnitOnline,Params));
                                     
                                     frmParent.BeginInvoke(new MethodInvoker(frmParent.BringToFront));
                                     COBRINOStaticFunctions.CursorWaiting();
                                 }
-                                if(eDeviceStatus.Offline == TheUnit.NavBar.TargetUnit.Online)
+                                if(eDeviceStatus.Offline == RalralixUnit.NavBar.TargetUnit.Online)
                                 {
                                     sReportMessage = "Failed to go Online";
                                     Object[] Params = new object[1];
@@ -484,7 +484,7 @@ namespace DN9340_UI.SystemMemories
                                     resetprogressbar = frmParent.m_DelegateResetRWMemoryProgressbar;
                                     frmParent.BeginInvoke(resetprogressbar,Params);
                                 }
-                                else if(eDeviceStatus.Unavailable == TheUnit.NavBar.TargetUnit.Online)
+                                else if(eDeviceStatus.Unavailable == RalralixUnit.NavBar.TargetUnit.Online)
                                 {
                                     sReportMessage = "Failed Unit Unavailable";
                                     Object[] Params = new object[1];
@@ -493,21 +493,21 @@ namespace DN9340_UI.SystemMemories
                                     resetprogressbar = frmParent.m_DelegateResetRWMemoryProgressbar;
                                     frmParent.BeginInvoke(resetprogressbar,Params);
                                 }
-                                else if (eDeviceStatus.Online == TheUnit.NavBar.TargetUnit.Online)
+                                else if (eDeviceStatus.Online == RalralixUnit.NavBar.TargetUnit.Online)
                                 {
                                     bool bSuccess = true;
 
                                     // stop metering and set the channel A preset to 1
-                                    TheUnit.NavBar.TargetUnit.Metering = false;
+                                    RalralixUnit.NavBar.TargetUnit.Metering = false;
                                     try
                                     {
                                         // The active channel is forced to 1 before reading. A
                                         // failure here leaves bSuccess false, so both memory loops are
                                         // skipped.
-                                        if(1 != TheUnit.NavBar.TargetUnit.Memory.ActiveChannelNumber)
+                                        if(1 != RalralixUnit.NavBar.TargetUnit.Memory.ActiveChannelNumber)
                                         {
-                                            TheUnit.NavBar.TargetUnit.Memory.ActiveChannelNumber = 1;
-                                            TheUnit.NavBar.TargetForm.SetChannelA();
+                                            RalralixUnit.NavBar.TargetUnit.Memory.ActiveChannelNumber = 1;
+                                            RalralixUnit.NavBar.TargetForm.SetChannelA();
                                             COBRINOStaticFunctions.CursorWaiting();
                                         }
                                     }
@@ -522,7 +522,7 @@ namespace DN9340_UI.SystemMemories
                                     int nCurrentPresetCount = 32;
                                     try
                                     {
-                                        nCurrentPresetCount = TheUnit.NavBar.TargetUnit.Memory.NumberOfPresets;
+                                        nCurrentPresetCount = RalralixUnit.NavBar.TargetUnit.Memory.NumberOfPresets;
                                         // Reset the progress bars
                                         Params = new object[1];
                                         // The progress range is 32 user memories plus the unit's
@@ -533,7 +533,7 @@ namespace DN9340_UI.SystemMemories
                                         frmParent.BeginInvoke(resetprogressbar,Params);
 
                                         Params = new object[1];
-                                        Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + sStatusMessage;
+                                        Params[0] = "Unit " + RalralixUnit.NavBar.TargetUnit.UnitName + sStatusMessage;
                                         DelegateUpdateStatusBar updatestatusbar = frmParent.m_DelegateUpdateStatusBar;
                                         frmParent.BeginInvoke(updatestatusbar,Params);
                                     }
@@ -562,13 +562,13 @@ namespace DN9340_UI.SystemMemories
                                                 sErrorMessage =" on U"+ j.ToString();
                                             }
                                             Params = new object[1];
-                                            Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + sStatusMessage;
+                                            Params[0] = "Unit " + RalralixUnit.NavBar.TargetUnit.UnitName + sStatusMessage;
                                             DelegateUpdateStatusBar updatestatusbar = frmParent.m_DelegateUpdateStatusBar;
                                             frmParent.BeginInvoke(updatestatusbar,Params);
                                             try
                                             {
                                                 // select the memory to be read
-                                                TheUnit.NavBar.TargetUnit.LoadMemory(j);
+                                                RalralixUnit.NavBar.TargetUnit.LoadMemory(j);
                                             }
                                             catch(Exception e4)
                                             {
@@ -580,7 +580,7 @@ namespace DN9340_UI.SystemMemories
                                                 try
                                                 {
                                                     // Read that memory from the Unit
-                                                    bSuccess = TheUnit.NavBar.TargetUnit.Memory.ReadFromMemory(DN9340_MemoryType.User,j);
+                                                    bSuccess = RalralixUnit.NavBar.TargetUnit.Memory.ReadFromMemory(DN9340_MemoryType.User,j);
                                                 }
                                                 catch(Exception e5)
                                                 {
@@ -596,7 +596,7 @@ namespace DN9340_UI.SystemMemories
                                                     //for playing back
                                                     Thread.Sleep(500);
                                                     sErrorMessage=" on Working Memory";
-                                                    bSuccess = TheUnit.NavBar.TargetUnit.Memory.GetAllValues();
+                                                    bSuccess = RalralixUnit.NavBar.TargetUnit.Memory.GetAllValues();
                                                 }
                                                 catch(Exception e6)
                                                 {
@@ -630,25 +630,25 @@ namespace DN9340_UI.SystemMemories
                                                 sStatusMessage = " Reading Preset Mem: P" + j.ToString();
                                                 sErrorMessage =" on P"+ j.ToString();
                                             }
-                                            TheUnit.NavBar.TargetUnit.LoadMemory(presetnumber);
+                                            RalralixUnit.NavBar.TargetUnit.LoadMemory(presetnumber);
 
-                                            int c_PresetsInUser = TheUnit.NavBar.TargetUnit.Memory.NumberOfPresets;
+                                            int c_PresetsInUser = RalralixUnit.NavBar.TargetUnit.Memory.NumberOfPresets;
 
                                             // Presets beyond 32 are loaded but not read, and bSuccess
                                             // keeps its earlier value for them.
                                             if(j<=32)
-                                                bSuccess = TheUnit.NavBar.TargetUnit.Memory.ReadFromMemory(DN9340_MemoryType.Preset,j);
+                                                bSuccess = RalralixUnit.NavBar.TargetUnit.Memory.ReadFromMemory(DN9340_MemoryType.Preset,j);
                                             // Do the same process as for software memories on the progress bar and the status bar
                                             Params = new object[1];
 
-                                            Params[0] = "Unit " + TheUnit.NavBar.TargetUnit.UnitName + sStatusMessage;
+                                            Params[0] = "Unit " + RalralixUnit.NavBar.TargetUnit.UnitName + sStatusMessage;
                                             DelegateUpdateStatusBar updatestatusbar = frmParent.m_DelegateUpdateStatusBar;
                                             frmParent.BeginInvoke(updatestatusbar,Params);
                                             if (bSuccess)
                                             {
                                                 Thread.Sleep(500);
                                                 sErrorMessage=" on Working Memory";
-                                                bSuccess = TheUnit.NavBar.TargetUnit.Memory.GetAllValues();
+                                                bSuccess = RalralixUnit.NavBar.TargetUnit.Memory.GetAllValues();
                                             }
                                             frmParent.BeginInvoke(frmParent.m_DelegateUpdateRWMemoryProgress);
                                         }
@@ -663,14 +663,14 @@ namespace DN9340_UI.SystemMemories
                                     {
                                         sReportMessage = "Success";
                                         // clear the check box.
-                                        TheUnit.Ticked = false;
+                                        RalralixUnit.Ticked = false;
                                         sErrorMessage="";
                                     }
                                     else if(bSuccess && !m_bContinueProcessing)
                                     {
                                         sReportMessage = "Cancelled";
                                         // check the box
-                                        TheUnit.Ticked = true;
+                                        RalralixUnit.Ticked = true;
                                         sErrorMessage="";
                                     }
                                     else
@@ -679,22 +679,22 @@ namespace DN9340_UI.SystemMemories
                                         // here with the tick kept so the unit is retried.
                                         sReportMessage = "Failed to Read All Memories"+sErrorMessage;
                                         // check the box
-                                        TheUnit.Ticked = true;
+                                        RalralixUnit.Ticked = true;
                                     }
                                     // Memory 1 is reloaded and channel A is refreshed only when
                                     // everything succeeded. After a failure the working memory is
                                     // left on the last memory attempted.
                                     if(bSuccess)
                                     {
-                                        TheUnit.NavBar.TargetUnit.LoadMemory((short)1);
-                                        bSuccess = TheUnit.NavBar.TargetUnit.Memory.ReadFromMemory(DN9340_MemoryType.User,1);
-                                        TheUnit.NavBar.TargetForm.BeginInvoke(TheUnit.NavBar.TargetForm.m_DelegateSetChannelA);
+                                        RalralixUnit.NavBar.TargetUnit.LoadMemory((short)1);
+                                        bSuccess = RalralixUnit.NavBar.TargetUnit.Memory.ReadFromMemory(DN9340_MemoryType.User,1);
+                                        RalralixUnit.NavBar.TargetForm.BeginInvoke(RalralixUnit.NavBar.TargetForm.m_DelegateSetChannelA);
                                     }
 
-                                    TheUnit.NavBar.TargetUnit.Metering = true;
-                                    TheUnit.NavBar.TargetForm.BeginInvoke(TheUnit.NavBar.TargetForm.m_DelegateDeactivateMeLights);
+                                    RalralixUnit.NavBar.TargetUnit.Metering = true;
+                                    RalralixUnit.NavBar.TargetForm.BeginInvoke(RalralixUnit.NavBar.TargetForm.m_DelegateDeactivateMeLights);
                                 }
-                                TheUnit.Comment = sReportMessage;
+                                RalralixUnit.Comment = sReportMessage;
                                 frmParent.BeginInvoke(frmParent.m_DelegateUpdateRWUnitProgress);
                                 COBRINOStaticFunctions.CursorWaiting();
                             }
@@ -706,7 +706,7 @@ namespace DN9340_UI.SystemMemories
                                 return;
                             }
                         }
-                        TheUnit.NavBar.TargetForm.BeginInvoke(TheUnit.NavBar.TargetForm.m_DelegateDeactivateMeLights);
+                        RalralixUnit.NavBar.TargetForm.BeginInvoke(RalralixUnit.NavBar.TargetForm.m_DelegateDeactivateMeLights);
                     }
                     // If processing was cancelled, the else branch ends all passes.
                     if(m_bContinueProcessing)
@@ -714,9 +714,9 @@ namespace DN9340_UI.SystemMemories
                         int cTicked = 0;
                         if(theArray.Count != 0)
                         {
-                            foreach (CKT_DGUnit TheUnit in theArray)
+                            foreach (CKT_DGUnit RalralixUnit in theArray)
                             {
-                                if(TheUnit.Ticked)
+                                if(RalralixUnit.Ticked)
                                     cTicked++;
                             }
                         }
